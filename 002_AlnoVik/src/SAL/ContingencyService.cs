@@ -6,7 +6,6 @@ namespace AlnoVik.SAL
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using GalaSoft.MvvmLight.Ioc;
-    using Microsoft.Practices.ServiceLocation;
     using static Configuration.AppConfiguration;
 
     /// <summary>

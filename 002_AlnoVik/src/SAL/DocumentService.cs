@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using DocumentInfo = AlnoVik.MvvM.Models.DocumentInfo;
 
 namespace AlnoVik.SAL
 {

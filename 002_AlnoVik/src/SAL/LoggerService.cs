@@ -7,7 +7,6 @@ namespace AlnoVik.SAL
     using AlnoVik.Helpers.RestClient;
     using AlnoVik.MvvM.Models;
     using GalaSoft.MvvmLight.Ioc;
-    using Microsoft.Practices.ServiceLocation;
     using Newtonsoft.Json;
     using static Configuration.AppConfiguration;
     /// <summary>

@@ -46,7 +46,7 @@ namespace AlnoVik.SAL
 
                 // The login fields travel only inside this HS256-signed token in the "assertion"
                 // header; the JSON body just names the server method to call.
-                var token = JsonWebToken.Encode(webData, Encoding.UTF8.GetBytes(AppConfiguration.SecureKey), JwtHashAlgorithm.HS256);
+                var token = new JwtEncoder(new JWT.Algorithms.HMACSHA256Algorithm(), new JWT.Serializers.JsonNetSerializer(), new JwtBase64UrlEncoder()).Encode(webData, Encoding.UTF8.GetBytes(AppConfiguration.SecureKey));
                 request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 request.Headers.Add("assertion", token);
                 // Serialize our concrete class into a JSON String 
@@ -235,7 +235,7 @@ namespace AlnoVik.SAL
                 Method = HttpMethod.Post
             };
 
-            var token = JsonWebToken.Encode(webData, Encoding.UTF8.GetBytes(AppConfiguration.SecureKey), JwtHashAlgorithm.HS256);
+            var token = new JwtEncoder(new JWT.Algorithms.HMACSHA256Algorithm(), new JWT.Serializers.JsonNetSerializer(), new JwtBase64UrlEncoder()).Encode(webData, Encoding.UTF8.GetBytes(AppConfiguration.SecureKey));
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             request.Headers.Add("assertion", token);
             // Serialize our concrete class into a JSON String 

@@ -3,6 +3,7 @@ using AlnoVik.SAL;
 using AlnoVik.MvvM.Views;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DocumentInfo = AlnoVik.MvvM.Models.DocumentInfo;
 
 namespace AlnoVik.ServiceManager
 {

@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SQLite.Net;
-using SQLite.Net.Interop;
 using Atlas.Models;
 using Xamarin.Forms;
 using System.Security.Cryptography;
 using System.Linq.Expressions;
 using AlnoVik.ServiceManager.Repository;
-using AlnoVik.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using AlnoVik.MvvM.Models;
 using Newtonsoft.Json;
-using AlnoVik.MvvM.Resources;
-using AlnoVik.Resources;
 
 namespace AlnoVik.ServiceManager
 {

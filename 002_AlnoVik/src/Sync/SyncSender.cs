@@ -3,7 +3,6 @@ using AlnoVik.Enums;
 using AlnoVik.DL.SQLite.Tables;
 using Xamarin.Forms;
 using AlnoVik.Resx;
-using AlnoVik.Controls;
 
 namespace AlnoVik.Sync
 {

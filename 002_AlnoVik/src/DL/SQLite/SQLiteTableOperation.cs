@@ -169,7 +169,7 @@ namespace AlnoVik.DL.SQLite
         }
 
 
-        private SQLite.SQLiteConnection database;
+        private global::SQLite.SQLiteConnection database;
 
 
         public List<T> GetAll()

@@ -1,10 +1,8 @@
 using AlnoVik.Configuration;
-using AlnoVik.Configuration.Settings;
 using AlnoVik.DependencyServices.DeviceInfo;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.Enums;
 using AlnoVik.MvvM.Models;
-using AlnoVik.MvvM.Views.Items;
 using AlnoVik.Resx;
 using AlnoVik.ServiceManager;
 using AlnoVik.Sync;

@@ -1,7 +1,6 @@
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.Sync;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Threading;
 using Newtonsoft.Json;
 using AlnoVik.MvvM.Models;
 using AlnoVik.ServiceManager;
@@ -13,7 +12,6 @@ using System.Net.Http;
 
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using AlnoVik.BL;
 using AlnoVik.MvvM.Views;
 using Plugin.Connectivity;
 using AlnoVik.Resx;

@@ -1,4 +1,3 @@
-using AlnoVik.BL;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.DTO;
 using AlnoVik.MvvM.Models;

@@ -5,7 +5,6 @@ using AlnoVik.MvvM.Models;
 using AlnoVik.Resx;
 using AlnoVik.ServiceManager;
 using GalaSoft.MvvmLight;
-using ModernHttpClient;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

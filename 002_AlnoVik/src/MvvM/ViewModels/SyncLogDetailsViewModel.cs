@@ -5,7 +5,6 @@ using AlnoVik.DL.SQLite.Tables;
 using GalaSoft.MvvmLight;
 using Xamarin.Forms;
 using AlnoVik.Sync;
-using AlnoVik.BL;
 using AlnoVik.ServiceManager;
 
 namespace AlnoVik.MvvM.ViewModels

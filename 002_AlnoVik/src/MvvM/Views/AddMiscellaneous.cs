@@ -1,5 +1,4 @@
 using System;
-using AlnoVik.Classes;
 using AlnoVik.MvvM.Models;
 using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;

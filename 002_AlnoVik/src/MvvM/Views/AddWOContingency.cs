@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using AlnoVik.Extensions;
 using AlnoVik.Models;
-using AlnoVik.Models.Views;
-using AlnoVik.MvvM.Converters;
 using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;
 using Plugin.Media;

@@ -4,7 +4,6 @@ using AlnoVik.MvvM.ViewModels;
 using Plugin.Connectivity;
 using AlnoVik.ServiceManager;
 using Xamarin.Forms.Xaml;
-using AlnoVik.MvvM.Interfaces;
 using AlnoVik.Resx;
 using GalaSoft.MvvmLight.Ioc;
 using AlnoVik.Extensions;

@@ -4,7 +4,6 @@ using AlnoVik.Enums;
 using AlnoVik.Helpers;
 using AlnoVik.MvvM.Models;
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.Permissions;
 using AlnoVik.ServiceManager;
 using AlnoVik.Sync;
 using System;
@@ -15,12 +14,10 @@ using Xamarin.Forms;
 using Plugin.Connectivity;
 using AlnoVik.Resx;
 using AlnoVik.Configuration;
-using AlnoVik.Models.SignalR;
 using Xamarin.Forms.Xaml;
 using Plugin.Media.Abstractions;
 using System.IO;
 using System.Linq;
-using AlnoVik.Interfaces.APIs;
 
 namespace AlnoVik.MvvM.Views
 {

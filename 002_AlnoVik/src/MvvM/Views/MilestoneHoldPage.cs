@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;
-using AlnoVik.Classes;
 using AlnoVik.Extensions;
 using AlnoVik.MvvM.Models;
 using AlnoVik.Configuration;

@@ -4,9 +4,7 @@ using AlnoVik.MvvM.Models;
 using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;
 using AlnoVik.Extensions;
-using AlnoVik.Service;
 using AlnoVik.Configuration;
-using AlnoVik.Classes;
 
 namespace AlnoVik.MvvM.Views
 {

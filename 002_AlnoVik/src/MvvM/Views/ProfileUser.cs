@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.Classes;
 using AlnoVik.Resx;
 using AlnoVik.Configuration;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Xamarin.Forms;
 
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.Classes;
 using AlnoVik.MvvM.Models;
 using AlnoVik.Resx;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using AlnoVik.Classes;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.Extensions;
 using AlnoVik.MvvM.ViewModels;

@@ -7,7 +7,6 @@ using Plugin.Connectivity;
 using System;
 using System.Linq;
 using Xamarin.Forms;
-using XUTil;
 
 namespace AlnoVik.MvvM.Views
 {

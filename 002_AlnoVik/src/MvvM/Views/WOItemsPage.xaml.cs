@@ -3,7 +3,6 @@ using AlnoVik.Extensions;
 using AlnoVik.Resx;
 using System;
 using Xamarin.Forms;
-using XUTil;
 
 namespace AlnoVik.MvvM.Views
 {

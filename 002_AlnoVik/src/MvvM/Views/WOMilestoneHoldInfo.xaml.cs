@@ -3,7 +3,6 @@ using AlnoVik.MvvM.Models;
 using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;
 using AlnoVik.ServiceManager;
-using AlnoVik.Views;
 using GalaSoft.MvvmLight.Ioc;
 using System;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using AlnoVik.MvvM.ViewModels;
 using AlnoVik.Resx;
 using System;
 using Xamarin.Forms;
-using XUTil;
 
 namespace AlnoVik.MvvM.Views
 {

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.Interface;
 using AlnoVik.MvvM.Models;
 using AlnoVik.Configuration;
 using AlnoVik.Resx;
@@ -11,8 +10,6 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Acr.UserDialogs;
 using Plugin.Connectivity;
-using Acr.UserDialogs.Impl;
-using AlnoVik.Views;
 using AlnoVik.Enums;
 using AlnoVik.Extensions;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.PopupPages;
 using AlnoVik.MvvM.Models;
 using AlnoVik.Resx;
 using AlnoVik.Configuration;
@@ -11,7 +10,6 @@ using AlnoVik.ServiceManager;
 using Acr.UserDialogs;
 using AlnoVik.Enums;
 using Plugin.Connectivity;
-using AlnoVik.Interface;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 using AlnoVik.Extensions;

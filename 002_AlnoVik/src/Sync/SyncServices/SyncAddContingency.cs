@@ -7,8 +7,6 @@ using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.Interfaces;
 using AlnoVik.Resx;
 using AlnoVik.ServiceManager;
-using AlnoVik.ViewModels.ServiceManager;
-using AlnoVik.Sync.Messages;
 using AlnoVik.MvvM.Models;
 using Acr.UserDialogs;
 using AlnoVik.Enums;

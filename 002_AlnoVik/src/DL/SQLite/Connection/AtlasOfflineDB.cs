@@ -12,7 +12,7 @@ namespace AlnoVik.DL.SQLite.Connection
     /// </summary>
     public class AtlasOfflineDB
     {
-        private static SQLite.SQLiteConnection database;
+        private static global::SQLite.SQLiteConnection database;
         private static AtlasOfflineDB _object;
         public static AtlasOfflineDB getInstance()
         {
