@@ -1,0 +1,129 @@
+// Stand-in for Mono.Android's Android.Content and Android.Content.PM namespaces: contexts, intents and
+// the manifest enums. Starting an activity or a service goes through ActivityThread, as on a phone.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.App;
+
+namespace Android.Content
+{
+    public abstract class Context
+    {
+        public const string NotificationService = "notification";
+
+        public Context ApplicationContext => ActivityThread.Application;
+
+        /// <summary>The app's private files folder, under the device's data folder.</summary>
+        public Java.IO.File FilesDir
+        {
+            get
+            {
+                var dir = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "files");
+                Directory.CreateDirectory(dir);
+                return new Java.IO.File(dir);
+            }
+        }
+
+        public virtual object GetSystemService(string name) =>
+            name == NotificationService ? NotificationManager.Instance : null;
+
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+
+        public virtual void StartActivity(Intent intent) => ActivityThread.StartActivity(intent);
+
+        public virtual void StartService(Intent service) => ActivityThread.StartService(service);
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 0x00000001,
+        NewTask = 0x10000000,
+    }
+
+    public class Intent
+    {
+        public const string ActionView = "android.intent.action.VIEW";
+
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
+
+        public Intent()
+        {
+        }
+
+        public Intent(Context packageContext, Type type)
+        {
+            Component = type;
+        }
+
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; private set; }
+        public string Type { get; private set; }
+        public ActivityFlags Flags { get; private set; }
+
+        /// <summary>The activity or service class the intent names, if it names one.</summary>
+        public Type Component { get; }
+
+        public Intent PutExtra(string name, int value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public int GetIntExtra(string name, int defaultValue) =>
+            extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
+
+        public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
+
+        public Intent SetDataAndType(Android.Net.Uri data, string type)
+        {
+            Data = data;
+            Type = type;
+            return this;
+        }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
+        public override string ToString() =>
+            "Intent { " + (Action != null ? "act=" + Action + " " : "") + (Data != null ? "dat=" + Data + " " : "") +
+            (Type != null ? "typ=" + Type + " " : "") + (Component != null ? "cmp=" + Component.FullName + " " : "") + "}";
+    }
+
+    public class ActivityNotFoundException : Exception
+    {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x0080,
+        ScreenSize = 0x0400,
+    }
+
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+    }
+}
