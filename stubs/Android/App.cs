@@ -26,7 +26,13 @@ namespace Android.App
         /// <summary>The layout id given to SetContentView.</summary>
         public int ContentView { get; private set; }
 
-        public string Title => GetType().GetCustomAttribute<ActivityAttribute>()?.Label ?? GetType().Name;
+        string title;
+
+        public string Title
+        {
+            get => title ?? GetType().GetCustomAttribute<ActivityAttribute>()?.Label ?? GetType().Name;
+            set => title = value;
+        }
 
         protected internal virtual void OnCreate(Bundle savedInstanceState) =>
             Application?.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));

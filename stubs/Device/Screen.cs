@@ -352,6 +352,11 @@ sealed class Screen
         var verb = words.Length > 0 ? words[0] : "";
         var rest = command.Trim().Length > verb.Length ? command.Trim().Substring(verb.Length + 1) : "";
         Touch touch = null;
+        if (Dialog != null && verb != "back" && verb != "answer" && verb != "network")
+        {
+            Notice = "a dialog is open: answer it or go back";
+            return;
+        }
         if (words.Length > 1 && int.TryParse(words[1], out var n) && n >= 1 && n <= touches.Count)
             touch = touches[n - 1];
         switch (verb)

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using AlnoVik.Enums;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.ServiceManager;
-using AlnoVik.Utilities;
 using Xamarin.Forms;
 using Resource = AlnoVik.Droid.Resource;
 using AlnoVik.MvvM.Views;

@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.OS;
 using Android.Graphics;
 
-using AlnoVik.Utilities;
 using Fragment = Android.App.Fragment;
 using Android.Support.V4.App;
 using AlnoVik.Configuration;

@@ -18,7 +18,6 @@ using Android.Content;
 using Android.Gms.Common;
 using Android.Util;
 using AlnoVik.DL.SQLite.Connection;
-using AlnoVik.Utilities;
 using Xamarin.Forms.Platform.Android;
 using Acr.UserDialogs;
 using Plugin.CurrentActivity;
