@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AlnoVik.DataAccess;
 using AlnoVik.MvvM.Models;
 using Xamarin.Forms;
 using AlnoVik.DependencyServices.Notification;
@@ -13,7 +12,6 @@ namespace AlnoVik.ServiceManager
 {
     public partial class OfflineDBDataManager
     {
-        static WorkOrderRepository woRepo = new WorkOrderRepository();
         public async static Task<int> addWODataTodb(WorkOrderModel CurrentWorkOrder)
         {
 
@@ -24,13 +22,13 @@ namespace AlnoVik.ServiceManager
                 // snapshot.
                 WOAllData ItemSource = await WorkOrderServiceManager.ReadAllWorkOrderInfo(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), 48, 1);
                 //Contingency
-                await OfflineDBDataManager.SaveWorkOrderContingencies(CurrentWorkOrder.PWO_Id, ItemSource.woContingencies.Contingencies);
+                await new OfflineDBDataManager().insertWithSRContMilestone(ItemSource.woContingencies.Contingencies, CurrentWorkOrder.PWO_Id);
                 //Milestones
-                await OfflineDBDataManager.SaveWorkOrderMilestones(CurrentWorkOrder.PWO_Id, ItemSource.woMilestones.Milestones);
+                await new OfflineDBDataManager().saveMilstoneToDB(ItemSource.woMilestones.Milestones, CurrentWorkOrder.PWO_Id);
                 //WO Items
                 await OfflineDBDataManager.SaveWorkOrderItems(CurrentWorkOrder.PWO_Id, ItemSource.woItems);
                 //WO Site
-                await OfflineDBDataManager.SaveWorkOrderSites(CurrentWorkOrder);
+                await new OfflineDBDataManager().insertWorkOerderSite(CurrentWorkOrder);
                 //Project Services and WO Activities
                 await OfflineDBDataManager.SaveWorkOrderServicesActivities(CurrentWorkOrder.PWO_Id, ItemSource.woProjectServices, ItemSource.woActivities);
                 //Failure Type
@@ -49,17 +47,17 @@ namespace AlnoVik.ServiceManager
                 //Service
                 await OfflineDBDataManager.SaveAllService(Convert.ToInt32(CurrentUser.CountryId), ItemSource.woServices);
                 // Doucument Scope
-                await OfflineDBDataManager.SaveWorkOrderDocumentScope(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), null);
+                await new OfflineDBDataManager().insertDataInDocumentScopeOffline(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentUser.CompanyId), null, Convert.ToInt32(CurrentWorkOrder.Site_A_ID));
                 //PWODocuments
-                await OfflineDBDataManager.SaveWorkOrderDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
                 //Sites Documents
-                await OfflineDBDataManager.SaveSiteDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().getWoDocuments(CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref);
                 //Projects Documents
-                await OfflineDBDataManager.SaveProjectDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().saveDocumetDataIntoDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentUser.CompanyId));
                 //Miscellaneous Data
-                await OfflineDBDataManager.SaveMiscellaneousData(Convert.ToInt32(CurrentUser.CountryId), CurrentWorkOrder.PWO_Id, ItemSource.woMiscellaneous);
+                await new OfflineDBDataManager().insertMiscellaneoulist_Offline(CurrentWorkOrder.PWO_Id, ItemSource.woMiscellaneous);
                 //Documents Name
-                await OfflineDBDataManager.SaveDocumentsInfo(CurrentWorkOrder.PWO_Id, ItemSource.woDocumentInfo);
+                await new OfflineDBDataManager().insertDataInDocumentInfoOffline(ItemSource.woDocumentInfo);
 
 
                 // The order must already be in the local repository; FirstOrDefault returns null
@@ -126,17 +124,18 @@ namespace AlnoVik.ServiceManager
 		    await OfflineDBDataManager.DeleteWorkOrderItems(CurrentWorkOrderId);
 			// Document
 			await OfflineDBDataManager.DeleteWorkOrderDocuments(CurrentWorkOrderId);
+			await new OfflineDBDataManager().deleteDocuments(CurrentWorkOrderId);
 			//Document Scope
-			await OfflineDBDataManager.DeleteWorkOrderDocumentScopes(CurrentWorkOrderId);
+			await new OfflineDBDataManager().deleteDocumentScope(CurrentWorkOrderId);
 			// Service
-			await OfflineDBDataManager.DeleteWorkOrderServiceActivity(CurrentWorkOrderId);
+			await new OfflineDBDataManager().deleteLocalData(CurrentWorkOrderId);
 			// Failure types and services are keyed by country, not by order, so clearing one order
 			// also clears them for every other offline order of the same country.
 			await OfflineDBDataManager.DeleteFailureType(CurrentUser.CountryId);
 			await OfflineDBDataManager.DeleteAllService(CurrentUser.CountryId);
 			await OfflineDBDataManager.DeleteProjectService(CurrentWorkOrderId);
 			//WO Site
-			await OfflineDBDataManager.DeleteWorkOrderSites(CurrentWorkOrderId);
+			await new OfflineDBDataManager().deleteLocalSites(CurrentWorkOrderId);
             //WO Info
             if (notAssigned)
             {

@@ -1,7 +1,6 @@
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.MvvM;
 using AlnoVik.MvvM.Models;
-using AlnoVik.SL.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +35,7 @@ namespace AlnoVik.ServiceManager
 
        public async Task<int> SaveWODocumentsInDB(int PWO_Id , int? masterMissionId, int? SiteId, int? CompanyId , string WO_Ref)
        {
-           List<DocumentPlaceholderModel> Documents = await DocumentServiceManager.GetWoDocuments(PWO_Id, masterMissionId, SiteId, CompanyId );
+           List<DocumentPlaceholderModel> Documents = await DocumentServiceManager.GetWoDocuments(PWO_Id, masterMissionId, SiteId, CompanyId, null);
            DocumentPlaceholderRepository documentPlaceholderRepository = new DocumentPlaceholderRepository();
            foreach (DocumentPlaceholderModel DocumentItem in Documents)
            {

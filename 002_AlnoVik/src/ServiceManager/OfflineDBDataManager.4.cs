@@ -1,8 +1,5 @@
-using AlnoVik.DL.SQLite.Repository;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.MvvM.Models;
-using AlnoVik.ServiceManager.Requests;
-using AlnoVik.ViewModels;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -92,20 +89,20 @@ namespace AlnoVik.ServiceManager
         /// </summary>
         public async Task<int> getSiteDocuments(int? masterMissionId = null,int? CompanyId = null, int PWO_Id = 0, string WO_Ref = null)
         {
-            List<DocumentPlaceholderModel> documentsList = await DocumentServiceManager.GetWoDocuments(null, masterMissionId, null, CompanyId);
+            List<DocumentPlaceholderModel> documentsList = await DocumentServiceManager.GetWoDocuments(null, masterMissionId, null, CompanyId, null);
             var docsContext = new DocumentPlaceholderRepository();
             foreach (var documentItem in documentsList)
             {
                 // A stored record matches on PWO_ID and SR_Document_Id together.
                 if (!docsContext.searchFor(db => db.PWO_ID == documentItem.PWO_ID && db.SR_Document_Id == documentItem.SR_Document_Id).Any())
                 {
-                    documentItem.Scope_Name = Constants.DocumentScopeNameSites;
+                    documentItem.Scope_Name = "Site";
                     documentItem.PWO_ID = PWO_Id;
                     await docsContext.insertDataAsync(documentItem);
                 }
                 else
                 {
-                    documentItem.Scope_Name = Constants.DocumentScopeNameSites;
+                    documentItem.Scope_Name = "Site";
                     documentItem.PWO_ID = PWO_Id;
                     DocumentPlaceholderModel doc = docsContext.searchFor(db => db.PWO_ID == documentItem.PWO_ID && db.SR_Document_Id == documentItem.SR_Document_Id).FirstOrDefault();
                     // Copying the stored row's Id makes the edit overwrite that row instead of

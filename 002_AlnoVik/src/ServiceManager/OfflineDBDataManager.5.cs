@@ -1,8 +1,6 @@
 using AlnoVik.DL;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.MvvM.Models;
-using AlnoVik.MvvM.Models.AhModels;
-using AlnoVik.Utility.Settings;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,8 +1,6 @@
 using AlnoVik.MvvM;
 using AlnoVik.MvvM.Models;
-using AlnoVik.MvvM.Resources;
 using AlnoVik.MvvM.ViewModels;
-using AlnoVik.PCL.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +13,7 @@ namespace AlnoVik.ServiceManager
 	/// <summary>
 	/// Manage Offline DB Methods
 	/// </summary>
-	public class OfflineDBDataManager
+	public partial class OfflineDBDataManager
 	{
 
 		/// <summary>
@@ -25,9 +23,9 @@ namespace AlnoVik.ServiceManager
 		{
 			// All three counts are fetched before any local write, so a failed fetch leaves the
 			// stored scope rows untouched.
-			var WOCount = await DocumentServiceManager.ReadWODocumentsCount(PwoId, MastermissionId, CompanyId: CompanyId, ComapnyContactId: ComapnyContactId);
-			var SiteCount = await DocumentServiceManager.ReadSiteDocumentsCount(SiteId: SiteId, MastermissionId: MastermissionId, CompanyId: CompanyId, ComapnyContactId: ComapnyContactId);
-			var ProjectCount = await DocumentServiceManager.ReadProjectDocumentsCount(MastermissionId: MastermissionId, CompanyId: CompanyId, ComapnyContactId: ComapnyContactId);
+			var WOCount = await DocumentServiceManager.ReadWODocumentsCount(PwoId, MastermissionId, null, CompanyId, ComapnyContactId);
+			var SiteCount = await DocumentServiceManager.ReadSiteDocumentsCount(null, MastermissionId, SiteId, CompanyId, ComapnyContactId);
+			var ProjectCount = await DocumentServiceManager.ReadProjectDocumentsCount(null, MastermissionId, null, CompanyId, ComapnyContactId);
 
 			DocumentScopeRepository DSRepository = new DocumentScopeRepository();
 
@@ -112,27 +110,8 @@ namespace AlnoVik.ServiceManager
 		/// </summary>
 		public async Task<int> insertDataInMiscellaneousOffline(int PwoId, List<MiscellaneousGet> MiscellaneousList)
 		{
-			MiscellaneousOfflineRepository MORepository = new MiscellaneousOfflineRepository();
-			foreach (var Item in MiscellaneousList)
-			{
-				// Duplicates are judged per work order by MiscellaneousInfoId alone; changed text
-				// for an existing id is not written.
-				if (!MORepository.searchFor(db => db.PWO_ID == PwoId && db.MiscellaneousInfoId == Item.MiscellaneousInfoId).Any())
-					await MORepository.insertDataAsync(new MiscellaneousOffline()
-					{
-						PWO_ID = PwoId,
-						MiscellaneousInfoId = Item.MiscellaneousInfoId,
-						SR_DocCategoryId = Item.MiscellaneousDocInfo.SR_Doc_Category_Id,
-						SR_Doc_Sub_Category_ID = Item.MiscellaneousDocInfo.SR_Doc_Sub_Category_ID,
-						ConstructionPhase = Item.ConstructPhaseName,
-						Description = Item.Description
-					});
-			}
-
-
-			// Always returns 1; callers cannot tell how many rows were inserted.
-			return 1;
+			// The offline table is keyed by category, as insertMiscellaneoulist_Offline fills it.
+			return await insertMiscellaneoulist_Offline(PwoId, MiscellaneousList);
 		}
-
 	}
 }

@@ -1,9 +1,5 @@
-using AlnoVik.DL.SQLite.Base;
 using AlnoVik.DL.SQLite.Tables;
-using AlnoVik.ExceptionHandler.LoggLib;
 using AlnoVik.MvvM.Models;
-using AlnoVik.MvvM.Services;
-using AlnoVik.MvvM.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,14 +135,14 @@ namespace AlnoVik.ServiceManager
         public async System.Threading.Tasks.Task<int> Before_FillFailureTypeModel(string CountryID)
         {
             FailerTypeViewRepository FailureTypeVieRepo = new FailerTypeViewRepository();
-            var SRFailureTYPESNAME_obj = await SRFailureTypesServices.GetAllWhereList(CountryID);
+            var SRFailureTYPESNAME_obj = await ContingencyServiceManager.ReadFailure_TYPES(Convert.ToInt32(CountryID));
             foreach (var SRFailureTYPESNAME in SRFailureTYPESNAME_obj)
             {
-                int CID = SRFailureTYPESNAME.SRFailureTypeID;
+                var CID = SRFailureTYPESNAME.SR_Failure_TYPES_ID;
 
                 // Failure types are keyed by their id only, so types already stored from an
                 // earlier country load are not inserted again.
-                if (FailureTypeVieRepo.searchFor(db => db.SRFailureTypeID == CID).Any())
+                if (FailureTypeVieRepo.searchFor(db => db.SR_Failure_TYPES_ID == CID).Any())
                     continue;
 
                 await FailureTypeVieRepo.insertDataAsync(SRFailureTYPESNAME);

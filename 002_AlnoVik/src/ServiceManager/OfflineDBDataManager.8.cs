@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AlnoVik.MvvM.Models;
 using System.Linq.Expressions;
 using AlnoVik.DL.SQLite;
-using AlnoVik.DL.Repository;
 
 namespace AlnoVik.ServiceManager
 {

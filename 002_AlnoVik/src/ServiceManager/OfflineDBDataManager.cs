@@ -9,6 +9,7 @@ using System.Linq.Expressions;
 using AlnoVik.ServiceManager.Repository;
 using GalaSoft.MvvmLight.Messaging;
 using AlnoVik.MvvM.Models;
+using AlnoVik.DependencyServices.Download;
 using Newtonsoft.Json;
 
 namespace AlnoVik.ServiceManager
@@ -36,21 +37,10 @@ namespace AlnoVik.ServiceManager
                 }
                 else
                 {
-
-                    await DeleteWorkOrderContingencies(CurrentWorkOrderId);
-                    await DeleteWorkOrderMilestones(CurrentWorkOrderId);
-                    await DeleteWorkOrderItems(CurrentWorkOrderId);
-                    await DeleteWorkOrderServiceActivity(CurrentWorkOrderId);
-                    // Failure types and all-services are removed by country, not by work order.
-                    // Every offline order of the same country loses them, not only this one.
-                    await DeleteFailureType(CurrentUser.CountryId);
-                    await DeleteAllService(CurrentUser.CountryId);
-                    await DeleteProjectService(CurrentWorkOrderId);
-                    // If no local work order has this id, item is null and the next line throws.
-                    // The catch then returns 0, after the child rows above are already gone.
-                    var item = woRepo.searchFor(wo => wo.PWO_Id == CurrentWorkOrderId).FirstOrDefault();
-                    item.Is_Available_Offline = false;
-                    await woRepo.editDataAsync(item);
+                    // clearDataFromDB removes every part that addWODataTodb saves. If no local
+                    // work order has this id it throws after the parts are gone, and the catch
+                    // returns 0.
+                    await clearDataFromDB(CurrentWorkOrderId);
                 }
                 // The method returns 1 once every step has run. Any exception in a step returns 0
                 // with no rollback of the steps before it.
@@ -84,7 +74,7 @@ namespace AlnoVik.ServiceManager
             // This is a static field, so the value stays set for every later save until another
             // call changes it.
             _WithAttachment = WithAttachment;
-            return await SaveWorkOrderOffline(CurrentWorkOrder);
+            return await addWODataTodb(CurrentWorkOrder);
         }
         public static async Task<int> SaveWorkOrderOffline(WorkOrderModel CurrentWorkOrder)
         {
@@ -144,7 +134,7 @@ namespace AlnoVik.ServiceManager
                 CurrentWorkOrder.Manually_Set_Offline = true;
 
 
-                var dataAdded = await woRepo.addDataAsync(CurrentWorkOrder);
+                var dataAdded = await woRepo.insertDataAsync(CurrentWorkOrder);
 
                 // Attachments are fetched only after the work order row is stored. A result of 0
                 // from the insert skips the download.
@@ -545,7 +535,7 @@ namespace AlnoVik.ServiceManager
 
         static async Task<int> DeleteWorkOrderContingencies(int PWO_Id)
         {
-            return await DependencyService.Get<IModelRepository<ContingencyModel>>().deleteDataAsync(x => x.PWO_Id == PWO_Id);
+            return await DependencyService.Get<IModelRepository<ContingencyModel>>().deleteDataAsync(x => x.PWO_ID == PWO_Id);
         }
 
         static async Task<int> DeleteFailureType(string CountryID)
@@ -587,7 +577,7 @@ namespace AlnoVik.ServiceManager
         static async Task<int> DeleteWorkOrderDocuments(int PWO_Id)
         {
 
-            return await DependencyService.Get<IModelRepository<DocumentInfo>>().deleteDataAsync(x => x.PWO_Id == PWO_Id);
+            return await DependencyService.Get<IModelRepository<DocumentInfo>>().deleteDataAsync(x => x.PWO_ID == PWO_Id);
 
         }
 
@@ -601,6 +591,38 @@ namespace AlnoVik.ServiceManager
             // This deletes from the MiscellaneousGetServices table, keyed by PWO_ID, not from the
             // tables that SaveMiscellaneousData writes.
             return await DependencyService.Get<IModelRepository<MiscellaneousGetServices>>().deleteDataAsync(x => x.PWO_ID == PWO_Id);
+        }
+
+        static Task<int> DeleteSiteWorkOrderDocuments(int PWO_Id)
+        {
+            return DeleteWorkOrderDocuments(PWO_Id);
+        }
+
+        /// <summary>
+        /// Removes the stored document previews.
+        /// </summary>
+        static Task<int> DeleteDocInfo()
+        {
+            return DependencyService.Get<IModelRepository<DocumentInfo>>().deleteDataAsync(x => x.Base64FileContent != null);
+        }
+
+        /// <summary>
+        /// Ties the scope rows saved without a work order to this one.
+        /// </summary>
+        static async Task SaveWorkseOrderDocAssociation(int? PwoId, SqliteRepository<DocumentScopeQuery> documentScopeQueries)
+        {
+            foreach (var scope in documentScopeQueries.searchFor(x => x.PWO_Id == 0))
+            {
+                scope.PWO_Id = PwoId ?? 0;
+                await documentScopeQueries.editDataAsync(scope);
+            }
+        }
+
+        static Task DownloadAttachementOffline(int PWO_Id, int? mission_id)
+        {
+            if (_WithAttachment)
+                DependencyService.Get<IDownload>().DownloadWO_Files(PWO_Id);
+            return Task.CompletedTask;
         }
     }
 }

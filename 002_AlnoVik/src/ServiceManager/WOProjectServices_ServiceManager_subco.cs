@@ -29,6 +29,15 @@ namespace AlnoVik.ServiceManager
             }
             return RowsCreated;
         }
+
+        /// <summary>
+        /// Removes the work order's cached services and returns how many were removed.
+        /// </summary>
+        public async Task<int> DeleteActivityServices(int PWO_Id)
+        {
+            var rows = searchFor(db => db.PWO_Id == PWO_Id);
+            return await deleteAllDataAsync(rows) < 0 ? -1 : rows.Count;
+        }
     }
 
     public class ServiceActivityRepository : SQLiteTableOperation<ActivityModel>

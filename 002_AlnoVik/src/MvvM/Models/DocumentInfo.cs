@@ -53,5 +53,22 @@ namespace AlnoVik.MvvM.Models
         public string Company_Name { get; set; }
         public bool Enable { get; set; }
         public bool IsSubcoDeliverable { get; set; }
+
+        public DocumentInfo()
+        {
+        }
+
+        public DocumentInfo(Attachement document)
+        {
+            PWO_ID = document.PWO_Id;
+            SR_Document_Id = document.DocumentMasterId;
+            File_Name = document.Document_Name;
+        }
+
+        public int DocumentId { get; set; }
+        /// <summary>
+        /// The downloaded file, kept in the row so it opens without a connection.
+        /// </summary>
+        public string Base64FileContent { get; set; }
     }
 }

@@ -74,5 +74,18 @@ namespace AlnoVik.MvvM.Models
         /// /api/workorders/IsAdditional
         /// </summary>
         public string IsAdditional { get; set; }
+
+        // Filled by OfflineDBDataManager.SaveWorkOrderItems.
+        public int ItemMaster_Id { get; set; }
+        public int WO_ISP_Id { get; set; }
+        [Ignore]
+        public ItemCategory Category { get; set; }
+        [Ignore]
+        public WOItemLink Master { get; set; }
+        [Ignore]
+        public WOItemLink ISR { get; set; }
+        [Ignore]
+        public WOItemLink ISP { get; set; }
+        public string ItemStatus { get; set; }
     }
 }

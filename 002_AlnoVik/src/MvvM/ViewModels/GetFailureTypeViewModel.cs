@@ -37,7 +37,7 @@ namespace AlnoVik.MvvM.ViewModels
 
             // Must come after the Is_Online_Mode assignment, because FailureType reads that flag
             // to choose the source; it is fire-and-forget, so the list fills in later.
-            FailureType(Convert.ToInt32(ServiceManager.ServiceManager.CurrentUser.CountryId));
+            FailureType(Convert.ToInt32(ServiceManager.CurrentUser.CountryId));
 
 
         }

@@ -54,7 +54,7 @@ namespace AlnoVik.MvvM.ViewModels
             // Runs the load from the constructor, so Is_Online_Mode must be assigned first; the
             // call is async void and is not awaited, so ListAllServices may still be null when the
             // constructor returns.
-            AllServices(Convert.ToInt32(ServiceManager.ServiceManager.CurrentUser.CountryId));
+            AllServices(Convert.ToInt32(ServiceManager.CurrentUser.CountryId));
         }
 
         public async void AllServices(int Country_Id)

@@ -1,0 +1,14 @@
+using System;
+
+namespace AlnoVik.Helpers
+{
+    public class EventArgs<T> : EventArgs
+    {
+        public EventArgs(T value)
+        {
+            Value = value;
+        }
+
+        public T Value { get; }
+    }
+}
