@@ -103,9 +103,10 @@ namespace AlnoVik.Sync.SyncServices
                         else
                         {
                             DocumentUploadRepository db = new DocumentUploadRepository();
-                            // On failure, any stored upload row that refers to this item's id is
+                            // On failure, any stored upload row for this item's placeholder is
                             // removed.
-                            var file = db.searchFor(fileRow => fileRow.DocumentPlaceholderModel_Id == item.ID).FirstOrDefault();
+                            var placeholder = new DocumentPlaceholderRepository().searchFor(ph => ph.AddMiscellaneousRepository_ID == item.ID).FirstOrDefault();
+                            var file = placeholder == null ? null : db.searchFor(fileRow => fileRow.DocumentPlaceholderModel_Id == placeholder.Id).FirstOrDefault();
                             if (file != null)
                                 await db.deleteDataAsync(file);
                             SyncLogBase.UpdateLogWithError(PWO_ID, true);
@@ -151,8 +152,8 @@ namespace AlnoVik.Sync.SyncServices
             // save the latest workorder in cache if it's a workorder available offline
             if (CurrentWorkOrder.Is_Available_Offline)
             {
-                await OfflineDBDataManager.SaveWorkOrderDocumentScope(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(AlnoVik.ServiceManager.CurrentUser.CompanyId));
-                await OfflineDBDataManager.SaveWorkOrderDocuments(CurrentWorkOrder.PWO_Id,
+                await new OfflineDBDataManager().insertDataInDocumentScopeOffline(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(AlnoVik.ServiceManager.CurrentUser.CompanyId), null, Convert.ToInt32(CurrentWorkOrder.Site_A_ID));
+                await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id,
                 CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(AlnoVik.ServiceManager.CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
             }
 

@@ -131,14 +131,12 @@ namespace AlnoVik.Sync.SyncServices
                         
                         // The document scope and the documents are both reloaded so
                         // acknowledgement state comes from the server again.
-                        await OfflineDBDataManager.SaveWorkOrderDocumentScope(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(ServiceManager.CurrentUser.CompanyId));
-                        await OfflineDBDataManager.SaveWorkOrderDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(ServiceManager.CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                        await new OfflineDBDataManager().insertDataInDocumentScopeOffline(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(ServiceManager.CurrentUser.CompanyId), null, Convert.ToInt32(CurrentWorkOrder.Site_A_ID));
+                        await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(ServiceManager.CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
 
                     }
 
-                    // This uses the PWO_ID last set by SyncNow, while the lines below use the id
-                    // of the work order passed in.
-                    SyncLogDetailsBase.DeleteLog(PWO_ID, ePWOActions.DocumentAcknowldge);
+                    SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentAcknowldge);
                     var data = _DocumentAcknowldgeRepository.searchFor(x => x.Pwo_id == CurrentWorkOrder.PWO_Id);
                     if (data.Count>0)
                     {

@@ -121,10 +121,10 @@ namespace AlnoVik.Sync.SyncServices
             // log are cleared either way.
             if (CurrentWorkOrder.Is_Available_Offline)
             {
-                await OfflineDBDataManager.SaveWorkOrderDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
-                await OfflineDBDataManager.SaveSiteDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().getWoDocuments(CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref);
             }
-            SyncLogDetailsBase.DeleteLog(PWO_ID, ePWOActions.DocumentSubmit);
+            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentSubmit);
             var data = _DocumentSubmitRepository.searchFor(ms => ms.PWO_ID == CurrentWorkOrder.PWO_Id);
             if (data.Count > 0)
                 await _DocumentSubmitRepository.deleteAllDataAsync(data);

@@ -202,12 +202,10 @@ namespace AlnoVik.Sync.SyncServices
         {
             if (CurrentWorkOrder.Is_Available_Offline)
             {
-                await SaveWorkOrderDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
-                await SaveSiteDocuments(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
+                await new OfflineDBDataManager().getWoDocuments(CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref);
             }
-            // PWO_ID comes from the last SyncNow call, not from CurrentWorkOrder, so this uses
-            // whichever work order was synced last.
-            SyncLogDetailsBase.DeleteLog(PWO_ID, ePWOActions.DocumentUpload);
+            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentUpload);
             var data = _DocumentUploadRepository.searchFor(ms => ms.wo_id == CurrentWorkOrder.PWO_Id);
             if (data.Count > 0)
             {

@@ -72,8 +72,7 @@ namespace AlnoVik.DL.SQLite.Connection
             database.CreateTable<ProfileSetting>();
         }
         /// <summary>
-        /// Every table created above is dropped here except SaveAttachmentOfflineTable,
-        /// AddContingencySyncTable and DeleteContingencySyncTable.
+        /// Every table created above is dropped here.
         /// </summary>
         public void DropTables()
         {
@@ -101,6 +100,9 @@ namespace AlnoVik.DL.SQLite.Connection
             database.DropTable<DocumentSubmit_Table>();
             database.DropTable<LoggerTable>();
             database.DropTable<DocumentDwonloadTable>();
+            database.DropTable<SaveAttachmentOfflineTable>();
+            database.DropTable<AddContingencySyncTable>();
+            database.DropTable<DeleteContingencySyncTable>();
             database.DropTable<WOSyncLog>();
             database.DropTable<WOSyncLogDetails>();
             database.DropTable<ProfileSetting>();

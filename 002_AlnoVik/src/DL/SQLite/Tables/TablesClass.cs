@@ -367,10 +367,7 @@ namespace AlnoVik.DL.SQLite.Tables
     }
     public class WOSyncLogDetails
     {
-        /// <summary>
-        /// Not AutoIncrement, so callers must supply a unique ID or the insert fails.
-        /// </summary>
-        [PrimaryKey]
+        [PrimaryKey, AutoIncrement]
         public int ID { get; set; }
         public int PWO_Id { get; set; }
         public ePWOActions Action { get; set; }
