@@ -25,7 +25,7 @@ namespace AlnoVik.UI.Controls
 
 		public bool Checked
 		{
-			get { return GetValue<bool>(CheckedProperty); }
+			get { return (bool)GetValue(CheckedProperty); }
 			// CheckedChanged fires on every assignment through this setter, even when the value is
 			// unchanged. It does not fire when a binding sets CheckedProperty directly.
 			set {
@@ -37,19 +37,19 @@ namespace AlnoVik.UI.Controls
 		}
 
 		public string Text {
-			get { return GetValue<string>(TextProperty); }
+			get { return (string)GetValue(TextProperty); }
 			set { SetValue(TextProperty, value); }
 		}
 
 		public Color TextColor
 		{
-			get { return GetValue<Color>(TextColorProperty); }
+			get { return (Color)GetValue(TextColorProperty); }
 			set { SetValue(TextColorProperty, value); }
 		}
 
 		public float FontSize
 		{
-			get { return GetValue<float>(FontSizeProperty); }
+			get { return (float)GetValue(FontSizeProperty); }
 			set { SetValue(FontSizeProperty, value); }
 		}
 
