@@ -85,7 +85,10 @@ namespace Android.App
         public void SetBackgroundDrawable(Drawable d) => Background = d;
     }
 
-    /// <summary>A browser, map or file viewer of the phone: what an implicit ACTION_VIEW intent opens.</summary>
+    /// <summary>
+    /// The phone's browser, maps app and viewers of the common file types: what an implicit
+    /// ACTION_VIEW intent opens (a local file only when its type is known).
+    /// </summary>
     public sealed class ViewerActivity : Activity
     {
     }
@@ -192,6 +195,7 @@ namespace Android.App
         public int SmallIcon { get; internal set; }
         public bool AutoCancel { get; internal set; }
         public bool Ongoing { get; internal set; }
+        public bool InProgress { get; internal set; }
         public int LightArgb { get; internal set; }
         public PendingIntent ContentIntent { get; internal set; }
 
@@ -300,7 +304,7 @@ namespace Android.App
         internal static void StartActivity(Intent intent)
         {
             var type = intent.Component;
-            if (type == null && intent.Action == Intent.ActionView && intent.Data != null)
+            if (type == null && intent.Action == Intent.ActionView && intent.Data != null && (intent.Type != null || !intent.Data.ToString().StartsWith("file:")))
                 type = typeof(ViewerActivity);
             if (type == null || !typeof(Activity).IsAssignableFrom(type))
                 throw new ActivityNotFoundException("No Activity found to handle " + intent);

@@ -10,6 +10,8 @@ namespace Android.Content
     public abstract class Context
     {
         public const string NotificationService = "notification";
+        public const string WifiService = "wifi";
+        static readonly System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
 
         public Context ApplicationContext => ActivityThread.Application;
 
@@ -25,7 +27,23 @@ namespace Android.Content
         }
 
         public virtual object GetSystemService(string name) =>
-            name == NotificationService ? NotificationManager.Instance : null;
+            name == NotificationService ? NotificationManager.Instance : name == WifiService ? new Android.Net.Wifi.WifiManager() : (object)null;
+
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+
+        /// <summary>The app's manifest, packed into the app's assembly as AndroidManifest.xml.</summary>
+        internal static System.Xml.Linq.XElement Manifest
+        {
+            get
+            {
+                using (var xml = ActivityThread.Application.GetType().Assembly.GetManifestResourceStream("AndroidManifest.xml"))
+                    return System.Xml.Linq.XElement.Load(xml);
+            }
+        }
+
+        public string PackageName => (string)Manifest.Attribute("package");
+
+        public Android.Content.PM.PackageManager PackageManager { get; } = new Android.Content.PM.PackageManager();
 
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
@@ -54,6 +72,11 @@ namespace Android.Content
         public Intent(Context packageContext, Type type)
         {
             Component = type;
+        }
+
+        public Intent(string action)
+        {
+            Action = action;
         }
 
         public Intent(string action, Android.Net.Uri uri)
@@ -105,6 +128,10 @@ namespace Android.Content
             (Type != null ? "typ=" + Type + " " : "") + (Component != null ? "cmp=" + Component.FullName + " " : "") + "}";
     }
 
+    public class ContentResolver
+    {
+    }
+
     public class ActivityNotFoundException : Exception
     {
         public ActivityNotFoundException(string message) : base(message)
@@ -125,5 +152,34 @@ namespace Android.Content.PM
     public enum ScreenOrientation
     {
         Portrait = 1,
+    }
+
+    public enum PackageInfoFlags
+    {
+        None = 0,
+    }
+
+    public class PackageInfo
+    {
+        public string VersionName { get; internal set; }
+    }
+
+    public class PackageManager
+    {
+        /// <summary>Only the app's own package is installed.</summary>
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            var manifest = Android.Content.Context.Manifest;
+            if ((string)manifest.Attribute("package") != packageName)
+                throw new NameNotFoundException(packageName);
+            return new PackageInfo { VersionName = (string)manifest.Attribute(System.Xml.Linq.XNamespace.Get("http://schemas.android.com/apk/res/android") + "versionName") };
+        }
+
+        public class NameNotFoundException : Exception
+        {
+            public NameNotFoundException(string name) : base(name)
+            {
+            }
+        }
     }
 }

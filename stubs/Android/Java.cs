@@ -67,6 +67,30 @@ namespace Java.IO
 
 namespace Java.Util
 {
+    public class Locale
+    {
+        public Locale(string language, string country)
+        {
+            Language = language;
+            Country = country;
+        }
+
+        public string Language { get; }
+        public string Country { get; }
+
+        /// <summary>The phone's language: the machine's, or US English when it has none.</summary>
+        public static Locale Default
+        {
+            get
+            {
+                var parts = System.Globalization.CultureInfo.InstalledUICulture.Name.Split('-');
+                return parts[0].Length == 0 ? new Locale("en", "US") : new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : "");
+            }
+        }
+
+        public override string ToString() => Country.Length == 0 ? Language : Language + "_" + Country;
+    }
+
     public class Random
     {
         readonly System.Random random = new System.Random();

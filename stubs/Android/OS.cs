@@ -29,6 +29,25 @@ namespace Android.OS
             new Java.IO.File(Path.Combine(ExternalStorageDirectory.AbsolutePath, type));
     }
 
+    /// <summary>What the phone says about itself: the stand-in device, on Android 13.</summary>
+    public static class Build
+    {
+        public static string Manufacturer => "AlnoVik";
+        public static string Model => "Device";
+
+        public static class VERSION
+        {
+            public static string Release => "13";
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        JellyBean = 16,
+        Tiramisu = 33,
+    }
+
     public static class Process
     {
         public static int MyPid() => System.Environment.ProcessId;
@@ -142,6 +161,28 @@ namespace Android.OS
     }
 }
 
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            /// <summary>The device id is made once, when the phone is first used, and kept in its storage.</summary>
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var file = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, ".android_id");
+                if (!File.Exists(file))
+                    File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 16));
+                return File.ReadAllText(file);
+            }
+        }
+    }
+}
+
 namespace Android.Runtime
 {
     public enum JniHandleOwnership
@@ -169,6 +210,7 @@ namespace Android.Runtime
         /// <summary>Offers an exception no code caught; true when a handler marked it handled.</summary>
         internal static bool Raise(Exception e)
         {
+            Console.Error.WriteLine("E/AndroidRuntime: " + e);
             var args = new RaiseThrowableEventArgs(e);
             UnhandledExceptionRaiser?.Invoke(null, args);
             return args.Handled;

@@ -3,6 +3,7 @@
 // namespaces the head only imports.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 
@@ -92,6 +93,8 @@ namespace Android.Support.V4.App
             public Builder SetContentText(string text) => Set(n => n.ContentText = text);
             public Builder SetLights(int argb, int onMs, int offMs) => Set(n => n.LightArgb = argb);
             public Builder SetStyle(Style style) => Set(style.Apply);
+            public Builder SetOngoing(bool ongoing) => Set(n => n.Ongoing = ongoing);
+            public Builder SetProgress(int max, int progress, bool indeterminate) => Set(n => n.InProgress = indeterminate || progress < max);
 
             public Android.App.Notification Build() => notification.Copy();
 
@@ -151,6 +154,36 @@ namespace Android.Gms.Gcm
         {
         }
     }
+
+    public static class GoogleCloudMessaging
+    {
+        public const string InstanceIdScope = "GCM";
+    }
+}
+
+namespace Android.Gms.Iid
+{
+    /// <summary>The app instance's identity; a token names the instance for a sender and scope.</summary>
+    public class InstanceID
+    {
+        readonly string id;
+
+        InstanceID(string id)
+        {
+            this.id = id;
+        }
+
+        /// <summary>The id is made once and kept in the app's files.</summary>
+        public static InstanceID GetInstance(Context context)
+        {
+            var file = System.IO.Path.Combine(context.FilesDir.AbsolutePath, "instance_id");
+            if (!System.IO.File.Exists(file))
+                System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+            return new InstanceID(System.IO.File.ReadAllText(file));
+        }
+
+        public string GetToken(string authorizedEntity, string scope, Bundle options) => id + ":" + scope + ":" + authorizedEntity;
+    }
 }
 
 // Namespaces the head imports without using a type from them.
@@ -167,6 +200,8 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
+        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
+
         public override string ToString() => uriString;
     }
 }
@@ -175,6 +210,22 @@ namespace Android.Net.Wifi
 {
     public class WifiManager
     {
+        public WifiInfo ConnectionInfo { get; } = new WifiInfo();
+    }
+
+    /// <summary>The machine's first network card stands for the phone's radio.</summary>
+    public class WifiInfo
+    {
+        public string MacAddress
+        {
+            get
+            {
+                var card = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                    .FirstOrDefault(n => n.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback && n.GetPhysicalAddress().GetAddressBytes().Length == 6);
+                var bytes = card?.GetPhysicalAddress().GetAddressBytes() ?? new byte[] { 2, 0, 0, 0, 0, 0 };
+                return string.Join(":", bytes.Select(b => b.ToString("x2")));
+            }
+        }
     }
 }
 
@@ -189,6 +240,25 @@ namespace Android.Webkit
 {
     public class MimeTypeMap
     {
+        static readonly Dictionary<string, string> types = new Dictionary<string, string>
+        {
+            ["pdf"] = "application/pdf", ["txt"] = "text/plain", ["csv"] = "text/csv", ["html"] = "text/html",
+            ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg", ["png"] = "image/png", ["gif"] = "image/gif",
+            ["doc"] = "application/msword", ["docx"] = "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+            ["xls"] = "application/vnd.ms-excel", ["xlsx"] = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
+            ["ppt"] = "application/vnd.ms-powerpoint", ["pptx"] = "application/vnd.openxmlformats-officedocument.presentationml.presentation",
+            ["zip"] = "application/zip",
+        };
+
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+
+        public static string GetFileExtensionFromUrl(string url)
+        {
+            var dot = url.LastIndexOf('.');
+            return dot < 0 || url.IndexOf('/', dot) >= 0 ? "" : url.Substring(dot + 1);
+        }
+
+        public string GetMimeTypeFromExtension(string extension) => types.TryGetValue(extension.ToLowerInvariant(), out var type) ? type : null;
     }
 }
 

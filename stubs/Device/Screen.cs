@@ -158,7 +158,10 @@ sealed class Screen
             return;
         }
         Line("# " + (menu ? "menu: " : "") + top.Title + " (" + top.GetType().Name + ")");
-        var items = chain.SelectMany(p => p.ToolbarItems).ToList();
+        // The toolbar shows what Android's does: the items of every page shown, by priority.
+        var tracker = new ToolbarTracker { Target = Root };
+        var items = tracker.ToolbarItems.ToList();
+        tracker.Target = null;
         if (items.Count > 0)
             Line("toolbar: " + string.Join(" ", items.Select(item =>
                 Number(new Touch { Tap = Enabled(item.IsEnabled, () => ((IMenuItemController)item).Activate()) }) + "\"" + item.Text + "\"" + (item.IsEnabled ? "" : " (disabled)"))));

@@ -10,8 +10,9 @@ using System.Text.RegularExpressions;
 namespace AlnoVik.Tests
 {
     /// <summary>
-    /// The app on the phone: starts the device (stubs/Device) as a child process with a fresh HOME and the
-    /// given API address, and drives it through its text screens.
+    /// The app on the phone: starts the device (stubs/Device) as a child process with a fresh HOME (or the
+    /// HOME of an earlier phone, to start the app again on the same data) and the given API address,
+    /// and drives it through its text screens.
     /// </summary>
     public sealed class Phone : IDisposable
     {
@@ -19,11 +20,12 @@ namespace AlnoVik.Tests
         readonly Process process;
         readonly BlockingCollection<string> screens = new BlockingCollection<string>();
         readonly StringBuilder log = new StringBuilder();
+        readonly bool ownHome;
 
-        public Phone(string apiUrl)
+        public Phone(string apiUrl, string home = null)
         {
-            Home = Path.Combine(Path.GetTempPath(), "alnovik-phone-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Home);
+            ownHome = home == null;
+            Home = home ?? Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
             var device = typeof(Phone).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "DeviceDll").Value;
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + device + "\"")
             {
@@ -150,7 +152,8 @@ namespace AlnoVik.Tests
             process.Dispose();
             try
             {
-                Directory.Delete(Home, true);
+                if (ownHome)
+                    Directory.Delete(Home, true);
             }
             catch (IOException)
             {

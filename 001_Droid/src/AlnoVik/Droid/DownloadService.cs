@@ -95,11 +95,10 @@ namespace AlnoVik.Droid
         /// folder or the folder cannot be made. An exception while writing still returns the
         /// intended path.
         /// </summary>
-        public string SaveFile(string filename, byte[] FileData)
+        public static string SaveFile(string filename, byte[] FileData)
         {
-            // Unless storage is LocalStorage, the base stays this relative empty path, so the
-            // folder resolves against the process's current directory.
-            Java.IO.File path = new Java.IO.File("");
+            // Unless storage is LocalStorage, files go to the app's own files folder.
+            Java.IO.File path = Android.App.Application.Context.FilesDir;
             if (AppSetting.DataStorage == DataStorage.LocalStorage)
             {
                 path = global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryDownloads);

@@ -13,6 +13,8 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using Acr.UserDialogs;
+using AlnoVik.DependencyServices.LocalDB;
+using AlnoVik.Droid.DependencyService.LocalDB;
 
 namespace AlnoVik.Droid
 {
@@ -28,6 +30,8 @@ namespace AlnoVik.Droid
         public override void OnCreate()
         {
             base.OnCreate();
+            // The services can run without MainActivity, and they use the database too.
+            Xamarin.Forms.DependencyService.Register<ISQLite, SQLite_Android>();
             RegisterActivityLifecycleCallbacks(this);
             UserDialogs.Init(this);
             // This process-wide callback accepts a certificate only when the platform reports no
