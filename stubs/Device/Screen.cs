@@ -109,8 +109,20 @@ sealed class Screen
             RenderActivity(top);
         RenderDialogs();
         foreach (var posted in NotificationManager.Posted)
-            Line("notification " + posted.Key + ": \"" + posted.Value.ContentTitle + "\" " + posted.Value.ContentText + (posted.Value.Ongoing ? " (in progress)" : ""));
+        {
+            var notice = posted.Value;
+            var open = notice.ContentIntent == null ? "" : Number(new Touch { Tap = () => Open(posted.Key, notice) });
+            Line(open + "notification " + posted.Key + ": \"" + notice.ContentTitle + "\" " + notice.ContentText + (notice.Ongoing || notice.InProgress ? " (in progress)" : ""));
+        }
         return text.ToString();
+    }
+
+    /// <summary>Tapping a notice in the shade sends its intent; an auto-cancel notice goes away.</summary>
+    static void Open(int id, Notification notice)
+    {
+        notice.ContentIntent.Send();
+        if (notice.AutoCancel)
+            ((NotificationManager)ActivityThread.Application.GetSystemService(Android.Content.Context.NotificationService)).Cancel(id);
     }
 
     void Line(string line) => text.Append(line).Append('\n');

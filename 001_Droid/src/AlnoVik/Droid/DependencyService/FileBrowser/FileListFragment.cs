@@ -10,8 +10,9 @@ using AlnoVik.MvvM.Models;
 namespace AlnoVik.Droid.DependencyService.FileBrowser
 {
     /// <summary>
-    /// Lists the folders and files of the device's storage, whose root is "/". Tapping a folder opens
-    /// it; tapping a file sends it to the upload page ("ChooseFile") and closes the browser.
+    /// Lists the folders and files of the device's storage, whose root is "/", hidden ones left out.
+    /// Tapping a folder opens it; tapping a file sends it to the upload page ("ChooseFile") and
+    /// closes the browser.
     /// </summary>
     public class FileListFragment : ListFragment
     {
@@ -45,7 +46,7 @@ namespace AlnoVik.Droid.DependencyService.FileBrowser
             currentLocation = path;
             Activity.Title = path;
             var folder = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + path);
-            files = (folder.ListFiles() ?? new Java.IO.File[0]).ToList();
+            files = (folder.ListFiles() ?? new Java.IO.File[0]).Where(f => !f.Name.StartsWith(".")).ToList();
             ListAdapter = new ArrayAdapter<string>(Activity, Android.Resource.Layout.SimpleListItem1, files.Select(f => f.IsDirectory ? f.Name + "/" : f.Name).ToList());
         }
 
