@@ -23,9 +23,6 @@ namespace Android.App
         public ActionBar ActionBar { get; } = new ActionBar();
         public bool IsFinishing { get; internal set; }
 
-        /// <summary>The layout id given to SetContentView.</summary>
-        public int ContentView { get; private set; }
-
         string title;
 
         public string Title
@@ -45,7 +42,6 @@ namespace Android.App
 
         public virtual void SetContentView(int layoutResID)
         {
-            ContentView = layoutResID;
             LayoutInflater.Inflate(this, layoutResID);
         }
 
@@ -151,14 +147,6 @@ namespace Android.App
     /// <summary>Handles each started intent in turn on its own worker thread, then stops.</summary>
     public abstract class IntentService : Service
     {
-        protected IntentService()
-        {
-        }
-
-        protected IntentService(string name)
-        {
-        }
-
         protected internal abstract void OnHandleIntent(Intent intent);
     }
 
@@ -167,7 +155,6 @@ namespace Android.App
     {
         UpdateCurrent = 0x08000000,
         CancelCurrent = 0x10000000,
-        OneShot = 0x40000000,
     }
 
     public class PendingIntent

@@ -13,8 +13,6 @@ namespace Android.Content
         public const string WifiService = "wifi";
         static readonly System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
 
-        public Context ApplicationContext => ActivityThread.Application;
-
         /// <summary>The app's private files folder, under the device's data folder.</summary>
         public Java.IO.File FilesDir
         {
@@ -63,7 +61,7 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
 
-        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
+        readonly Dictionary<string, int> extras = new Dictionary<string, int>();
 
         public Intent()
         {
@@ -99,16 +97,8 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtra(string name, string value)
-        {
-            extras[name] = value;
-            return this;
-        }
-
         public int GetIntExtra(string name, int defaultValue) =>
-            extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
-
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
+            extras.TryGetValue(name, out var v) ? v : defaultValue;
 
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {

@@ -14,13 +14,6 @@ namespace Java.IO
             path = pathname;
         }
 
-        public File(string parent, string child)
-        {
-            path = System.IO.Path.Combine(parent, child);
-        }
-
-        public string Path => path;
-
         /// <summary>An empty or relative path resolves against the process's current directory.</summary>
         public string AbsolutePath
         {

@@ -44,7 +44,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        JellyBean = 16,
         Tiramisu = 33,
     }
 
@@ -123,6 +122,14 @@ namespace Android.OS
                     return false;
                 action = queue.Dequeue();
             }
+            Run(action);
+            Handled++;
+            return true;
+        }
+
+        /// <summary>Runs work on the main thread now, with the queue's handling of exceptions.</summary>
+        public void Run(Action action)
+        {
             try
             {
                 action();
@@ -130,8 +137,6 @@ namespace Android.OS
             catch (Exception e) when (Android.Runtime.AndroidEnvironment.Raise(e))
             {
             }
-            Handled++;
-            return true;
         }
 
         sealed class MainContext : SynchronizationContext

@@ -80,7 +80,7 @@ static class Program
         var launched = false;
         while (true)
         {
-            if (looper.RunOne(20) || screen.SyncPages())
+            if (looper.RunOne(20) || Synced(screen))
             {
                 quiet.Restart();
                 continue;
@@ -94,10 +94,11 @@ static class Program
                 continue;
             if (mustPrint || looper.Handled != renderedAt || sinceRender.ElapsedMilliseconds > 500)
             {
-                var text = screen.Render();
+                string text = null;
+                looper.Run(() => text = screen.Render());
                 renderedAt = looper.Handled;
                 sinceRender.Restart();
-                if (mustPrint || text != last)
+                if (text != null && (mustPrint || text != last))
                 {
                     Console.Write(header + text + Separator + "\n");
                     last = text;
@@ -120,6 +121,14 @@ static class Program
             mustPrint = true;
             quiet.Restart();
         }
+    }
+
+    /// <summary>Plays the renderers' part in Appearing/Disappearing; true when a page changed.</summary>
+    static bool Synced(Screen screen)
+    {
+        var synced = false;
+        Looper.MainLooper.Run(() => synced = screen.SyncPages());
+        return synced;
     }
 
     /// <summary>Counts the HTTP requests in flight from the runtime's own diagnostic events.</summary>

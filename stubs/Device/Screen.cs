@@ -100,7 +100,7 @@ sealed class Screen
         Notice = null;
         var top = ActivityThread.Top;
         if (top == null)
-            Line(ActivityThread.Activities.Length == 0 ? "(app closed)" : "");
+            Line("(app closed)");
         else if (top is Xamarin.Forms.Platform.Android.FormsApplicationActivity)
             RenderForms();
         else if (top is ViewerActivity viewer)
@@ -136,7 +136,7 @@ sealed class Screen
     void RenderActivity(Activity activity)
     {
         Line("# " + activity.Title + " (" + activity.GetType().Name + ")");
-        foreach (var list in ((activity as FragmentActivity)?.SupportFragmentManager.Fragments).OfType<ListFragment>())
+        foreach (var list in ((activity as FragmentActivity)?.SupportFragmentManager.Fragments ?? new Android.Support.V4.App.Fragment[0]).OfType<ListFragment>())
         {
             for (var i = 0; i < (list.ListAdapter?.Count ?? 0); i++)
             {
@@ -235,7 +235,7 @@ sealed class Screen
                     "button \"" + button.Text + "\"" + (button.IsEnabled ? "" : " (disabled)"));
                 return;
             case Entry entry:
-                put(Number(new Touch { Type = t => entry.Text = t }) + "entry \"" + entry.Placeholder + "\"" +
+                put(Number(new Touch { Type = entry.IsEnabled ? t => entry.Text = t : null }) + "entry \"" + entry.Placeholder + "\"" +
                     (entry.IsPassword ? " (password): " + new string('*', entry.Text?.Length ?? 0) : ": " + entry.Text) + (entry.IsEnabled ? "" : " (disabled)"));
                 return;
             case Editor editor:
