@@ -42,6 +42,17 @@ namespace AlnoVik.Tests
             Screen = Next(60000);
         }
 
+        /// <summary>A phone on which a technician has logged in and sees the work-order list.</summary>
+        public static Phone SignedIn(string apiUrl, string mail = "tech1@alnovik.test", string home = null)
+        {
+            var phone = new Phone(apiUrl, home);
+            phone.Type("Username", mail);
+            phone.Type("Password", "Passw0rd!");
+            phone.Tap("button \"LOGIN\"");
+            phone.WaitFor("(WorkOrderListPage)");
+            return phone;
+        }
+
         /// <summary>The device's data folder is Home/.alnovik.</summary>
         public string Home { get; }
 

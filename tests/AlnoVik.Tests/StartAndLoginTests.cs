@@ -29,9 +29,7 @@ namespace AlnoVik.Tests
         public async Task AGoodPasswordLandsOnTheTechniciansWorkOrders()
         {
             await using var server = await ApiServerHost.StartAsync();
-            using var phone = new Phone(server.Url);
-            LogIn(phone, "Passw0rd!");
-            phone.WaitFor("(WorkOrderListPage)");
+            using var phone = Phone.SignedIn(server.Url);
             Assert.Contains("CAI-3001-0001", phone.Screen);
             phone.Do("menu");
             Assert.Contains("# menu", phone.Screen);
