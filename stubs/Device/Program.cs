@@ -1,6 +1,6 @@
 // The phone: launches the Android head (assembly AlnoVik.Droid) as Android does, owns the main thread,
 // and shows the app as text screens driven by commands on standard input, one a line:
-//   type N TEXT | tap N | pick N I | refresh N | back | menu | answer TEXT | network off|on | quit
+//   type N TEXT | tap N | pick N I | refresh N | back | menu | answer TEXT | network off|on | push TEXT | quit
 // After each command (and at start) it waits until the app settles (main queue idle, no HTTP request in
 // flight, no intent service running), then prints the screen and a separator line; a screen printed for
 // a command starts with "> COMMAND". A screen that changes later on its own is printed again.
@@ -19,6 +19,8 @@ using Android.Runtime;
 static class Program
 {
     public const string Separator = "-----";
+    /// <summary>The "> command" line the next screen starts with.</summary>
+    static string header = "";
 
     static int Main()
     {
@@ -31,7 +33,9 @@ static class Program
         HttpWatch.Start();
         ActivityThread.Killed += () =>
         {
-            Console.Write("(app killed)\n" + Separator + "\n");
+            // The notification shade outlives the app's process.
+            Console.Write(header + "(app killed)\n" + string.Concat(NotificationManager.Posted.Select(p =>
+                "notification " + p.Key + ": \"" + p.Value.ContentTitle + "\" " + p.Value.ContentText + "\n")) + Separator + "\n");
             System.Environment.Exit(0);
         };
         var input = new BlockingCollection<string>();
@@ -75,7 +79,7 @@ static class Program
         var quiet = Stopwatch.StartNew();
         var sinceRender = Stopwatch.StartNew();
         long renderedAt = -1;
-        string last = null, header = "";
+        string last = null;
         var mustPrint = true;
         var launched = false;
         while (true)

@@ -367,7 +367,7 @@ sealed class Screen
         var verb = words.Length > 0 ? words[0] : "";
         var rest = command.Trim().Length > verb.Length ? command.Trim().Substring(verb.Length + 1) : "";
         Touch touch = null;
-        if (Dialog != null && verb != "back" && verb != "answer" && verb != "network")
+        if (Dialog != null && verb != "back" && verb != "answer" && verb != "network" && verb != "push")
         {
             Notice = "a dialog is open: answer it or go back";
             return;
@@ -406,6 +406,9 @@ sealed class Screen
             case "network" when rest == "off" || rest == "on":
                 Plugin.Connectivity.CrossConnectivity.Device.AirplaneMode = rest == "off";
                 break;
+            case "push" when rest != "":
+                Push(rest);
+                break;
             case "tap":
             case "type":
             case "pick":
@@ -416,6 +419,21 @@ sealed class Screen
                 Notice = "unknown command: " + command;
                 break;
         }
+    }
+
+    /// <summary>
+    /// A GCM message as Play Services delivers it: the text under "message", to the app's service
+    /// whose intent filter receives GCM messages.
+    /// </summary>
+    static void Push(string message)
+    {
+        var type = Assembly.Load("AlnoVik.Droid").GetTypes().First(t => t.GetCustomAttributes<IntentFilterAttribute>()
+            .Any(f => f.Actions.Contains("com.google.android.c2dm.intent.RECEIVE")));
+        var service = (Android.Gms.Gcm.GcmListenerService)Activator.CreateInstance(type);
+        service.OnCreate();
+        var data = new Android.OS.Bundle();
+        data.PutString("message", message);
+        service.OnMessageReceived("gcm", data);
     }
 
     void Do(Action action, string otherwise)

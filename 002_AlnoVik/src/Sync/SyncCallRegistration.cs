@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.Enums;
 using AlnoVik.MvvM.Models;
@@ -137,7 +138,7 @@ namespace AlnoVik.Sync
         /// Cancels one kind of pending action for a single work order. All has no case here, so
         /// nothing is cancelled for it.
         /// </summary>
-        public static async void CancelAction(int PWO_ID, ePWOActions WOAction)
+        public static async Task CancelAction(int PWO_ID, ePWOActions WOAction)
         {
             // This is null when no work order matches; it is passed on unchanged.
             var PWOContainer = workOrderRepo.searchFor(wo => wo.PWO_Id == PWO_ID).FirstOrDefault();

@@ -226,6 +226,9 @@ namespace AlnoVik.MvvM.ViewModels
                         // The row is reloaded after the delete so Is_Available_Offline, and
                         // therefore SaveText, match what storage now holds.
                         CurrentWorkOrder = _WorkOrderRepository.searchFor(wo => wo.PWO_Id == CurrentWorkOrder.PWO_Id).FirstOrDefault();
+                        CurrentWorkOrder.Is_Online_Mode = true;
+                        await _WorkOrderRepository.editDataAsync(CurrentWorkOrder);
+                        Read_Data_From_Online = false;
                         SaveText = AppResources.SaveWOOffline;
                         DisplayRefreshWOInfo = false;
                     }
@@ -240,7 +243,7 @@ namespace AlnoVik.MvvM.ViewModels
                     // stored orders block the save.
                     if (offlineWorkOrdersCount == AppSetting.MaxOfflineWoSize)
                     {
-                        await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.WorkOrdersCount_Offline + " " + offlineWorkOrdersCount.ToString(), AppResources.OK);
+                        await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.WorkOrdersCount_Offline, offlineWorkOrdersCount), AppResources.OK);
                     }
                     else
                     {
@@ -267,7 +270,7 @@ namespace AlnoVik.MvvM.ViewModels
                             if (res == 1)
                             {
                                 App.HideLoading();
-                                await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.WOSavedToOffline, AppResources.OK);
+                                await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.WOSavedToOffline, CurrentWorkOrder.WO_Ref), AppResources.OK);
                                 SaveText = AppResources.DeleteFromOffline;
                                 DisplayRefreshWOInfo = true;
                                 EnableSaveWO = true;
@@ -348,7 +351,7 @@ namespace AlnoVik.MvvM.ViewModels
                     }
 
                     App.HideLoading();
-                    await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.WOSavedToOffline, AppResources.OK);
+                    await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.WOSavedToOffline, CurrentWorkOrder.WO_Ref), AppResources.OK);
                     SaveText = AppResources.DeleteFromOffline;
                     EnableSaveWO = true;
                 }

@@ -68,7 +68,7 @@ namespace AlnoVik.MvvM.Views
 				this.ReleaseTapLock();
 			}
 		}
-		public void btnCancel_Clicked(object sender, EventArgs e)
+		public async void btnCancel_Clicked(object sender, EventArgs e)
 		{
 			if (this.AcquireTapLock())
 			{
@@ -77,7 +77,7 @@ namespace AlnoVik.MvvM.Views
 				{
 					App.ShowLoading();
 					var row = (WOSyncLogDetails)((sender as Button).CommandParameter);
-					SyncCallRegistration.CancelAction(row.PWO_Id, row.Action);
+					await SyncCallRegistration.CancelAction(row.PWO_Id, row.Action);
 					// The view model is rebuilt after cancelling so the cancelled action's row
 					// reflects its new state.
 					this.BindingContext = new SyncLogDetailsViewModel(PWO_ID);

@@ -76,6 +76,7 @@ namespace AlnoVik.MvvM.Views
 			{
 				Navigation.PushAsync(new SyncLogDetails(log.PWO_Id));
 			}
+			((ListView)sender).SelectedItem = null;
 		}
 	}
 }

@@ -51,9 +51,9 @@ namespace AlnoVik.MvvM.Views
         private async void swtReadOnline_Toggled(object sender, ToggledEventArgs e)
         {
             var switchCntrl = sender as Switch;
-            // While the count is zero the switch only mirrors the stored mode and no sync or save
-            // runs.
-            if (opensCount == 0)
+            // While the count is zero, or when the switch already shows the stored mode, it only
+            // mirrors that mode and no sync or save runs.
+            if (opensCount == 0 || switchCntrl.IsToggled == !_CurrentWorkOrder.Is_Online_Mode)
                 switchCntrl.IsToggled = !_CurrentWorkOrder.Is_Online_Mode;
             else
             {
@@ -66,6 +66,8 @@ namespace AlnoVik.MvvM.Views
                 // rebuilt afterwards.
                 if (newMode && CrossConnectivity.Current.IsConnected)
                 {
+                    _CurrentWorkOrder.Is_Online_Mode = currentWO.Is_Online_Mode = true;
+                    await woRepo.editDataAsync(currentWO);
                     SyncCallRegistration.SyncAll(Enums.ePWOActions.All);
                 }
                 else if (newMode && !CrossConnectivity.Current.IsConnected)
@@ -81,6 +83,8 @@ namespace AlnoVik.MvvM.Views
                     // An order already kept offline is offered a refresh instead of a second save.
                     if (currentWO.Is_Available_Offline)
                     {
+                        _CurrentWorkOrder.Is_Online_Mode = currentWO.Is_Online_Mode = false;
+                        await woRepo.editDataAsync(currentWO);
                         if (CrossConnectivity.Current.IsConnected)
                         {
                             App.HideLoading();

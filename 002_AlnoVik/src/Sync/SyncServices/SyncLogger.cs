@@ -41,7 +41,7 @@ namespace AlnoVik.Sync.SyncServices
                 var syncedCount = 0;
                 foreach (var item in data)
                 {
-                    await LoggerServiceManager.Log(new LogInfo()
+                    var sent = await LoggerServiceManager.Log(new LogInfo()
                     {
                         UserID = item.UserID,
                         DeviceInfo = item.DeviceInfo,
@@ -49,8 +49,10 @@ namespace AlnoVik.Sync.SyncServices
                         StackTrace = item.StackTrace,
                         Date = item.Date
                     });
-                    // The row is deleted only after the call returns, so a failed send keeps it
-                    // for the next attempt.
+                    // The row is deleted only after the server accepted it, so a failed send keeps
+                    // it for the next attempt.
+                    if (!sent)
+                        continue;
                     await _LoggerRepository.deleteDataAsync(item);
                     syncedCount++;
                 }

@@ -84,7 +84,7 @@ namespace AlnoVik.UI.Controls
 
 					// A finished sync restores the plain status text 5 seconds later; the colour
 					// is left as it is.
-					if (result.SyncMessage.Contains(AppResources.Finished))
+					if (result.SyncMessage.Contains(AppResources.Finished_At))
 					{
 						DelayControl();
 					}

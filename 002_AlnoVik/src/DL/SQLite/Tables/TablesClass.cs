@@ -279,9 +279,8 @@ namespace AlnoVik.DL.SQLite.Tables
                     return "";
                 }
                 
-                    // Formats through ToString, so the value must parse back with the server date
-                    // format; otherwise the raw string is shown.
-                    return DependencyServices.DeviceInfo.DeviceInfo.ConvertToShortDate(Start_Sync.Value.ToString());
+                    // Written in the server date format, which ConvertToShortDate parses.
+                    return DependencyServices.DeviceInfo.DeviceInfo.ConvertToShortDate(Start_Sync.Value.ToString(Configuration.AppConfiguration.ServerDateFormat));
                 
             }
         }
@@ -294,7 +293,7 @@ namespace AlnoVik.DL.SQLite.Tables
                 {
                     return "";
                 }
-                return DependencyServices.DeviceInfo.DeviceInfo.ConvertToShortDate(End_Sync.Value.ToString());
+                return DependencyServices.DeviceInfo.DeviceInfo.ConvertToShortDate(End_Sync.Value.ToString(Configuration.AppConfiguration.ServerDateFormat));
             }
         }
         [Ignore]

@@ -1,0 +1,471 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using AlnoVik.ApiServer;
+using SQLite;
+using Xunit;
+
+namespace AlnoVik.Tests
+{
+    /// <summary>Steps and checks the offline and sync tests share.</summary>
+    static class Offline
+    {
+        public const string Wo = "CAI-3001-0001";
+        public const int Pwo = 44600;
+
+        /// <summary>Rows of a table of the phone's database that fit a condition.</summary>
+        public static long Rows(Phone phone, string table, string where = "1", params object[] args)
+        {
+            using var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3"), SQLiteOpenFlags.ReadOnly);
+            return db.ExecuteScalar<long>("select count(*) from " + table + " where " + where, args);
+        }
+
+        /// <summary>The number of the first element named after a row's text on the row's line.</summary>
+        public static int On(Phone phone, string row, string element)
+        {
+            var line = phone.Screen.Split('\n').First(l => l.Contains(row));
+            return int.Parse(Regex.Match(line.Substring(line.IndexOf(row)), @"\[(\d+)\] " + Regex.Escape(element)).Groups[1].Value);
+        }
+
+        public static Phone OnHome(string url)
+        {
+            var phone = Phone.SignedIn(url);
+            phone.Tap(Wo);
+            phone.WaitFor("(WOHome)");
+            return phone;
+        }
+
+        /// <summary>Work order 44600 saved offline through its switch, so it is in offline mode.</summary>
+        public static Phone Saved(string url, bool attachments = false)
+        {
+            var phone = OnHome(url);
+            phone.Tap("switch off");
+            phone.Answer("Yes");
+            phone.Answer(attachments ? "Yes" : "No");
+            phone.WaitFor("alert \"ATLAS Message\": Work Order " + Wo + " Saved Successfully to Offline");
+            phone.Answer("OK");
+            return phone;
+        }
+
+        public static void SaveMilestoneDate(Phone phone, string milestone, string date)
+        {
+            phone.Tap("Milestones");
+            phone.WaitFor("(WorkOrderMilestonesPage)");
+            phone.Do("type " + On(phone, milestone, "date") + " " + date);
+            phone.Tap("button \"Save All\"");
+            phone.WaitFor("Saved to Offline Successfully");
+            phone.Answer("OK");
+            phone.Do("back");
+        }
+
+        /// <summary>With the network back (whose sync skips orders in offline mode), turns the switch
+        /// off: the order goes back online and its queue is sent.</summary>
+        public static void BackOnline(Phone phone)
+        {
+            phone.Do("network on");
+            Assert.Equal(1, Rows(phone, "WOSyncLog", "not IsStarted"));
+            phone.Tap("switch on");
+            phone.WaitFor("Finished At");
+        }
+    }
+
+    /// <summary>Jobs 46-48: the offline copy of a work order, saved, refreshed and removed.</summary>
+    public class OfflineCopyTests
+    {
+        [Fact]
+        public async Task SavingWithAttachmentsCopiesEverySectionAndTheFiles()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url, attachments: true);
+            Assert.Contains("[4] switch on", phone.Screen);
+            Assert.Contains("button \"Delete from Offline\"", phone.Screen);
+            phone.WaitFor("\"Attachment downloaded Successfully\" " + Offline.Wo);
+            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(4, Offline.Rows(phone, "MilestoneModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(2, Offline.Rows(phone, "ContingencyModel", "PWO_ID = ?", Offline.Pwo));
+            Assert.Equal(2, Offline.Rows(phone, "WOItemModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(1, Offline.Rows(phone, "SiteInfoModel", "Site_ID = 112364"));
+            Assert.Equal(2, Offline.Rows(phone, "ProjectServiceModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(4, Offline.Rows(phone, "ActivityModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.True(Offline.Rows(phone, "DocumentPlaceholderModel", "PWO_ID = ?", Offline.Pwo) >= 6);
+            Assert.True(File.Exists(Path.Combine(phone.Home, ".alnovik", "files", "ATLAS-DOCs", "survey_report_" + Offline.Wo + ".txt")));
+            Assert.Equal(0, Offline.Rows(phone, "DocumentDwonloadTable", "FilePath is null or FilePath = 'failure'"));
+        }
+
+        /// <summary>The searches behind each section find the local rows with the network off.</summary>
+        [Fact]
+        public async Task WithTheNetworkOffEverySectionOpensFromTheLocalCopy()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url);
+            phone.Do("network off");
+            Assert.Contains("Offline Mode: Not Connected", phone.Screen);
+            Assert.Contains("[4] switch on", phone.Screen);
+            var sections = new[] { ("Milestones", "Installation"), ("Contingencies", "Crane rental (per day)"), ("Activities", "PS-44600-02"),
+                ("Item", "Feeder cable 50 m"), ("Document", "button \"Work Order6\"") };
+            foreach (var (section, shows) in sections)
+            {
+                phone.Tap(section);
+                Assert.Contains(shows, phone.WaitFor(shows));
+                phone.Do("back");
+            }
+            phone.Tap("Document");
+            phone.Tap("button \"Work Order6\"");
+            phone.WaitFor("CAI-3001-0001-D06 | SAVC form");
+        }
+
+        [Fact]
+        public async Task TheOfflineLimitAndAMissingConnectionRefuseTheSave()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.OnHome(server.Url);
+            phone.Do("network off");
+            phone.Tap("button \"Save WO Offline\"");
+            phone.WaitFor("No Internet Connection available");
+            phone.Answer("OK");
+            phone.Do("network on");
+            phone.Do("menu");
+            phone.Tap("Settings");
+            phone.Type("Maximum Offline WO", "0");
+            phone.Tap("button \"Save Settings\"");
+            phone.Answer("OK");
+            phone.Do("menu");
+            phone.Tap("Work Order(s)");
+            phone.Tap(Offline.Wo);
+            phone.Tap("button \"Save WO Offline\"");
+            Assert.Contains("alert \"ATLAS Message\": Work Order(s): 0. {OK}", phone.Screen);
+            phone.Answer("OK");
+            Assert.Equal(0, Offline.Rows(phone, "WorkOrderModel", "Is_Available_Offline"));
+            Assert.Equal(0, Offline.Rows(phone, "MilestoneModel"));
+        }
+
+        /// <summary>Saved by the button (online mode), then put offline by the switch with a refresh.</summary>
+        [Fact]
+        public async Task TheSwitchRefreshesACopyFromTheServerAndPutsItOffline()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.OnHome(server.Url);
+            phone.Tap("button \"Save WO Offline\"");
+            phone.Answer("No");
+            phone.WaitFor("Work Order " + Offline.Wo + " Saved Successfully to Offline");
+            phone.Answer("OK");
+            Assert.Contains("[4] switch off", phone.Screen);
+            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
+            server.State.Items.First(i => i.PwoId == Offline.Pwo).Description = "Antenna kit v2";
+            phone.Tap("switch off");
+            Assert.Contains("Overwrites your local copy", phone.Screen);
+            phone.Answer("Yes");
+            phone.Answer("No");
+            phone.WaitFor("Work Order " + Offline.Wo + " Saved Successfully to Offline");
+            phone.Answer("OK");
+            Assert.Contains("[4] switch on", phone.Screen);
+            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(1, Offline.Rows(phone, "WOItemModel", "PWO_Id = ? and Description = 'Antenna kit v2'", Offline.Pwo));
+            Assert.Equal(4, Offline.Rows(phone, "MilestoneModel", "PWO_Id = ?", Offline.Pwo));
+        }
+
+        [Fact]
+        public async Task DeletingTheCopyClearsItsRowsAndPutsTheOrderBackOnline()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url);
+            phone.Tap("button \"Delete from Offline\"");
+            phone.Answer("Yes");
+            phone.WaitFor("Work Order deleted from offline successfully");
+            phone.Answer("OK");
+            phone.WaitFor("button \"Save WO Offline\"");
+            Assert.Contains("[4] switch off", phone.Screen);
+            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and not Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
+            foreach (var table in new[] { "MilestoneModel", "ContingencyModel", "WOItemModel", "ProjectServiceModel", "ActivityModel", "DocumentPlaceholderModel", "DocumentScopeModel", "FailerProjectServices" })
+                Assert.Equal(0, Offline.Rows(phone, table, "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(0, Offline.Rows(phone, "SiteInfoModel"));
+            phone.Do("network off");
+            phone.Tap("Milestones");
+            Assert.Contains("No Internet Connection available", phone.Screen);
+        }
+    }
+
+    /// <summary>Jobs 49-50: work queued offline and sent when the order or the connection comes back.</summary>
+    public class OfflineWorkTests
+    {
+        [Fact]
+        public async Task MilestonesAndContingenciesQueuedOfflineAreSentWhenTheOrderGoesBackOnline()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url);
+            phone.Do("network off");
+            Offline.SaveMilestoneDate(phone, "Installation", "15/03/2024");
+            phone.Tap("Contingencies");
+            phone.WaitFor("(ContingencyPage)");
+            phone.Do("tap " + Offline.On(phone, "Crane needed", "image \"delete.png\""));
+            phone.Answer("Yes");
+            phone.WaitFor("Contingency Delete successfully");
+            phone.Answer("OK");
+            phone.Tap("button \"Add Contingency\"");
+            phone.Do("pick " + phone.Number("picker \"Service Reference\"") + " 0");
+            phone.Do("pick " + phone.Number("picker \"Activity\"") + " 0");
+            phone.Do("type " + phone.Number("] date ") + " 10/03/2024");
+            phone.Tap("Select Failure Type.");
+            phone.Tap("Site access denied");
+            phone.Answer("Yes");
+            phone.Tap("Select Service");
+            phone.Tap("Night work");
+            phone.Answer("Yes");
+            phone.Type("QTY", "3");
+            phone.Tap("button \"Add Contingency\"");
+            phone.WaitFor("Contingency Added successfully to the offline storage.");
+            phone.Answer("OK");
+            phone.WaitFor("(ContingencyPage)");
+            phone.Do("back");
+            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable", "PWO_Id = ? and NewValue = '15/03/2024'", Offline.Pwo));
+            Assert.Equal(1, Offline.Rows(phone, "DeleteContingencySyncTable", "SR_WO_Contingency_ID = 4001"));
+            Assert.Equal(1, Offline.Rows(phone, "AddContingencySyncTable", "PWO_ID = ?", Offline.Pwo.ToString()));
+            phone.Tap("Mode: ");
+            Assert.Contains(Offline.Wo, phone.WaitFor("(SyncLogPage)"));
+            Assert.Contains("Waiting for Connection", phone.Screen);
+            phone.Do("back");
+            Offline.BackOnline(phone);
+            Assert.Equal("15/03/2024", server.State.Milestones.First(m => m.Id == 9002).Actual);
+            Assert.DoesNotContain(server.State.Contingencies, c => c.Id == 4001);
+            Assert.Contains(server.State.Contingencies, c => c.PwoId == Offline.Pwo && c.Qty == 3 && c.FailureTypeId == "FT-01");
+            foreach (var queue in new[] { "MilestonesOfflineTable", "DeleteContingencySyncTable", "AddContingencySyncTable" })
+                Assert.Equal(0, Offline.Rows(phone, queue));
+            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Online_Mode", Offline.Pwo));
+            Assert.Contains("[4] switch off", phone.Screen);
+        }
+
+        [Fact]
+        public async Task DocumentWorkQueuedOfflineIsSentWhenTheOrderGoesBackOnline()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url);
+            phone.Do("network off");
+            phone.Tap("Document");
+            phone.Tap("button \"Work Order6\"");
+            phone.WaitFor("(DocumentPlaceholder)");
+            phone.Tap("CAI-3001-0001-D04");
+            phone.Answer("Acknowledge");
+            phone.Tap("CAI-3001-0001-D01");
+            phone.Answer("Submit to the customer");
+            phone.Tap("button \"Add Document\"");
+            phone.Type("Name", "Offline photo");
+            foreach (var (picker, index) in new[] { ("Type", 1), ("Document Type", 1), ("Owner", 2), ("Language", 1) })
+                phone.Do("pick " + phone.Number("picker \"" + picker + "\"") + " " + index);
+            phone.Tap("button \"Add Document\"");
+            phone.WaitFor("Document Added Successfully to the offline storage.");
+            phone.Answer("OK");
+            phone.Tap("Offline photo");
+            phone.Answer("Upload");
+            phone.Type("Edition", "1");
+            phone.Tap("switch off");
+            phone.Type("entry \"Document Link\"", "http://docs.alnovik.test/photo");
+            phone.Tap("button \"Upload\"");
+            phone.WaitFor("New Document Version Added Successfully to the offline storage.");
+            phone.Answer("OK");
+            foreach (var queue in new[] { "DocumentAcknowldgeModel", "DocumentSubmit_Table", "AddMiscellaneousSyncTable", "DocumentUpload_Sync" })
+                Assert.Equal(1, Offline.Rows(phone, queue));
+            phone.Do("back");
+            phone.Do("back");
+            phone.WaitFor("(WOHome)");
+            Offline.BackOnline(phone);
+            Assert.NotNull(server.State.DocLinks.First(l => l.DocumentId == 7103).AckDate);
+            Assert.True(server.State.DocVersions.First(v => v.Id == 7200).Submitted);
+            var misc = server.State.Documents.Single(d => d.Name == "Offline photo");
+            Assert.True(misc.Misc);
+            Assert.Contains(server.State.DocVersions, v => v.DocumentId == misc.Id && v.IsLink && v.Path == "http://docs.alnovik.test/photo");
+            foreach (var queue in new[] { "DocumentAcknowldgeModel", "DocumentSubmit_Table", "AddMiscellaneousSyncTable", "DocumentUpload_Sync" })
+                Assert.Equal(0, Offline.Rows(phone, queue));
+        }
+
+        /// <summary>An order in online mode queues a change while the network is off; the connection's
+        /// return sends it, and the footer shows the finished sync, then the plain status again.</summary>
+        [Fact]
+        public async Task TheConnectionsReturnSendsTheQueueAndTheFooterSettles()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.OnHome(server.Url);
+            phone.Tap("Milestones");
+            phone.WaitFor("(WorkOrderMilestonesPage)");
+            phone.Do("network off");
+            phone.Do("type " + Offline.On(phone, "Installation", "date") + " 15/03/2024");
+            phone.Tap("button \"Save All\"");
+            phone.WaitFor("Saved to Offline Successfully");
+            phone.Answer("OK");
+            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable"));
+            phone.Do("back");
+            phone.Do("network on");
+            phone.WaitFor("Online Mode: Connected( Finished At ");
+            Assert.Equal("15/03/2024", server.State.Milestones.First(m => m.Id == 9002).Actual);
+            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
+            phone.WaitFor(s => s.Contains("Online Mode: Connected\n"), 15000);
+        }
+
+        /// <summary>An exception stored while it could not be sent goes out with the next sync and
+        /// leaves the local log.</summary>
+        [Fact]
+        public async Task AnExceptionLoggedOfflineIsSentWhenTheConnectionReturns()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
+            try
+            {
+                using (var first = new Phone(server.Url, home))
+                {
+                    first.Tap("switch off");
+                    first.Type("Username", "tech1@alnovik.test");
+                    first.Type("Password", "Passw0rd!");
+                    first.Tap("button \"LOGIN\"");
+                    first.WaitFor("(WorkOrderListPage)");
+                }
+                using (var db = new SQLiteConnection(Path.Combine(home, ".alnovik", "files", "AlnoVik.db3")))
+                    db.Execute("insert into LoggerTable (UserID, DeviceInfo, ExceptionMessage, StackTrace, Date) values (100, 'Device', ?, 'at WOHome', ?)",
+                        "Offline failure", DateTime.Now.Ticks);
+                using var phone = new Phone(server.Url, home);
+                phone.WaitFor("(WorkOrderListPage)");
+                phone.Do("network off");
+                Assert.Empty(server.State.Exceptions);
+                phone.Do("network on");
+                phone.WaitFor("Finished At");
+                Assert.Contains(server.State.Exceptions, e => e.LoginId == 100 && e.Message == "Offline failure");
+                Assert.Equal(0, Offline.Rows(phone, "LoggerTable"));
+            }
+            finally
+            {
+                Directory.Delete(home, true);
+            }
+        }
+    }
+
+    /// <summary>Jobs 51-53: the sync log, its details, Retry and Cancel.</summary>
+    public class SyncLogTests
+    {
+        /// <summary>A date for the Handover milestone, which the server does not let the technician
+        /// edit, queued offline and sent: the sync ends with an error, shown in the log's details.</summary>
+        static Phone FailedSync(string url)
+        {
+            var phone = Offline.Saved(url);
+            phone.Do("network off");
+            Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
+            Offline.BackOnline(phone);
+            phone.Tap("Mode: ");
+            phone.WaitFor("Synchronisation is finished with failures!");
+            phone.Tap(Offline.Wo);
+            phone.WaitFor("(SyncLogDetails)");
+            Assert.Contains("Milestones", phone.Screen);
+            Assert.Contains("Milestone Handover is not editable.", phone.Screen);
+            return phone;
+        }
+
+        [Fact]
+        public async Task TheLogShowsPendingWorkAndOpensAFailedOrdersDetailsEachTime()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Offline.Saved(server.Url);
+            phone.Tap("Mode: ");
+            Assert.Contains("No Synchronization Logs found", phone.WaitFor("(SyncLogPage)"));
+            phone.Do("back");
+            phone.Do("network off");
+            Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
+            phone.Tap("Mode: ");
+            phone.WaitFor("(SyncLogPage)");
+            Assert.Matches(Offline.Wo + " \\| Milestones \\| .*Waiting for Connection", phone.Screen);
+            phone.Tap(Offline.Wo);
+            Assert.Contains("(SyncLogPage)", phone.Screen);
+            phone.Do("back");
+            Offline.BackOnline(phone);
+            phone.Tap("Mode: ");
+            phone.WaitFor("Synchronisation is finished with failures!");
+            Assert.Contains("Start Date | " + DateTime.Today.ToString("M/d/yyyy"), phone.Screen);
+            for (var time = 0; time < 2; time++)
+            {
+                phone.Tap(Offline.Wo);
+                Assert.Contains("Milestone Handover is not editable.", phone.WaitFor("(SyncLogDetails)"));
+                phone.Do("back");
+                phone.WaitFor("(SyncLogPage)");
+            }
+        }
+
+        [Fact]
+        public async Task RetrySendsTheFailedActionAgain()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = FailedSync(server.Url);
+            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable"));
+            server.State.Milestones.First(m => m.Id == 9004).Enabled = true;
+            phone.Tap("button \"Retry\"");
+            phone.WaitFor(s => server.State.Milestones.First(m => m.Id == 9004).Actual == "01/04/2024");
+            Assert.Equal("Done", server.State.Milestones.First(m => m.Id == 9004).Status);
+            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
+        }
+
+        [Fact]
+        public async Task CancelDropsTheQueuedChangeAndItsLog()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = FailedSync(server.Url);
+            phone.Tap("button \"Cancel Action\"");
+            phone.WaitFor("No Synchronization Logs found");
+            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
+            Assert.Equal(0, Offline.Rows(phone, "WOSyncLogDetails"));
+            Assert.Equal(0, Offline.Rows(phone, "WOSyncLog"));
+            Assert.Equal(1, Offline.Rows(phone, "MilestoneModel", "Subco_SR_WO_Milestone_Id = 9004 and (Actual_Date is null or Actual_Date = '')"));
+            Assert.Equal("", server.State.Milestones.First(m => m.Id == 9004).Actual);
+            phone.Do("back");
+            Assert.Contains("No Synchronization Logs found", phone.WaitFor("(SyncLogPage)"));
+        }
+    }
+
+    /// <summary>Jobs 54-56: push registration, a push message, and the remote wipe.</summary>
+    public class PushTests
+    {
+        [Fact]
+        public async Task SigningInRegistersThePhonesPushToken()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.Url);
+            for (var wait = 0; wait < 40 && !server.State.PushTokens.Any(t => t.LoginId == 100 && !string.IsNullOrEmpty(t.Token)); wait++)
+                await Task.Delay(250);
+            Assert.Contains(server.State.PushTokens, t => t.LoginId == 100 && t.Os == 1 && !string.IsNullOrEmpty(t.Token));
+        }
+
+        [Fact]
+        public async Task APushMessageIsPostedAsANotification()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.Url);
+            phone.Do("push New work order CAI-3001-0007");
+            Assert.Matches("notification \\d+: \"ATLAS\" New work order CAI-3001-0007", phone.Screen);
+            Assert.Contains("(WorkOrderListPage)", phone.Screen);
+        }
+
+        [Fact]
+        public async Task TheDropTablesMessageWipesTheDataAndClosesTheApp()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
+            try
+            {
+                using (var phone = new Phone(server.Url, home))
+                {
+                    phone.Tap("switch off");
+                    phone.Type("Username", "tech1@alnovik.test");
+                    phone.Type("Password", "Passw0rd!");
+                    phone.Tap("button \"LOGIN\"");
+                    phone.WaitFor("(WorkOrderListPage)");
+                    phone.Do("push DropTables");
+                    Assert.StartsWith("(app killed)", phone.Screen);
+                    Assert.Matches("notification \\d+: \"ATLAS\" ATLAS Data Removed", phone.Screen);
+                    Assert.Equal(0, Offline.Rows(phone, "sqlite_master", "type = 'table' and name not like 'sqlite%'"));
+                }
+                using var again = new Phone(server.Url, home);
+                Assert.Contains("(LoginPage)", again.Screen);
+            }
+            finally
+            {
+                Directory.Delete(home, true);
+            }
+        }
+    }
+}
