@@ -171,7 +171,17 @@ namespace Android.App
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
             new PendingIntent(context, intent);
 
-        public void Send() => Context.StartActivity(Intent);
+        /// <summary>The system sends it: an intent that no activity handles starts nothing.</summary>
+        public void Send()
+        {
+            try
+            {
+                Context.StartActivity(Intent);
+            }
+            catch (Android.Content.ActivityNotFoundException)
+            {
+            }
+        }
     }
 
     public class Notification

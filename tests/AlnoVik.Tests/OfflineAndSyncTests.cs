@@ -368,6 +368,12 @@ namespace AlnoVik.Tests
             phone.Do("back");
             phone.Do("network off");
             Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
+            phone.Tap("Contingencies");
+            phone.WaitFor("(ContingencyPage)");
+            phone.Do("tap " + Offline.On(phone, "Extra cable run", "image \"delete.png\""));
+            phone.Answer("Yes");
+            phone.Answer("OK");
+            phone.Do("back");
             phone.Tap("Mode: ");
             phone.WaitFor("(SyncLogPage)");
             Assert.Matches(Offline.Wo + " \\| Milestones \\| .*Waiting for Connection", phone.Screen);
@@ -381,7 +387,8 @@ namespace AlnoVik.Tests
             for (var time = 0; time < 2; time++)
             {
                 phone.Tap(Offline.Wo);
-                Assert.Contains("Milestone Handover is not editable.", phone.WaitFor("(SyncLogDetails)"));
+                Assert.Contains("Milestones | Milestone Handover is not editable.", phone.WaitFor("(SyncLogDetails)"));
+                Assert.Contains("DeleteContingency | error", phone.Screen);
                 phone.Do("back");
                 phone.WaitFor("(SyncLogPage)");
             }
@@ -436,8 +443,10 @@ namespace AlnoVik.Tests
             await using var server = await ApiServerHost.StartAsync();
             using var phone = Phone.SignedIn(server.Url);
             phone.Do("push New work order CAI-3001-0007");
-            Assert.Matches("notification \\d+: \"ATLAS\" New work order CAI-3001-0007", phone.Screen);
             Assert.Contains("(WorkOrderListPage)", phone.Screen);
+            phone.Tap("\"ATLAS\" New work order CAI-3001-0007");
+            Assert.Contains("(WorkOrderListPage)", phone.Screen);
+            Assert.DoesNotContain("New work order", phone.Screen);
         }
 
         [Fact]

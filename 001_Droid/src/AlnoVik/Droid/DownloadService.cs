@@ -72,8 +72,12 @@ namespace AlnoVik.Droid
                                     {
                                         var fileName = tempRes.file_name.Substring(0, tempRes.file_name.IndexOf("."));
                                         var ext = tempRes.file_name.Substring(tempRes.file_name.IndexOf("."));
-                                        temp[0].FilePath = SaveFile(fileName + "_" + item.WO_Ref + ext, tempRes.document_stream);
-                                        await docs.editDataAsync(temp[0]);
+                                        var saved = SaveFile(fileName + "_" + item.WO_Ref + ext, tempRes.document_stream);
+                                        if (saved != "failure")
+                                        {
+                                            temp[0].FilePath = saved;
+                                            await docs.editDataAsync(temp[0]);
+                                        }
                                     }
                                 }
                             }
