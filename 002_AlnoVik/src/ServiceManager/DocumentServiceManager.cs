@@ -72,15 +72,6 @@ namespace AlnoVik.ServiceManager
         }
 
         /// <summary>
-        /// Uploads a version built from the values; document_stream is the file's bytes, or ""
-        /// for a link.
-        /// </summary>
-        public static Task<string> UploadDocument(int sr_doc_id, int sr_doc_def_id, int sr_uploader_id, string edition, string description, int wo_id, string group_id, bool is_link, string document_name, object document_stream, string document_link, int document_placeHolderType)
-        {
-            return UploadDocument(new UploadDocumentModel { sr_doc_id = sr_doc_id, sr_doc_def_id = sr_doc_def_id, sr_uploader_id = sr_uploader_id, edition = edition, description = description, wo_id = wo_id, group_id = group_id, is_link = is_link, document_name = document_name, document_stream = document_stream as byte[], document_link = document_link, document_placeHolderType = document_placeHolderType });
-        }
-
-        /// <summary>
         /// Fetches one document version by its id.
         /// </summary>
         public static async Task<DownloadDocumentObj> DownloadDocument(int SR_Document_Version_ID )

@@ -73,7 +73,8 @@ namespace AlnoVik.Droid
                                         var fileName = tempRes.file_name.Substring(0, tempRes.file_name.IndexOf("."));
                                         var ext = tempRes.file_name.Substring(tempRes.file_name.IndexOf("."));
                                         temp[0].FilePath = SaveFile(fileName + "_" + item.WO_Ref + ext, tempRes.document_stream);
-                                        await docs.editDataAsync(temp[0]);
+                                        if (temp[0].FilePath != "failure")
+                                            await docs.editDataAsync(temp[0]);
                                     }
                                 }
                             }

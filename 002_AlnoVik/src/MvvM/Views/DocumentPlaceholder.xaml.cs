@@ -82,10 +82,10 @@ namespace AlnoVik.MvvM.Views
             // This subscription removes itself after its first message, so each page instance
             // reloads on only one "UploadDocumentRefresh" message. OnAppearing rebuilds the view
             // model from the stored ids.
-            MessagingCenter.Subscribe<string, string>("UploadVersionRefresh", "UploadDocumentRefresh", (DocumentSender, _Result) =>
+            MessagingCenter.Subscribe<string, string>(this, "UploadDocumentRefresh", (DocumentSender, _Result) =>
             {
                 OnAppearing();
-                MessagingCenter.Unsubscribe<string>("UploadVersionRefresh", "UploadDocumentRefresh");
+                MessagingCenter.Unsubscribe<string, string>(this, "UploadDocumentRefresh");
             });              
       
         }
@@ -143,10 +143,10 @@ namespace AlnoVik.MvvM.Views
             NavigationPage.SetBackButtonTitle(this, AppResources.BackButton);
             // This subscription removes itself after its first message, so only the first upload
             // refresh message reloads this page.
-            MessagingCenter.Subscribe<string, string>("UploadVersionRefresh", "UploadDocumentRefresh", (DocumentSender, _Result) =>
+            MessagingCenter.Subscribe<string, string>(this, "UploadDocumentRefresh", (DocumentSender, _Result) =>
             {
                 OnAppearing();
-                MessagingCenter.Unsubscribe<string>("UploadVersionRefresh", "UploadDocumentRefresh");
+                MessagingCenter.Unsubscribe<string, string>(this, "UploadDocumentRefresh");
             });
         }
 
@@ -679,7 +679,7 @@ namespace AlnoVik.MvvM.Views
         }
         private async void AcknowledgeDocument(int loginId, int docSubcoId, int companyId)
         {
-            string isAcknowledged = "";
+            string isAcknowledged = null;
             // The acknowledge service is called only for a nonzero work order id.
             if (Pwo != 0)
                 isAcknowledged = await DocumentServiceManager.AcknowledgeDocument(loginId, docSubcoId, companyId, Pwo);
@@ -690,7 +690,7 @@ namespace AlnoVik.MvvM.Views
                 await OfflineDBDataManager.DeleteWorkOrderFromOffline(Pwo, 1);
                 await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.TechNotAssigned, AppResources.OK);
             }
-            else if (isAcknowledged != null)
+            else if (isAcknowledged != null && isAcknowledged.Contains("1"))
             {
                 await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.DocumentAcknowledgeSuccessfully, AppResources.OK);
             }

@@ -82,6 +82,7 @@ namespace AlnoVik.MvvM.Views
                 if (Is_Online_Mode && CrossConnectivity.Current.IsConnected == false)
                 {
                     await DisplayAlert(AppResources.ATLASMessage, AppResources.NoInternetConnection, AppResources.OK);
+                    this.ReleaseTapLock();
                     return;
                 }
 
@@ -140,6 +141,7 @@ namespace AlnoVik.MvvM.Views
                 if (Is_Online_Mode && CrossConnectivity.Current.IsConnected == false)
                 {
                     await DisplayAlert(AppResources.ATLASMessage, AppResources.NoInternetConnection, AppResources.OK);
+                    this.ReleaseTapLock();
                     return;
                 }
                 if (Is_Online_Mode)
@@ -196,6 +198,7 @@ namespace AlnoVik.MvvM.Views
                 if (Is_Online_Mode && CrossConnectivity.Current.IsConnected == false)
                 {
                     await DisplayAlert(AppResources.ATLASMessage, AppResources.NoInternetConnection, AppResources.OK);
+                    this.ReleaseTapLock();
                     return;
                 }
 

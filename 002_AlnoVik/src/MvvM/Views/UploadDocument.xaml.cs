@@ -114,8 +114,8 @@ namespace AlnoVik.MvvM.Views
 
             switcher.Toggled += switcher_Toggled;
 
-            // Only "ChooseFile" messages sent by this page's own mySender instance reach this
-            // handler. The file picker's result replaces any photo or camera file picked earlier.
+            // The handler stays until the page disappears. The file picker's result replaces any
+            // photo or camera file picked earlier.
             MessagingCenter.Subscribe<FileSender, DocumentFile>(mySender, "ChooseFile", (ctrl, arg) =>
             {
                 CurrentDocumentFile = arg;
@@ -126,7 +126,7 @@ namespace AlnoVik.MvvM.Views
 
         void UploadDocument_Disappearing(object sender, EventArgs e)
         {
-            MessagingCenter.Unsubscribe<FileSender>(mySender, Resx.AppResources.ChooseFile);
+            MessagingCenter.Unsubscribe<FileSender, DocumentFile>(mySender, "ChooseFile");
         }
 
         /// <summary>
@@ -198,12 +198,12 @@ namespace AlnoVik.MvvM.Views
                 }
                 else if (DocumnetResult != null && DocumnetResult != "Error" && int.Parse(DocumnetResult) > 0)
                 {
-                    await DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.UploadedSuccessfully, Resx.AppResources.OK);
+                    await DisplayAlert(Resx.AppResources.ATLASMessage, string.Format(Resx.AppResources.UploadedSuccessfully, DocumentLink.Text), Resx.AppResources.OK);
                     await Navigation.PopAsync();
                 }
                 else
                 {
-                    await DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.CannotUploadFile, Resx.AppResources.OK);
+                    await DisplayAlert(Resx.AppResources.ATLASMessage, string.Format(Resx.AppResources.CannotUploadFile, DocumentLink.Text), Resx.AppResources.OK);
                 }
                 }
                 else
@@ -316,7 +316,7 @@ namespace AlnoVik.MvvM.Views
                     // it is not shown again, because the upload continues after the page closes.
                     App.HideLoading();
                     bool UseCompress = await DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.QuestionUseCompress, Resx.AppResources.Yes, Resx.AppResources.No);
-                    if (!UseCompress)
+                    if (UseCompress)
                         fileByte = Helpers.CompressStreamHelper.Compress(fileByte);
                     // In this branch only the online-mode flag is checked, with no live connection
                     // check as in the link branch.
@@ -339,15 +339,15 @@ namespace AlnoVik.MvvM.Views
                                     // The delete task is started but not awaited, because the
                                     // handler is not async.
                                     var task = OfflineDBDataManager.DeleteWorkOrderFromOffline(this.PWO_ID, 1);
-                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(Resx.AppResources.CannotUploadFile, Resx.AppResources.TechNotAssigned,NotifyNum, showResult);
+                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(string.Format(Resx.AppResources.CannotUploadFile, CurrentDocumentFile.FileName), Resx.AppResources.TechNotAssigned,NotifyNum, showResult);
                                 }
                                 else if (_Result != null && (_Result == "Error" || _Result == "NoStreamFound"))
                                 {
-                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(Resx.AppResources.CannotUploadFile, CurrentDocumentFile.FileName, NotifyNum, showResult);
+                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(string.Format(Resx.AppResources.CannotUploadFile, CurrentDocumentFile.FileName), CurrentDocumentFile.FileName, NotifyNum, showResult);
                                 }
                                 else if (_Result != null && _Result != "Error" && int.Parse(_Result) > 0)
                                 {
-                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(Resx.AppResources.UploadedSuccessfully, CurrentDocumentFile.FileName, NotifyNum, showResult);
+                                    DependencyService.Get<DependencyServices.Notification.INotification>().LocalNotification(string.Format(Resx.AppResources.UploadedSuccessfully, CurrentDocumentFile.FileName), CurrentDocumentFile.FileName, NotifyNum, showResult);
                                 }
                                 MessagingCenter.Unsubscribe<string, string>("UploadVersion", "UploadDocument");
                             });

@@ -80,7 +80,7 @@ namespace AlnoVik.Sync.SyncServices
                             // The version is raised by the number already uploaded in this run,
                             // e.g. stored version 3 after two successes is sent as 5.
                             item.version = item.version + syncedItems;
-                            var response = await DocumentServiceManager.UploadDocument(item.sr_doc_id, item.sr_doc_def_id, CurrentUser.UserId, item.edition, item.description, item.wo_id, "153", true, "", "", item.document_link,item.Scope);
+                            var response = await DocumentServiceManager.UploadDocument(new DocumentUploadLinkModelOnline(item.sr_doc_id, item.sr_doc_def_id, CurrentUser.UserId, item.version, item.edition, item.description, item.wo_id, "153", true, "", "", item.document_link,item.Scope));
                             // The server no longer assigns this work order, so its offline copy is
                             // removed and the item is treated as uploaded.
                             if (response.ToLower().Contains("not assigned"))
@@ -105,7 +105,7 @@ namespace AlnoVik.Sync.SyncServices
                         {
                             item.version = item.version + syncedItems;
                             var docBytes = item.FileBytes;
-                            var response = await DocumentServiceManager.UploadDocument(item.sr_doc_id, item.sr_doc_def_id, CurrentUser.UserId, item.edition, item.description, item.wo_id, "153", false, item.document_name, docBytes, "",item.Scope);
+                            var response = await DocumentServiceManager.UploadDocument(new UploadDocumentModel { sr_doc_id = item.sr_doc_id, sr_doc_def_id = item.sr_doc_def_id, sr_uploader_id = CurrentUser.UserId, version = item.version, edition = item.edition, description = item.description, wo_id = item.wo_id, group_id = "153", is_link = false, document_name = item.document_name, document_stream = docBytes, document_link = "", document_placeHolderType = item.Scope });
                             if (response.ToLower().Contains("not assigned"))
                             {
                                 
