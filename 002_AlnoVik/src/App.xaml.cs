@@ -225,9 +225,9 @@ namespace AlnoVik
                         //First time using App after Update it's required to clear older data links
                             CurrentUserRepository currentUserRep = new CurrentUserRepository();
                             CurrentUserTable currentUser = currentUserRep.GetFirstOrDefault();
-                            // These deletes are not awaited, and the edit below still saves the
-                            // same profileSetting object with its new link.
-                            profileSettingRep.deleteDataAsync(profileSetting);
+                            // The user delete is not awaited; the edit below saves the settings
+                            // row with its new link, marked as updated.
+                            profileSetting.Version = 1;
                             currentUserRep.deleteDataAsync(currentUser);
                             profileSetting.WebApiLink = WebApiUrl;
                        

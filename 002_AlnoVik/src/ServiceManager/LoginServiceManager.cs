@@ -80,8 +80,7 @@ namespace AlnoVik.ServiceManager
             get
             {
                 CurrentUserRepository currentUserRepository = new CurrentUserRepository();
-                // The e-mail is kept in the UserName column.
-                return currentUserRepository.GetFirstOrDefault().UserName;
+                return currentUserRepository.GetFirstOrDefault().Email;
             }
         }
         

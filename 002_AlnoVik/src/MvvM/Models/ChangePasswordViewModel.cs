@@ -90,6 +90,11 @@ namespace AlnoVik.MvvM.Models
                     // match its text exactly, including case and the final period.
                     if (state.ToLower() == "password changed successfully.")
                     {
+                        // The token refresh and the remembered login sign in with the stored password.
+                        var users = new CurrentUserRepository();
+                        var user = users.GetFirstOrDefault();
+                        user.Password = NewPassword;
+                        await users.editDataAsync(user);
                         await App.Current.MainPage.DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.ChangePassSuccess, Resx.AppResources.OK);
                     }
                     else

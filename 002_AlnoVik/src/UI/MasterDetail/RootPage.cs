@@ -155,7 +155,7 @@ namespace AlnoVik.UI.MasterDetail
         {
 
             string optionChangePass = AppResources.ChangePassword;
-            string optionEmailNot = AppResources.EmailNotification;
+            string optionEmailNot = AppResources.EmailNotifications;
             string optionHelp = AppResources.Help;
             // The chosen button's text is compared with these localized strings; Cancel or
             // dismissing the sheet matches none of them and does nothing.
