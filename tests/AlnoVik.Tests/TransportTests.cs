@@ -1,0 +1,47 @@
+using System.Linq;
+using System.Threading.Tasks;
+using AlnoVik.ApiServer;
+using AlnoVik.DL.SQLite.Tables;
+using Xunit;
+
+namespace AlnoVik.Tests
+{
+    /// <summary>The rules the REST transport rests on, through the app against the server.</summary>
+    public class TransportTests
+    {
+        [Fact]
+        public async Task AnExpiredTokenIsRenewedWithTheStoredCredentials()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.Url);
+            lock (server.State)
+                server.State.Sessions.Clear();
+            phone.Do("refresh " + phone.Number("list (pull to refresh)"));
+            phone.WaitFor("CAI-3001-0006");
+            var session = Assert.Single(server.State.Sessions.Values);
+            Assert.Equal(100, session.LoginId);
+            Assert.Equal(session.Token, AccountTests.Local<CurrentUserTable>(phone).Single().Token);
+        }
+
+        [Fact]
+        public async Task AnUnreachableServerIsShownAsNotConnectedAndRefusesTheLogin()
+        {
+            var server = await ApiServerHost.StartAsync();
+            Phone phone;
+            await using (server)
+                phone = Phone.SignedIn(server.Url);
+            using (phone)
+            {
+                phone.Do("refresh " + phone.Number("list (pull to refresh)"));
+                phone.WaitFor("Offline Mode: Not Connected");
+                phone.Do("menu");
+                phone.Tap("Log out");
+                phone.Type("Username", "tech1@alnovik.test");
+                phone.Type("Password", "Passw0rd!");
+                phone.Tap("button \"LOGIN\"");
+                phone.WaitFor("The connection to the Atlas Server is failed");
+                Assert.Contains("(LoginPage)", phone.Screen);
+            }
+        }
+    }
+}
