@@ -1,6 +1,7 @@
 // The phone's screen as text: the activity on top, for Forms the page on top with its title, toolbar,
 // tabs and views in layout order, a number before everything one can touch; then open dialogs, the busy
-// indicator and posted notifications. It also plays the renderers' part in page Appearing/Disappearing.
+// indicator and posted notifications. It also plays the renderers' part in page Appearing/Disappearing
+// and in the end of a push.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,6 +27,7 @@ sealed class Screen
     readonly List<object> dialogs = new List<object>();
     List<Touch> touches = new List<Touch>();
     List<Page> shown = new List<Page>();
+    readonly HashSet<NavigationPage> animated = new HashSet<NavigationPage>();
     StringBuilder text;
 
     /// <summary>A word from the device about the last command, shown on the next screen.</summary>
@@ -67,6 +69,8 @@ sealed class Screen
         var gone = shown.Except(now).Reverse().ToList();
         var come = now.Except(shown).ToList();
         shown = now;
+        foreach (var navigation in now.OfType<NavigationPage>().Where(animated.Add))
+            ((INavigationPageController)navigation).PushRequested += (s, e) => e.Task = Animation();
         foreach (var page in gone)
             page.SendDisappearing();
         foreach (var page in come)
@@ -75,6 +79,14 @@ sealed class Screen
             page.SendAppearing();
         }
         return gone.Count + come.Count > 0;
+    }
+
+    /// <summary>A push ends on a later turn of the main loop, when the renderer's animation would end.</summary>
+    static System.Threading.Tasks.Task<bool> Animation()
+    {
+        var done = new System.Threading.Tasks.TaskCompletionSource<bool>();
+        Android.OS.Looper.MainLooper.Post(() => done.SetResult(true));
+        return done.Task;
     }
 
     static void AddShown(Page page, List<Page> list)

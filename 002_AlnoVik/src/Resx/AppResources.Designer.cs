@@ -2747,7 +2747,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Work Order.
+        ///   Looks up a localized string similar to Site Info.
         /// </summary>
         internal static string Site_Info {
             get {

@@ -136,6 +136,7 @@ namespace AlnoVik.MvvM.ViewModels
                 {
                     //insert data in local db
                     SiteInfo = await SiteInfoServiceManager.GetWorkOrderSiteInfo(Site_Id);
+                    SiteInfo.Site_ID = Site_Id;
                     // The site is cached only the first time it is seen; an existing local row is
                     // not updated with the fresh online data.
                     if (!_SiteInfoRepository.searchFor(st => st.Site_ID == Site_Id).Any()) 

@@ -17,7 +17,7 @@ namespace AlnoVik.MvvM.Views
             Title = PWO_Ref;
             this.PWO_Id = PWO_Id;
             this.Is_Online_Mode = Is_Online_Mode;
-            AppSetting.CurrentHelpAction = HelpAction.WODetails;
+            AppSetting.CurrentHelpAction = HelpAction.WoInfo;
         }
 
         protected override void OnAppearing()

@@ -20,7 +20,7 @@ namespace AlnoVik.MvvM.Views
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetBackButtonTitle(this, AppResources.BackButton);
-            AppSetting.CurrentHelpAction = HelpAction.WoInfo;
+            AppSetting.CurrentHelpAction = HelpAction.WODetails;
 
             Title = CurrentWorkOrder.WO_Ref;
             lblSite.Text = CurrentWorkOrder.Site_A;

@@ -211,9 +211,9 @@ namespace AlnoVik.MvvM.Views
 						}
 						else if (result.ToLower().Contains("not assigned"))
 						{
-							// Removes the order from offline storage only. The list on screen is
-							// not reloaded here.
-							await OfflineDBDataManager.DeleteWorkOrderFromOffline(selectedWO.PWO_Id, 0);
+							// Removes the order and its offline copy from the device. The list on
+							// screen is not reloaded here.
+							await OfflineDBDataManager.clearDataFromDB(selectedWO.PWO_Id, true);
 							App.HideLoading();
 							await DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.TechNotAssigned, Resx.AppResources.OK);
 						}
