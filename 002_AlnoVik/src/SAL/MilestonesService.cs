@@ -124,12 +124,6 @@ namespace AlnoVik.SAL
 
             var result = await _webData.ReadDataPostAsync(data, CurrentUser.GetToken());
 
-            // An empty hold list from the server is replaced by the fixed sample list below, so
-            // callers never get an empty result.
-            if(result.MilestonesHold.Count == 0)
-            {
-                return await ReadWOMilestoneHold_static(SR_WO_Milestone_Id);
-            }
             return result.MilestonesHold;
         }
 

@@ -52,5 +52,6 @@ namespace AlnoVik.MvvM.Models
         public string Change_Time { get; set; }
         public string Old_Value { get; set; }
         public string New_Value { get; set; }
+        public string Reason_Description { get; set; }
     }
 }

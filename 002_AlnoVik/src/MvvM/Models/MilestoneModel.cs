@@ -214,8 +214,9 @@ namespace AlnoVik.MvvM.Models
                         Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Milestones_InvalidActualDate, "OK");
                     } else {
                         
-                        // NA and Pending clear the actual date and notify the date picker.
-                        if (value.ID == 1 || value.ID == 2)
+                        // Changing to NA or Pending clears the actual date and notifies the date
+                        // picker; re-selecting the current status keeps a date just set or copied.
+                        if ((value.ID == 1 || value.ID == 2) && value.NameWithoutTranslation != Status)
                         {
                             Actual_Date_DT = null;
                             RaisePropertyChanged(() => Actual_Date_DT);

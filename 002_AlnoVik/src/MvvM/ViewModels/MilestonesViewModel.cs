@@ -430,9 +430,9 @@ namespace AlnoVik.MvvM.ViewModels
                         {
                             var item = scItem;
                             var action = "";
-                            var current_status = "";
-                            // Without an actual date, the pending row gets an empty action and an
-                            // empty status.
+                            var current_status = item.Status;
+                            // Without an actual date, the pending row gets an empty action and the
+                            // edited status.
                             if (item.Actual_Date != "")
                             {
                                 current_status = "Done";
@@ -467,8 +467,7 @@ namespace AlnoVik.MvvM.ViewModels
 
                             // The local copy is updated so the reload below shows the edit while
                             // offline. Its status is set from current_status, which is "Done" or
-                            // empty, rather than from the edited status, and the comment is not
-                            // stored.
+                            // the edited status, and the comment is not stored.
                             MilestoneModel updatedMilestone = MilestoneRepository.searchFor(ms => ms.Subco_SR_WO_Milestone_Id == item.Subco_SR_WO_Milestone_Id).FirstOrDefault();
 
                             if (updatedMilestone != null)

@@ -228,7 +228,7 @@ namespace AlnoVik.MvvM.Views
         public void btnCopyActualDate_Tapped(object sender, EventArgs e)
         {
             var _TapGestureRecognizer = ((View)sender).GestureRecognizers[0] as TapGestureRecognizer;
-            var plannedDateTime = ((MilestoneModel)_TapGestureRecognizer.CommandParameter).Planned_Date_DT;
+            var plannedDateTime = ((MilestoneModel)_TapGestureRecognizer.CommandParameter).Planned_Date;
             ((MilestoneModel)_TapGestureRecognizer.CommandParameter).Actual_Date = plannedDateTime == null ? "" : plannedDateTime;
 
             var oldViewModel = this.BindingContext as MilestonesViewModel;
