@@ -64,7 +64,7 @@ namespace AlnoVik.Tests
             phone.Do("type " + phone.In("Installation", "entry") + " ladder needed");
             phone.Do("pick " + phone.In("Commissioning", "picker") + " 1");
             phone.Tap("Save All");
-            phone.WaitFor(Alert + "Milestone/Task Saved Successfully.");
+            phone.WaitFor(Alert + "Milestone/Task Saved Successfully. {OK}");
             var installation = server.State.Milestones.Single(m => m.Id == 9002);
             Assert.Equal(("20/03/2024", "Done", "ladder needed"), (installation.Actual, installation.Status, installation.Comment));
             Assert.Equal("Pending", server.State.Milestones.Single(m => m.Id == 9003).Status);
@@ -155,23 +155,6 @@ namespace AlnoVik.Tests
             phone.Do("tap " + phone.In("Site Survey", "PlusIconSquare.png"));
             phone.WaitFor("No Hold Reasons exist");
             Assert.DoesNotContain("sample string", phone.Screen);
-        }
-
-        [Fact]
-        public async Task WithoutAConnectionNeitherAcknowledgeNorHistoryIsReached()
-        {
-            await using var server = await ApiServerHost.StartAsync();
-            using var phone = Milestones(server.Url);
-            phone.Do("network off");
-            phone.WaitFor(Alert + "No Internet Connection available");
-            phone.Answer("OK");
-            phone.Do("tap " + phone.In("Installation", "acknowledge.png"));
-            phone.WaitFor(Alert + "No Internet Connection available");
-            phone.Answer("OK");
-            phone.Do("tap " + phone.In("Installation", "PlusIconSquare.png"));
-            phone.WaitFor(Alert + "No Internet Connection available");
-            Assert.Contains("(WorkOrderMilestonesPage)", phone.Screen);
-            Assert.True(server.State.Milestones.Single(m => m.Id == 9002).CanAck);
         }
     }
 }

@@ -171,7 +171,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Documents Audit.
+        ///   Looks up a localized string similar to Activities.
         /// </summary>
         internal static string Activities {
             get {
@@ -747,7 +747,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Contracting Entity.
+        ///   Looks up a localized string similar to The contingency could not be deleted..
         /// </summary>
         internal static string ContingencyUnDelete {
             get {
@@ -1710,7 +1710,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Milestone/Task Saved Successfully to the offline storage..
+        ///   Looks up a localized string similar to Milestone/Task Saved Successfully..
         /// </summary>
         internal static string MilestonesSavedDone {
             get {
@@ -2873,7 +2873,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Sorry, you are not enough Privileges to the YULS..
+        ///   Looks up a localized string similar to Sorry, you do not have enough privileges for this work order..
         /// </summary>
         internal static string SubcoNotAuthorized {
             get {
@@ -2963,7 +2963,7 @@ namespace AlnoVik.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You Should Select at least one service..
+        ///   Looks up a localized string similar to Do you want to request the service {0}?.
         /// </summary>
         internal static string SureSelectService {
             get {

@@ -9,6 +9,7 @@ using AlnoVik.Sync;
 using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -626,10 +627,10 @@ namespace AlnoVik.MvvM.ViewModels
 			});
 
 			var thisContingncy = new AddContingencyRepository();
-			// The local ID is the number of queued rows plus one, so with 3 rows already stored
-			// the new one gets 4. The same ID goes on the queued row and on the display row below,
+			// The local ID is one above every ID held by a queued row or a listed row, so it is
+			// never reused. The same ID goes on the queued row and on the display row below,
 			// which links the two.
-			var lastID = thisContingncy.GetAll().Count + 1;
+			var lastID = thisContingncy.GetAll().Select(c => c.ContingencyID).Concat(_ContingencyRepository.GetAll().Select(c => c.ContingencyID)).DefaultIfEmpty(0).Max() + 1;
 
 
 			thisContingncy.insertData(new AddContingencySyncTable
@@ -654,7 +655,8 @@ namespace AlnoVik.MvvM.ViewModels
 			Contingencies = new List<ContingencyModel>();
 			Contingencies.Add(new ContingencyModel
 			{
-				Failing_Service_Reference = SelectPickerDataContangencyFailerProjectServices.Service_Name,
+				Failing_Service_Reference = SelectPickerDataContangencyFailerProjectServices.PROJECT_SERVICES_REF,
+				Failing_Service_Name = SelectPickerDataContangencyFailerProjectServices.Service_Name,
 				Failure_date = thisFailure_Date,
 				Requested_service = SelectPickerDataGetAllServices.Service_Name,
 				Subco_Comment = "",

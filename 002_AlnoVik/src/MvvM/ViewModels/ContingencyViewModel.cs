@@ -160,6 +160,8 @@ namespace AlnoVik.MvvM.ViewModels
                 }
                 else
                 {
+                    foreach (var item in _ContingencyRepository.searchFor(ms => ms.SR_WO_Contingency_Services_ID == SR_Contingency_Service_ID))
+                        await _ContingencyRepository.deleteDataAsync(item);
                     DeleteContingencyOffline(PWO_ID, SR_Contingency_Service_ID, PWO_REF);
                     return "DeleteOfflineNoInternet";
                 }

@@ -109,11 +109,6 @@ namespace AlnoVik.MvvM.Views
                                 App.HideLoading();
                                 await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencyUnDelete, AppResources.OK);
                             }
-                            else if (result == "DeleteOfflineNoInternet")
-                            {
-                                App.HideLoading();
-                                await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencyDelete, AppResources.OK);
-                            }
                         }
                         else
                         {
@@ -152,7 +147,7 @@ namespace AlnoVik.MvvM.Views
         {
             DeleteWOContingency ContingencyDelete = new DeleteWOContingency();
             var result = await ContingencyDelete.DeleteWOContingencySerivces(SR_WO_Contingency_Service_ID, PWO_ID, Is_Online_Mode, Convert.ToInt32(Id), status, PWO_REF);
-            if (result.ToString() == "success")
+            if (result.ToString() == "success" || result == "DeleteOfflineNoInternet")
             {
                 App.HideLoading();
                 await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencyDelete, AppResources.OK);

@@ -47,8 +47,8 @@ namespace AlnoVik.MvvM.Views
             NavigationPage.SetBackButtonTitle(this, AppResources.BackButton);
 
             this.Title = PWO_Ref + " - " + AppResources.Activities;
-            // Set here so the help page shows the service-activities text for this screen.
-            AppSetting.CurrentHelpAction = HelpAction.ServiceActivities;
+            // Set here so the help page shows the activities text for this screen.
+            AppSetting.CurrentHelpAction = HelpAction.Activities;
         }
 
         protected override void OnAppearing()
@@ -142,7 +142,7 @@ namespace AlnoVik.MvvM.Views
                             // state is already visible behind the alert.
                             this.populateInfo();
 
-                            await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ActivityAcknowledged_Result, AppResources.OK);
+                            await this.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.ActivityAcknowledged_Result, _Activity.Activity_Name), AppResources.OK);
 
                         }
                         else if (result.ToLower().Contains("not assigned"))
@@ -155,7 +155,7 @@ namespace AlnoVik.MvvM.Views
                         }
                         else
                         {
-                            await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ActivityNotAcknowledged_Result, AppResources.OK);
+                            await this.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.ActivityNotAcknowledged_Result, _Activity.Activity_Name), AppResources.OK);
                         }
                     }
                     else
