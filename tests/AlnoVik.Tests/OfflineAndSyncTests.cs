@@ -104,7 +104,7 @@ namespace AlnoVik.Tests
             Assert.Contains("Offline Mode: Not Connected", phone.Screen);
             Assert.Contains("[4] switch on", phone.Screen);
             var sections = new[] { ("Milestones", "Installation"), ("Contingencies", "Crane rental (per day)"), ("Activities", "PS-44600-02"),
-                ("Item", "Feeder cable 50 m"), ("Document", "button \"Work Order6\"") };
+                ("Item", "Feeder cable 50 m"), ("Document", "button \"Work Order") };
             foreach (var (section, shows) in sections)
             {
                 phone.Tap(section);
@@ -112,7 +112,7 @@ namespace AlnoVik.Tests
                 phone.Do("back");
             }
             phone.Tap("Document");
-            phone.Tap("button \"Work Order6\"");
+            phone.Tap("button \"Work Order");
             phone.WaitFor("CAI-3001-0001-D06 | SAVC form");
         }
 
@@ -243,7 +243,7 @@ namespace AlnoVik.Tests
             using var phone = Offline.Saved(server.Url);
             phone.Do("network off");
             phone.Tap("Document");
-            phone.Tap("button \"Work Order6\"");
+            phone.Tap("button \"Work Order");
             phone.WaitFor("(DocumentPlaceholder)");
             phone.Tap("CAI-3001-0001-D04");
             phone.Answer("Acknowledge");
