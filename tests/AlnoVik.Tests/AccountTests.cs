@@ -194,6 +194,10 @@ namespace AlnoVik.Tests
             phone.Tap("button \"Change Password\"");
             phone.Tap("Need Help?");
             Assert.Contains("This page allows you to change your password.", phone.Screen);
+            phone.Do("back");
+            phone.Do("back");
+            phone.Tap("Need Help?");
+            Assert.Contains("currently logged -in user's email address", phone.Screen);
         }
 
         [Fact]

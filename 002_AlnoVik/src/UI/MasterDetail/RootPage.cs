@@ -1,6 +1,8 @@
+using AlnoVik.Configuration;
 using AlnoVik.MvvM.Views;
 using AlnoVik.Resx;
 using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
 
 namespace AlnoVik.UI.MasterDetail
@@ -50,6 +52,7 @@ namespace AlnoVik.UI.MasterDetail
           
               
             };
+            KeepHelpTopics((NavigationPage)Detail);
             // Every menu selection rebuilds the detail page from scratch, so earlier navigation
             // history is dropped.
             menuPage.Menu.ItemSelected += (sender, e) => NavigateTo(e.SelectedItem as MenuItem);
@@ -92,6 +95,7 @@ namespace AlnoVik.UI.MasterDetail
                BarTextColor = Color.FromHex("#FFFFFF"),
                Icon = "Menusettings.png"
             };
+            KeepHelpTopics((NavigationPage)Detail);
 
 
             // Each new iOS detail page needs the shared "more" item added again, since the old
@@ -106,6 +110,21 @@ namespace AlnoVik.UI.MasterDetail
             // ItemSelected.
             menuPage.Menu.SelectedItem = null;
             IsPresented = false;
+        }
+
+        /// <summary>
+        /// Each page sets the help topic when it is built; going back gives the page that shows
+        /// again its own topic.
+        /// </summary>
+        static void KeepHelpTopics(NavigationPage navigation)
+        {
+            var topics = new Dictionary<Page, HelpAction> { [navigation.CurrentPage] = AppSetting.CurrentHelpAction };
+            navigation.Pushed += (sender, e) => topics[e.Page] = AppSetting.CurrentHelpAction;
+            navigation.Popped += (sender, e) =>
+            {
+                topics.Remove(e.Page);
+                AppSetting.CurrentHelpAction = topics[navigation.CurrentPage];
+            };
         }
 
         private async  void NavigateChangePassword()
