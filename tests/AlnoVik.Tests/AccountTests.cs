@@ -50,33 +50,21 @@ namespace AlnoVik.Tests
         public async Task ANewPasswordIsStoredOnTheServerAndUsedAtTheNextStart()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
+            using var home = new PhoneHome();
+            using (var phone = Phone.SignedIn(server.Url, home: home, rememberMe: true))
             {
-                using (var phone = new Phone(server.Url, home))
-                {
-                    phone.Tap("switch off");
-                    phone.Type("Username", "tech1@alnovik.test");
-                    phone.Type("Password", "Passw0rd!");
-                    phone.Tap("button \"LOGIN\"");
-                    phone.WaitFor("(WorkOrderListPage)");
-                    phone.Do("menu");
-                    phone.Tap("\"Change Password\"");
-                    ChangePassword(phone, "Passw0rd!", "N3w-Secret", "N3w-Secret");
-                    Assert.Contains("Your password is successfully changed", phone.Screen);
-                    phone.Answer("OK");
-                    Assert.Contains("button \"Change Password\" (disabled)", phone.Screen);
-                    Assert.Equal("N3w-Secret", Tech1(server).Password);
-                }
-                // The remembered user signs in again at start with the new password.
-                using var again = new Phone(server.Url, home);
-                again.WaitFor("CAI-3001-0001");
-                Assert.Contains("(WorkOrderListPage)", again.Screen);
+                phone.Do("menu");
+                phone.Tap("\"Change Password\"");
+                ChangePassword(phone, "Passw0rd!", "N3w-Secret", "N3w-Secret");
+                Assert.Contains("Your password is successfully changed", phone.Screen);
+                phone.Answer("OK");
+                Assert.Contains("button \"Change Password\" (disabled)", phone.Screen);
+                Assert.Equal("N3w-Secret", Tech1(server).Password);
             }
-            finally
-            {
-                Directory.Delete(home, true);
-            }
+            // The remembered user signs in again at start with the new password.
+            using var again = new Phone(server.Url, home);
+            again.WaitFor("CAI-3001-0001");
+            Assert.Contains("(WorkOrderListPage)", again.Screen);
         }
 
         [Fact]
@@ -271,60 +259,46 @@ namespace AlnoVik.Tests
         public async Task RefusedStoredCredentialsLeadBackToTheLoginPage()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
+            using var home = new PhoneHome();
+            using (var phone = Phone.SignedIn(server.Url, home: home))
             {
-                using (var phone = Phone.SignedIn(server.Url, home: home))
+                // Changed elsewhere, and the session expired: the renewal is refused ("Invalid User.").
+                lock (server.State)
                 {
-                    // Changed elsewhere, and the session expired: the renewal is refused ("Invalid User.").
-                    lock (server.State)
-                    {
-                        Tech1(server).Password = "Changed-0n-Web";
-                        server.State.Sessions.Clear();
-                    }
-                    phone.Do("refresh " + phone.Number("list (pull to refresh)"));
-                    phone.WaitFor("(LoginPage)");
-                    Assert.Empty(Local<CurrentUserTable>(phone));
-                    phone.Tap("switch off");
-                    phone.Type("Username", "tech1@alnovik.test");
-                    phone.Type("Password", "Changed-0n-Web");
-                    phone.Tap("button \"LOGIN\"");
-                    phone.WaitFor("(WorkOrderListPage)");
-                    Tech1(server).Password = "Passw0rd!";
+                    Tech1(server).Password = "Changed-0n-Web";
+                    server.State.Sessions.Clear();
                 }
-                // A remembered user whose password changed elsewhere gets the login page at start.
-                using var again = new Phone(server.Url, home);
-                again.WaitFor("(LoginPage)");
+                phone.Do("refresh " + phone.Number("list (pull to refresh)"));
+                phone.WaitFor("(LoginPage)");
+                Assert.Empty(Local<CurrentUserTable>(phone));
+                phone.Tap("switch off");
+                phone.Type("Username", "tech1@alnovik.test");
+                phone.Type("Password", "Changed-0n-Web");
+                phone.Tap("button \"LOGIN\"");
+                phone.WaitFor("(WorkOrderListPage)");
+                Tech1(server).Password = "Passw0rd!";
             }
-            finally
-            {
-                Directory.Delete(home, true);
-            }
+            // A remembered user whose password changed elsewhere gets the login page at start.
+            using var again = new Phone(server.Url, home);
+            again.WaitFor("(LoginPage)");
         }
 
         [Fact]
         public async Task AnOldInstallsSettingsPointAtTheCurrentServer()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
+            using var home = new PhoneHome();
+            using (var db = new SQLiteConnection(Path.Combine(Directory.CreateDirectory(Path.Combine(home, ".alnovik", "files")).FullName, "AlnoVik.db3")))
             {
-                using (var db = new SQLiteConnection(Path.Combine(Directory.CreateDirectory(Path.Combine(home, ".alnovik", "files")).FullName, "AlnoVik.db3")))
-                {
-                    db.CreateTable<ProfileSetting>();
-                    db.Insert(new ProfileSetting { WebApiLink = "http://127.0.0.1:9/", MaxOfflineWoSize = 3, MaxUploadDocumentSize = 7, Version = 0 });
-                }
-                using var phone = Phone.SignedIn(server.Url, home: home);
-                var setting = Local<ProfileSetting>(phone).Single();
-                Assert.Equal((server.Url, 1), (setting.WebApiLink, setting.Version));
-                Open(phone, "Settings");
-                Assert.Contains("Production", phone.Screen);
-                Assert.Contains("\"Upload Document Size\": 7", phone.Screen);
+                db.CreateTable<ProfileSetting>();
+                db.Insert(new ProfileSetting { WebApiLink = "http://127.0.0.1:9/", MaxOfflineWoSize = 3, MaxUploadDocumentSize = 7, Version = 0 });
             }
-            finally
-            {
-                Directory.Delete(home, true);
-            }
+            using var phone = Phone.SignedIn(server.Url, home: home);
+            var setting = Local<ProfileSetting>(phone).Single();
+            Assert.Equal((server.Url, 1), (setting.WebApiLink, setting.Version));
+            Open(phone, "Settings");
+            Assert.Contains("Production", phone.Screen);
+            Assert.Contains("\"Upload Document Size\": 7", phone.Screen);
         }
     }
 }

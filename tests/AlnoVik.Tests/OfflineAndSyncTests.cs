@@ -308,33 +308,19 @@ namespace AlnoVik.Tests
         public async Task AnExceptionLoggedOfflineIsSentWhenTheConnectionReturns()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
-            {
-                using (var first = new Phone(server.Url, home))
-                {
-                    first.Tap("switch off");
-                    first.Type("Username", "tech1@alnovik.test");
-                    first.Type("Password", "Passw0rd!");
-                    first.Tap("button \"LOGIN\"");
-                    first.WaitFor("(WorkOrderListPage)");
-                }
-                using (var db = new SQLiteConnection(Path.Combine(home, ".alnovik", "files", "AlnoVik.db3")))
-                    db.Execute("insert into LoggerTable (UserID, DeviceInfo, ExceptionMessage, StackTrace, Date) values (100, 'Device', ?, 'at WOHome', ?)",
-                        "Offline failure", DateTime.Now.Ticks);
-                using var phone = new Phone(server.Url, home);
-                phone.WaitFor("(WorkOrderListPage)");
-                phone.Do("network off");
-                Assert.Empty(server.State.Exceptions);
-                phone.Do("network on");
-                phone.WaitFor("Finished At");
-                Assert.Contains(server.State.Exceptions, e => e.LoginId == 100 && e.Message == "Offline failure");
-                Assert.Equal(0, Offline.Rows(phone, "LoggerTable"));
-            }
-            finally
-            {
-                Directory.Delete(home, true);
-            }
+            using var home = new PhoneHome();
+            Phone.SignedIn(server.Url, home: home, rememberMe: true).Dispose();
+            using (var db = new SQLiteConnection(Path.Combine(home, ".alnovik", "files", "AlnoVik.db3")))
+                db.Execute("insert into LoggerTable (UserID, DeviceInfo, ExceptionMessage, StackTrace, Date) values (100, 'Device', ?, 'at WOHome', ?)",
+                    "Offline failure", DateTime.Now.Ticks);
+            using var phone = new Phone(server.Url, home);
+            phone.WaitFor("(WorkOrderListPage)");
+            phone.Do("network off");
+            Assert.Empty(server.State.Exceptions);
+            phone.Do("network on");
+            phone.WaitFor("Finished At");
+            Assert.Contains(server.State.Exceptions, e => e.LoginId == 100 && e.Message == "Offline failure");
+            Assert.Equal(0, Offline.Rows(phone, "LoggerTable"));
         }
     }
 
@@ -453,28 +439,16 @@ namespace AlnoVik.Tests
         public async Task TheDropTablesMessageWipesTheDataAndClosesTheApp()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
+            using var home = new PhoneHome();
+            using (var phone = Phone.SignedIn(server.Url, home: home, rememberMe: true))
             {
-                using (var phone = new Phone(server.Url, home))
-                {
-                    phone.Tap("switch off");
-                    phone.Type("Username", "tech1@alnovik.test");
-                    phone.Type("Password", "Passw0rd!");
-                    phone.Tap("button \"LOGIN\"");
-                    phone.WaitFor("(WorkOrderListPage)");
-                    phone.Do("push DropTables");
-                    Assert.StartsWith("(app killed)", phone.Screen);
-                    Assert.Matches("notification \\d+: \"ATLAS\" ATLAS Data Removed", phone.Screen);
-                    Assert.Equal(0, Offline.Rows(phone, "sqlite_master", "type = 'table' and name not like 'sqlite%'"));
-                }
-                using var again = new Phone(server.Url, home);
-                Assert.Contains("(LoginPage)", again.Screen);
+                phone.Do("push DropTables");
+                Assert.StartsWith("(app killed)", phone.Screen);
+                Assert.Matches("notification \\d+: \"ATLAS\" ATLAS Data Removed", phone.Screen);
+                Assert.Equal(0, Offline.Rows(phone, "sqlite_master", "type = 'table' and name not like 'sqlite%'"));
             }
-            finally
-            {
-                Directory.Delete(home, true);
-            }
+            using var again = new Phone(server.Url, home);
+            Assert.Contains("(LoginPage)", again.Screen);
         }
     }
 }

@@ -14,6 +14,16 @@ namespace AlnoVik.Tests
     /// HOME of an earlier phone, to start the app again on the same data) and the given API address,
     /// and drives it through its text screens.
     /// </summary>
+    /// <summary>A data folder that outlives one phone, so the app can be started again on the same data.</summary>
+    public sealed class PhoneHome : IDisposable
+    {
+        public string Path { get; } = Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
+
+        public static implicit operator string(PhoneHome home) => home.Path;
+
+        public void Dispose() => Directory.Delete(Path, true);
+    }
+
     public sealed class Phone : IDisposable
     {
         const string Separator = "-----";
@@ -43,9 +53,11 @@ namespace AlnoVik.Tests
         }
 
         /// <summary>A phone on which a technician has logged in and sees the work-order list.</summary>
-        public static Phone SignedIn(string apiUrl, string mail = "tech1@alnovik.test", string home = null)
+        public static Phone SignedIn(string apiUrl, string mail = "tech1@alnovik.test", string home = null, bool rememberMe = false)
         {
             var phone = new Phone(apiUrl, home);
+            if (rememberMe)
+                phone.Tap("switch off");
             phone.Type("Username", mail);
             phone.Type("Password", "Passw0rd!");
             phone.Tap("button \"LOGIN\"");

@@ -65,23 +65,11 @@ namespace AlnoVik.Tests
         public async Task ARememberedUserStartsOnTheMenu()
         {
             await using var server = await ApiServerHost.StartAsync();
-            var home = System.IO.Directory.CreateTempSubdirectory("alnovik-phone-").FullName;
-            try
-            {
-                using (var first = new Phone(server.Url, home))
-                {
-                    first.Tap("switch off");
-                    LogIn(first, "Passw0rd!");
-                    first.WaitFor("(WorkOrderListPage)");
-                }
-                using var again = new Phone(server.Url, home);
-                again.WaitFor("CAI-3001-0001");
-                Assert.Contains("(WorkOrderListPage)", again.Screen);
-            }
-            finally
-            {
-                System.IO.Directory.Delete(home, true);
-            }
+            using var home = new PhoneHome();
+            Phone.SignedIn(server.Url, home: home, rememberMe: true).Dispose();
+            using var again = new Phone(server.Url, home);
+            again.WaitFor("CAI-3001-0001");
+            Assert.Contains("(WorkOrderListPage)", again.Screen);
         }
     }
 }
