@@ -13,13 +13,6 @@ namespace AlnoVik.Tests
     /// <summary>The account and shell jobs (1-13), through the phone's screen.</summary>
     public class AccountTests
     {
-        /// <summary>The rows of one of the phone's local tables, read while the app runs.</summary>
-        internal static List<T> Local<T>(Phone phone) where T : new()
-        {
-            using var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3"), SQLiteOpenFlags.ReadOnly);
-            return db.Table<T>().ToList();
-        }
-
         static User Tech1(ApiServerHost server) => server.State.Users.Find(u => u.LoginId == 100);
 
         static string Open(Phone phone, string menuRow)
@@ -43,7 +36,7 @@ namespace AlnoVik.Tests
             using var phone = Phone.SignedIn(server.Url);
             Open(phone, "Log out");
             Assert.Contains("(LoginPage)", phone.Screen);
-            Assert.Empty(Local<CurrentUserTable>(phone));
+            Assert.Empty(phone.Local<CurrentUserTable>());
         }
 
         [Fact]
@@ -139,7 +132,7 @@ namespace AlnoVik.Tests
             phone.Tap("Save Settings");
             Assert.Contains("Atlas settings saved successfully", phone.Screen);
             phone.Answer("OK");
-            var setting = Local<ProfileSetting>(phone).Single();
+            var setting = phone.Local<ProfileSetting>().Single();
             Assert.Equal((12, 4, Enums.DataStorage.LocalStorage), (setting.MaxUploadDocumentSize, setting.MaxOfflineWoSize, setting.DataStorage));
             Open(phone, "Settings");
             Assert.Contains("\"Upload Document Size\": 12", phone.Screen);
@@ -161,12 +154,12 @@ namespace AlnoVik.Tests
             phone.Answer("No");
             phone.WaitFor("Saved Successfully to Offline");
             phone.Answer("OK");
-            Assert.Single(Local<WorkOrderModel>(phone), w => w.Is_Available_Offline);
+            Assert.Single(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline);
             Open(phone, "Settings");
             phone.Tap("Delete Offline Data");
             phone.Answer("OK");
             phone.WaitFor("All Offline data deleted successfully");
-            Assert.DoesNotContain(Local<WorkOrderModel>(phone), w => w.Is_Available_Offline);
+            Assert.DoesNotContain(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline);
         }
 
         [Fact]
@@ -245,13 +238,13 @@ namespace AlnoVik.Tests
                 phone.Tap("Check version");
                 phone.WaitFor("(AtlasCRM)");
                 Assert.Contains("ATLAS Exception", phone.Screen);
-                Assert.Single(Local<LoggerTable>(phone));
+                Assert.Single(phone.Local<LoggerTable>());
                 phone.Do("back");
                 Assert.Contains("(ConnectionError)", phone.Screen);
                 Assert.Contains("The connection to the Atlas Server is failed", phone.Screen);
                 phone.Tap("Retry");
                 Assert.Contains("(LoginPage)", phone.Screen);
-                Assert.Empty(Local<CurrentUserTable>(phone));
+                Assert.Empty(phone.Local<CurrentUserTable>());
             }
         }
 
@@ -270,7 +263,7 @@ namespace AlnoVik.Tests
                 }
                 phone.Do("refresh " + phone.Number("list (pull to refresh)"));
                 phone.WaitFor("(LoginPage)");
-                Assert.Empty(Local<CurrentUserTable>(phone));
+                Assert.Empty(phone.Local<CurrentUserTable>());
                 phone.Tap("switch off");
                 phone.Type("Username", "tech1@alnovik.test");
                 phone.Type("Password", "Changed-0n-Web");
@@ -294,7 +287,7 @@ namespace AlnoVik.Tests
                 db.Insert(new ProfileSetting { WebApiLink = "http://127.0.0.1:9/", MaxOfflineWoSize = 3, MaxUploadDocumentSize = 7, Version = 0 });
             }
             using var phone = Phone.SignedIn(server.Url, home: home);
-            var setting = Local<ProfileSetting>(phone).Single();
+            var setting = phone.Local<ProfileSetting>().Single();
             Assert.Equal((server.Url, 1), (setting.WebApiLink, setting.Version));
             Open(phone, "Settings");
             Assert.Contains("Production", phone.Screen);

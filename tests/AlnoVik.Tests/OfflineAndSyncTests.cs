@@ -15,13 +15,6 @@ namespace AlnoVik.Tests
         public const string Wo = "CAI-3001-0001";
         public const int Pwo = 44600;
 
-        /// <summary>Rows of a table of the phone's database that fit a condition.</summary>
-        public static long Rows(Phone phone, string table, string where = "1", params object[] args)
-        {
-            using var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3"), SQLiteOpenFlags.ReadOnly);
-            return db.ExecuteScalar<long>("select count(*) from " + table + " where " + where, args);
-        }
-
         /// <summary>The number of the first element named after a row's text on the row's line.</summary>
         public static int On(Phone phone, string row, string element)
         {
@@ -65,7 +58,7 @@ namespace AlnoVik.Tests
         public static void BackOnline(Phone phone)
         {
             phone.Do("network on");
-            Assert.Equal(1, Rows(phone, "WOSyncLog", "not IsStarted"));
+            Assert.Equal(1, phone.Rows("WOSyncLog", "not IsStarted"));
             phone.Tap("switch on");
             phone.WaitFor("Finished At");
         }
@@ -82,16 +75,16 @@ namespace AlnoVik.Tests
             Assert.Contains("[4] switch on", phone.Screen);
             Assert.Contains("button \"Delete from Offline\"", phone.Screen);
             phone.WaitFor("\"Attachment downloaded Successfully\" " + Offline.Wo);
-            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
-            Assert.Equal(4, Offline.Rows(phone, "MilestoneModel", "PWO_Id = ?", Offline.Pwo));
-            Assert.Equal(2, Offline.Rows(phone, "ContingencyModel", "PWO_ID = ?", Offline.Pwo));
-            Assert.Equal(2, Offline.Rows(phone, "WOItemModel", "PWO_Id = ?", Offline.Pwo));
-            Assert.Equal(1, Offline.Rows(phone, "SiteInfoModel", "Site_ID = 112364"));
-            Assert.Equal(2, Offline.Rows(phone, "ProjectServiceModel", "PWO_Id = ?", Offline.Pwo));
-            Assert.Equal(4, Offline.Rows(phone, "ActivityModel", "PWO_Id = ?", Offline.Pwo));
-            Assert.True(Offline.Rows(phone, "DocumentPlaceholderModel", "PWO_ID = ?", Offline.Pwo) >= 6);
+            Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(4, phone.Rows("MilestoneModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(2, phone.Rows("ContingencyModel", "PWO_ID = ?", Offline.Pwo));
+            Assert.Equal(2, phone.Rows("WOItemModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("SiteInfoModel", "Site_ID = 112364"));
+            Assert.Equal(2, phone.Rows("ProjectServiceModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(4, phone.Rows("ActivityModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.True(phone.Rows("DocumentPlaceholderModel", "PWO_ID = ?", Offline.Pwo) >= 6);
             Assert.True(File.Exists(Path.Combine(phone.Home, ".alnovik", "files", "ATLAS-DOCs", "survey_report_" + Offline.Wo + ".txt")));
-            Assert.Equal(0, Offline.Rows(phone, "DocumentDwonloadTable", "FilePath is null or FilePath = 'failure'"));
+            Assert.Equal(0, phone.Rows("DocumentDwonloadTable", "FilePath is null or FilePath = 'failure'"));
         }
 
         /// <summary>The searches behind each section find the local rows with the network off.</summary>
@@ -137,8 +130,8 @@ namespace AlnoVik.Tests
             phone.Tap("button \"Save WO Offline\"");
             Assert.Contains("alert \"ATLAS Message\": Work Order(s): 0. {OK}", phone.Screen);
             phone.Answer("OK");
-            Assert.Equal(0, Offline.Rows(phone, "WorkOrderModel", "Is_Available_Offline"));
-            Assert.Equal(0, Offline.Rows(phone, "MilestoneModel"));
+            Assert.Equal(0, phone.Rows("WorkOrderModel", "Is_Available_Offline"));
+            Assert.Equal(0, phone.Rows("MilestoneModel"));
         }
 
         /// <summary>Saved by the button (online mode), then put offline by the switch with a refresh.</summary>
@@ -152,7 +145,7 @@ namespace AlnoVik.Tests
             phone.WaitFor("Work Order " + Offline.Wo + " Saved Successfully to Offline");
             phone.Answer("OK");
             Assert.Contains("[4] switch off", phone.Screen);
-            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
             server.State.Items.First(i => i.PwoId == Offline.Pwo).Description = "Antenna kit v2";
             phone.Tap("switch off");
             Assert.Contains("Overwrites your local copy", phone.Screen);
@@ -161,9 +154,9 @@ namespace AlnoVik.Tests
             phone.WaitFor("Work Order " + Offline.Wo + " Saved Successfully to Offline");
             phone.Answer("OK");
             Assert.Contains("[4] switch on", phone.Screen);
-            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
-            Assert.Equal(1, Offline.Rows(phone, "WOItemModel", "PWO_Id = ? and Description = 'Antenna kit v2'", Offline.Pwo));
-            Assert.Equal(4, Offline.Rows(phone, "MilestoneModel", "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and Is_Available_Offline and not Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("WOItemModel", "PWO_Id = ? and Description = 'Antenna kit v2'", Offline.Pwo));
+            Assert.Equal(4, phone.Rows("MilestoneModel", "PWO_Id = ?", Offline.Pwo));
         }
 
         [Fact]
@@ -177,10 +170,10 @@ namespace AlnoVik.Tests
             phone.Answer("OK");
             phone.WaitFor("button \"Save WO Offline\"");
             Assert.Contains("[4] switch off", phone.Screen);
-            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and not Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and not Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
             foreach (var table in new[] { "MilestoneModel", "ContingencyModel", "WOItemModel", "ProjectServiceModel", "ActivityModel", "DocumentPlaceholderModel", "DocumentScopeModel", "FailerProjectServices" })
-                Assert.Equal(0, Offline.Rows(phone, table, "PWO_Id = ?", Offline.Pwo));
-            Assert.Equal(0, Offline.Rows(phone, "SiteInfoModel"));
+                Assert.Equal(0, phone.Rows(table, "PWO_Id = ?", Offline.Pwo));
+            Assert.Equal(0, phone.Rows("SiteInfoModel"));
             phone.Do("network off");
             phone.Tap("Milestones");
             Assert.Contains("No Internet Connection available", phone.Screen);
@@ -219,9 +212,9 @@ namespace AlnoVik.Tests
             phone.Answer("OK");
             phone.WaitFor("(ContingencyPage)");
             phone.Do("back");
-            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable", "PWO_Id = ? and NewValue = '15/03/2024'", Offline.Pwo));
-            Assert.Equal(1, Offline.Rows(phone, "DeleteContingencySyncTable", "SR_WO_Contingency_ID = 4001"));
-            Assert.Equal(1, Offline.Rows(phone, "AddContingencySyncTable", "PWO_ID = ?", Offline.Pwo.ToString()));
+            Assert.Equal(1, phone.Rows("MilestonesOfflineTable", "PWO_Id = ? and NewValue = '15/03/2024'", Offline.Pwo));
+            Assert.Equal(1, phone.Rows("DeleteContingencySyncTable", "SR_WO_Contingency_ID = 4001"));
+            Assert.Equal(1, phone.Rows("AddContingencySyncTable", "PWO_ID = ?", Offline.Pwo.ToString()));
             phone.Tap("Mode: ");
             Assert.Contains(Offline.Wo, phone.WaitFor("(SyncLogPage)"));
             Assert.Contains("Waiting for Connection", phone.Screen);
@@ -231,8 +224,8 @@ namespace AlnoVik.Tests
             Assert.DoesNotContain(server.State.Contingencies, c => c.Id == 4001);
             Assert.Contains(server.State.Contingencies, c => c.PwoId == Offline.Pwo && c.Qty == 3 && c.FailureTypeId == "FT-01");
             foreach (var queue in new[] { "MilestonesOfflineTable", "DeleteContingencySyncTable", "AddContingencySyncTable" })
-                Assert.Equal(0, Offline.Rows(phone, queue));
-            Assert.Equal(1, Offline.Rows(phone, "WorkOrderModel", "PWO_Id = ? and Is_Online_Mode", Offline.Pwo));
+                Assert.Equal(0, phone.Rows(queue));
+            Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and Is_Online_Mode", Offline.Pwo));
             Assert.Contains("[4] switch off", phone.Screen);
         }
 
@@ -265,7 +258,7 @@ namespace AlnoVik.Tests
             phone.WaitFor("New Document Version Added Successfully to the offline storage.");
             phone.Answer("OK");
             foreach (var queue in new[] { "DocumentAcknowldgeModel", "DocumentSubmit_Table", "AddMiscellaneousSyncTable", "DocumentUpload_Sync" })
-                Assert.Equal(1, Offline.Rows(phone, queue));
+                Assert.Equal(1, phone.Rows(queue));
             phone.Do("back");
             phone.Do("back");
             phone.WaitFor("(WOHome)");
@@ -276,7 +269,7 @@ namespace AlnoVik.Tests
             Assert.True(misc.Misc);
             Assert.Contains(server.State.DocVersions, v => v.DocumentId == misc.Id && v.IsLink && v.Path == "http://docs.alnovik.test/photo");
             foreach (var queue in new[] { "DocumentAcknowldgeModel", "DocumentSubmit_Table", "AddMiscellaneousSyncTable", "DocumentUpload_Sync" })
-                Assert.Equal(0, Offline.Rows(phone, queue));
+                Assert.Equal(0, phone.Rows(queue));
         }
 
         /// <summary>An order in online mode queues a change while the network is off; the connection's
@@ -293,12 +286,12 @@ namespace AlnoVik.Tests
             phone.Tap("button \"Save All\"");
             phone.WaitFor("Saved to Offline Successfully");
             phone.Answer("OK");
-            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable"));
+            Assert.Equal(1, phone.Rows("MilestonesOfflineTable"));
             phone.Do("back");
             phone.Do("network on");
             phone.WaitFor("Online Mode: Connected( Finished At ");
             Assert.Equal("15/03/2024", server.State.Milestones.First(m => m.Id == 9002).Actual);
-            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
+            Assert.Equal(0, phone.Rows("MilestonesOfflineTable"));
             phone.WaitFor(s => s.Contains("Online Mode: Connected\n"), 15000);
         }
 
@@ -320,7 +313,7 @@ namespace AlnoVik.Tests
             phone.Do("network on");
             phone.WaitFor("Finished At");
             Assert.Contains(server.State.Exceptions, e => e.LoginId == 100 && e.Message == "Offline failure");
-            Assert.Equal(0, Offline.Rows(phone, "LoggerTable"));
+            Assert.Equal(0, phone.Rows("LoggerTable"));
         }
     }
 
@@ -385,12 +378,12 @@ namespace AlnoVik.Tests
         {
             await using var server = await ApiServerHost.StartAsync();
             using var phone = FailedSync(server.Url);
-            Assert.Equal(1, Offline.Rows(phone, "MilestonesOfflineTable"));
+            Assert.Equal(1, phone.Rows("MilestonesOfflineTable"));
             server.State.Milestones.First(m => m.Id == 9004).Enabled = true;
             phone.Tap("button \"Retry\"");
             phone.WaitFor(s => server.State.Milestones.First(m => m.Id == 9004).Actual == "01/04/2024");
             Assert.Equal("Done", server.State.Milestones.First(m => m.Id == 9004).Status);
-            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
+            Assert.Equal(0, phone.Rows("MilestonesOfflineTable"));
         }
 
         [Fact]
@@ -400,10 +393,10 @@ namespace AlnoVik.Tests
             using var phone = FailedSync(server.Url);
             phone.Tap("button \"Cancel Action\"");
             phone.WaitFor("No Synchronization Logs found");
-            Assert.Equal(0, Offline.Rows(phone, "MilestonesOfflineTable"));
-            Assert.Equal(0, Offline.Rows(phone, "WOSyncLogDetails"));
-            Assert.Equal(0, Offline.Rows(phone, "WOSyncLog"));
-            Assert.Equal(1, Offline.Rows(phone, "MilestoneModel", "Subco_SR_WO_Milestone_Id = 9004 and (Actual_Date is null or Actual_Date = '')"));
+            Assert.Equal(0, phone.Rows("MilestonesOfflineTable"));
+            Assert.Equal(0, phone.Rows("WOSyncLogDetails"));
+            Assert.Equal(0, phone.Rows("WOSyncLog"));
+            Assert.Equal(1, phone.Rows("MilestoneModel", "Subco_SR_WO_Milestone_Id = 9004 and (Actual_Date is null or Actual_Date = '')"));
             Assert.Equal("", server.State.Milestones.First(m => m.Id == 9004).Actual);
             phone.Do("back");
             Assert.Contains("No Synchronization Logs found", phone.WaitFor("(SyncLogPage)"));
@@ -445,7 +438,7 @@ namespace AlnoVik.Tests
                 phone.Do("push DropTables");
                 Assert.StartsWith("(app killed)", phone.Screen);
                 Assert.Matches("notification \\d+: \"ATLAS\" ATLAS Data Removed", phone.Screen);
-                Assert.Equal(0, Offline.Rows(phone, "sqlite_master", "type = 'table' and name not like 'sqlite%'"));
+                Assert.Equal(0, phone.Rows("sqlite_master", "type = 'table' and name not like 'sqlite%'"));
             }
             using var again = new Phone(server.Url, home);
             Assert.Contains("(LoginPage)", again.Screen);

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using SQLite;
 
 namespace AlnoVik.Tests
 {
@@ -64,6 +66,22 @@ namespace AlnoVik.Tests
             phone.WaitFor("(WorkOrderListPage)");
             return phone;
         }
+
+        /// <summary>The rows of one of the app's tables on the phone, read while the app runs.</summary>
+        public List<T> Local<T>() where T : new()
+        {
+            using var db = Database();
+            return db.Table<T>().ToList();
+        }
+
+        /// <summary>How many rows of a table of the phone's database fit a condition.</summary>
+        public long Rows(string table, string where = "1", params object[] args)
+        {
+            using var db = Database();
+            return db.ExecuteScalar<long>("select count(*) from " + table + " where " + where, args);
+        }
+
+        SQLiteConnection Database() => new SQLiteConnection(Path.Combine(Home, ".alnovik", "files", "AlnoVik.db3"), SQLiteOpenFlags.ReadOnly);
 
         /// <summary>The device's data folder is Home/.alnovik.</summary>
         public string Home { get; }

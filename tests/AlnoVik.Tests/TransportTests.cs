@@ -20,7 +20,7 @@ namespace AlnoVik.Tests
             phone.WaitFor("CAI-3001-0006");
             var session = Assert.Single(server.State.Sessions.Values);
             Assert.Equal(100, session.LoginId);
-            Assert.Equal(session.Token, AccountTests.Local<CurrentUserTable>(phone).Single().Token);
+            Assert.Equal(session.Token, phone.Local<CurrentUserTable>().Single().Token);
         }
 
         [Fact]

@@ -14,13 +14,6 @@ namespace AlnoVik.Tests
         /// <summary>The work-order references on the screen, in their order.</summary>
         public static string[] Refs(string screen) => Regex.Matches(screen, @"CAI-3001-000\d").Select(m => m.Value.Substring(9)).ToArray();
 
-        /// <summary>The rows of one of the app's tables on the phone.</summary>
-        public static T[] Rows<T>(Phone phone) where T : new()
-        {
-            using var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3"), SQLiteOpenFlags.ReadOnly);
-            return db.Table<T>().ToArray();
-        }
-
         public static AlnoVik.ApiServer.WorkOrder Stored(ApiServerHost server, int id)
         {
             lock (server.State)
@@ -50,7 +43,7 @@ namespace AlnoVik.Tests
             Assert.Equal(new[] { "0001", "0002", "0003", "0004", "0005", "0006" }, WorkOrders.Refs(phone.Screen));
             Assert.Contains("CAI-3001-0002 | LTE Rollout Cairo | Sample Customer A | Assigned | 10/03/2024 | [", phone.Screen);
             Assert.Single(Regex.Matches(phone.Screen, "accept.png"));
-            Assert.Equal(new[] { 44600, 44601, 44602, 44603, 44604, 44605 }, WorkOrders.Rows<WorkOrderModel>(phone).Select(w => w.PWO_Id).OrderBy(i => i));
+            Assert.Equal(new[] { 44600, 44601, 44602, 44603, 44604, 44605 }, phone.Local<WorkOrderModel>().Select(w => w.PWO_Id).OrderBy(i => i));
 
             phone.Do("network off");
             phone.Do("refresh " + phone.Number("list"));
@@ -152,8 +145,8 @@ namespace AlnoVik.Tests
             phone.Answer("OK");
             phone.WaitFor("Technician Not Assigned");
             Assert.Equal("Assigned", WorkOrders.Stored(server, 44601).Status);
-            Assert.DoesNotContain(44601, WorkOrders.Rows<WorkOrderModel>(phone).Select(w => w.PWO_Id));
-            Assert.Equal(5, WorkOrders.Rows<WorkOrderModel>(phone).Length);
+            Assert.DoesNotContain(44601, phone.Local<WorkOrderModel>().Select(w => w.PWO_Id));
+            Assert.Equal(5, phone.Local<WorkOrderModel>().Count);
         }
     }
 
@@ -202,7 +195,7 @@ namespace AlnoVik.Tests
             Assert.Contains("Cairo East\nSite ID Code\nCE-002", phone.WaitFor("CE-002"));
             phone.Tap("\"A Site\"");
             phone.WaitFor("CN-001");
-            var sites = WorkOrders.Rows<SiteInfoModel>(phone);
+            var sites = phone.Local<SiteInfoModel>();
             Assert.Equal(new int?[] { 112364, 112365 }, sites.Select(s => s.Site_ID).OrderBy(i => i));
         }
 
