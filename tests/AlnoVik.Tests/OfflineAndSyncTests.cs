@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AlnoVik.ApiServer;
 using SQLite;
@@ -14,13 +13,6 @@ namespace AlnoVik.Tests
     {
         public const string Wo = "CAI-3001-0001";
         public const int Pwo = 44600;
-
-        /// <summary>The number of the first element named after a row's text on the row's line.</summary>
-        public static int On(Phone phone, string row, string element)
-        {
-            var line = phone.Screen.Split('\n').First(l => l.Contains(row));
-            return int.Parse(Regex.Match(line.Substring(line.IndexOf(row)), @"\[(\d+)\] " + Regex.Escape(element)).Groups[1].Value);
-        }
 
         public static Phone OnHome(string url)
         {
@@ -46,7 +38,7 @@ namespace AlnoVik.Tests
         {
             phone.Tap("Milestones");
             phone.WaitFor("(WorkOrderMilestonesPage)");
-            phone.Do("type " + On(phone, milestone, "date") + " " + date);
+            phone.Do("type " + phone.In(milestone, "date") + " " + date);
             phone.Tap("button \"Save All\"");
             phone.WaitFor("Saved to Offline Successfully");
             phone.Answer("OK");
@@ -192,7 +184,7 @@ namespace AlnoVik.Tests
             Offline.SaveMilestoneDate(phone, "Installation", "15/03/2024");
             phone.Tap("Contingencies");
             phone.WaitFor("(ContingencyPage)");
-            phone.Do("tap " + Offline.On(phone, "Crane needed", "image \"delete.png\""));
+            phone.Do("tap " + phone.In("Crane needed", "image \"delete.png\""));
             phone.Answer("Yes");
             phone.WaitFor("Contingency Delete successfully");
             phone.Answer("OK");
@@ -282,7 +274,7 @@ namespace AlnoVik.Tests
             phone.Tap("Milestones");
             phone.WaitFor("(WorkOrderMilestonesPage)");
             phone.Do("network off");
-            phone.Do("type " + Offline.On(phone, "Installation", "date") + " 15/03/2024");
+            phone.Do("type " + phone.In("Installation", "date") + " 15/03/2024");
             phone.Tap("button \"Save All\"");
             phone.WaitFor("Saved to Offline Successfully");
             phone.Answer("OK");
@@ -349,7 +341,7 @@ namespace AlnoVik.Tests
             Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
             phone.Tap("Contingencies");
             phone.WaitFor("(ContingencyPage)");
-            phone.Do("tap " + Offline.On(phone, "Extra cable run", "image \"delete.png\""));
+            phone.Do("tap " + phone.In("Extra cable run", "image \"delete.png\""));
             phone.Answer("Yes");
             phone.Answer("OK");
             phone.Do("back");
