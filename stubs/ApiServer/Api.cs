@@ -4,6 +4,7 @@
 // with the bare JSON of the client's result type (string results as JSON strings).
 using System.Buffers.Text;
 using System.Globalization;
+using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -737,7 +738,8 @@ sealed class Api
         return d.Id.ToString();
     }
 
-    /// <summary>A new version (latest + 1) of a document: a link, or the bytes as sent.</summary>
+    /// <summary>A new version (latest + 1) of a document: a link, or the file as the user chose it
+    /// (gzip data, as the app's CompressStreamHelper.Compress makes it, is stored inflated).</summary>
     object Upload(Call c)
     {
         var wo = c.OI("wo_id");
@@ -747,8 +749,17 @@ sealed class Api
         if (doc == null || !doc.Enable || latest?.Status == 5) return "Error";
         var link = bool.TryParse(c.O("is_link"), out var isLink) && isLink;
         byte[] bytes;
-        try { bytes = link ? Array.Empty<byte>() : Convert.FromBase64String(c.O("document_stream") ?? ""); }
-        catch (FormatException) { return "Error"; }
+        try
+        {
+            bytes = link ? Array.Empty<byte>() : Convert.FromBase64String(c.O("document_stream") ?? "");
+            if (bytes.Length > 2 && bytes[0] == 0x1F && bytes[1] == 0x8B)
+            {
+                using var inflated = new MemoryStream();
+                using (var gzip = new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress)) gzip.CopyTo(inflated);
+                bytes = inflated.ToArray();
+            }
+        }
+        catch (Exception ex) when (ex is FormatException or InvalidDataException) { return "Error"; }
         if (link && string.IsNullOrWhiteSpace(c.O("document_link"))) return "Error";
         if (!link && bytes.Length == 0) return "NoStreamFound";
         var v = new DocVersion

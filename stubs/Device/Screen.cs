@@ -263,13 +263,13 @@ sealed class Screen
                 put(Number(new Touch { Tap = Enabled(check.IsEnabled, () => check.IsChecked = !check.IsChecked) }) + "checkbox " + (check.IsChecked ? "[x]" : "[ ]"));
                 return;
             case Picker picker:
-                put(Number(new Touch { Pick = i => picker.SelectedIndex = i }) + "picker \"" + picker.Title + "\": " +
+                put(Number(new Touch { Pick = picker.IsEnabled ? i => picker.SelectedIndex = i : null }) + "picker \"" + picker.Title + "\": " +
                     (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") +
-                    " {" + string.Join(" | ", picker.Items) + "}");
+                    " {" + string.Join(" | ", picker.Items) + "}" + (picker.IsEnabled ? "" : " (disabled)"));
                 return;
             case DatePicker date:
-                put(Number(new Touch { Type = t => date.Date = DateTime.ParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture) }) +
-                    "date " + date.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
+                put(Number(new Touch { Type = date.IsEnabled ? t => date.Date = DateTime.ParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture) : null }) +
+                    "date " + date.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + (date.IsEnabled ? "" : " (disabled)"));
                 return;
             case Image image:
                 if (tap != null)

@@ -150,16 +150,23 @@ namespace AlnoVik.Tests
             phone.Answer("OK");
             Open(phone, "Work Order(s)");
             phone.Tap("CAI-3001-0001");
-            phone.Tap("Save WO Offline");
+            phone.Tap("switch off");
+            phone.Answer("Yes");
             phone.Answer("No");
             phone.WaitFor("Saved Successfully to Offline");
             phone.Answer("OK");
-            Assert.Single(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline);
+            Assert.Single(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline && !w.Is_Online_Mode);
             Open(phone, "Settings");
             phone.Tap("Delete Offline Data");
             phone.Answer("OK");
             phone.WaitFor("All Offline data deleted successfully");
-            Assert.DoesNotContain(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline);
+            Assert.DoesNotContain(phone.Local<WorkOrderModel>(), w => w.Is_Available_Offline || !w.Is_Online_Mode);
+            phone.Answer("OK");
+            Open(phone, "Work Order(s)");
+            phone.Tap("CAI-3001-0001");
+            Assert.Contains("[4] switch off", phone.WaitFor("(WOHome)"));
+            phone.Tap("Milestones");
+            Assert.Contains("Site Survey", phone.WaitFor(s => s.Contains("Site Survey") || s.Contains("alert")));
         }
 
         [Fact]

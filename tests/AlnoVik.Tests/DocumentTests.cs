@@ -1,5 +1,4 @@
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -100,6 +99,8 @@ namespace AlnoVik.Tests
         {
             await using var server = await ApiServerHost.StartAsync();
             using var phone = AtWoDocuments(server.Url);
+            Choose(phone, "CAI-3001-0001-D01", "Submit to the customer");
+            phone.Answer("OK");
             Choose(phone, "CAI-3001-0001-D01", "Information");
             phone.WaitFor("survey_report.txt");
             Assert.Contains("# Document Versions", phone.Screen);
@@ -108,7 +109,8 @@ namespace AlnoVik.Tests
             Assert.Contains("File Name\nsurvey_report.txt\n", info);
             Assert.Contains("Version\n1\n", info);
             Assert.Contains("Upload by\nTech One\n", info);
-            Assert.Contains("Send Date\nNot Sent Yet\n", info);
+            Assert.Contains("Upload Date\n3/11/2024\n", info);
+            Assert.Contains("Send Date\n" + System.DateTime.Today.ToString("M/d/yyyy") + "\n", info);
             Assert.Contains("Size\n79 B\n", info);
         }
 
@@ -185,7 +187,7 @@ namespace AlnoVik.Tests
         }
 
         [Fact]
-        public async Task PhotosAreCompressedOnlyWhenTheUserSaysYes()
+        public async Task APhotoComesBackAsTheUsersFileWhetherCompressedOrNot()
         {
             await using var server = await ApiServerHost.StartAsync();
             using var phone = AtWoDocuments(server.Url);
@@ -199,12 +201,11 @@ namespace AlnoVik.Tests
             phone.Tap("button \"Upload\"");
             phone.Answer("Yes");
             phone.WaitFor("\"file site.jpg Uploaded Successfully\"");
-            using (var gzip = new GZipStream(new MemoryStream(server.State.DocVersions.Single(v => v.DocumentId == 7100 && v.Version == 2).Content), CompressionMode.Decompress))
-            {
-                var unzipped = new MemoryStream();
-                gzip.CopyTo(unzipped);
-                Assert.Equal(photo, unzipped.ToArray());
-            }
+            Assert.Equal(photo, server.State.DocVersions.Single(v => v.DocumentId == 7100 && v.Version == 2).Content);
+            Choose(phone, "CAI-3001-0001-D01", "Download");
+            phone.Answer("Yes");
+            phone.WaitFor("\"Attachment downloaded Successfully\" site.jpg");
+            Assert.Equal(photo, File.ReadAllBytes(Path.Combine(phone.Home, ".alnovik", "files", "ATLAS-DOCs", "site_CAI-3001-0001.jpg")));
 
             Choose(phone, "CAI-3001-0001-D01", "Upload");
             phone.Tap("Open Camera");

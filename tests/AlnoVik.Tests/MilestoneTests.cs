@@ -50,6 +50,7 @@ namespace AlnoVik.Tests
             Assert.Contains("picker \"-\": N/A", phone.Line("Commissioning"));
             Assert.Single(Regex.Matches(phone.Screen, "acknowledge.png"));
             Assert.DoesNotContain("Remove", phone.Line("Site Survey") + phone.Line("Handover"));
+            Assert.Matches("date .* \\(disabled\\).*picker .* \\(disabled\\).*entry .* \\(disabled\\)", phone.Line("Handover"));
             foreach (var button in new[] { "Save All", "Acknowledge All", "Submit" })
                 Assert.Contains("button \"" + button + "\"", phone.Screen);
         }

@@ -34,11 +34,14 @@ namespace AlnoVik.Tests
             return phone;
         }
 
-        public static void SaveMilestoneDate(Phone phone, string milestone, string date)
+        /// <summary>Saves a milestone's actual date, and sets another one's status to Pending.</summary>
+        public static void SaveMilestoneDate(Phone phone, string milestone, string date, string pending = null)
         {
             phone.Tap("Milestones");
             phone.WaitFor("(WorkOrderMilestonesPage)");
             phone.Do("type " + phone.In(milestone, "date") + " " + date);
+            if (pending != null)
+                phone.Do("pick " + phone.In(pending, "picker") + " 1");
             phone.Tap("button \"Save All\"");
             phone.WaitFor("Saved to Offline Successfully");
             phone.Answer("OK");
@@ -156,17 +159,18 @@ namespace AlnoVik.Tests
         {
             await using var server = await ApiServerHost.StartAsync();
             using var phone = Offline.Saved(server.Url);
+            phone.Do("network off");
             phone.Tap("button \"Delete from Offline\"");
             phone.Answer("Yes");
             phone.WaitFor("Work Order deleted from offline successfully");
             phone.Answer("OK");
             phone.WaitFor("button \"Save WO Offline\"");
             Assert.Contains("[4] switch off", phone.Screen);
+            Assert.DoesNotContain("alert", phone.Screen);
             Assert.Equal(1, phone.Rows("WorkOrderModel", "PWO_Id = ? and not Is_Available_Offline and Is_Online_Mode", Offline.Pwo));
             foreach (var table in new[] { "MilestoneModel", "ContingencyModel", "WOItemModel", "ProjectServiceModel", "ActivityModel", "DocumentPlaceholderModel", "DocumentScopeModel", "FailerProjectServices" })
                 Assert.Equal(0, phone.Rows(table, "PWO_Id = ?", Offline.Pwo));
             Assert.Equal(0, phone.Rows("SiteInfoModel"));
-            phone.Do("network off");
             phone.Tap("Milestones");
             Assert.Contains("No Internet Connection available", phone.Screen);
         }
@@ -181,7 +185,7 @@ namespace AlnoVik.Tests
             await using var server = await ApiServerHost.StartAsync();
             using var phone = Offline.Saved(server.Url);
             phone.Do("network off");
-            Offline.SaveMilestoneDate(phone, "Installation", "15/03/2024");
+            Offline.SaveMilestoneDate(phone, "Installation", "15/03/2024", pending: "Commissioning");
             phone.Tap("Contingencies");
             phone.WaitFor("(ContingencyPage)");
             phone.Do("tap " + phone.In("Crane needed", "image \"delete.png\""));
@@ -213,6 +217,7 @@ namespace AlnoVik.Tests
             phone.Do("back");
             Offline.BackOnline(phone);
             Assert.Equal("15/03/2024", server.State.Milestones.First(m => m.Id == 9002).Actual);
+            Assert.Equal("Pending", server.State.Milestones.First(m => m.Id == 9003).Status);
             Assert.DoesNotContain(server.State.Contingencies, c => c.Id == 4001);
             Assert.Contains(server.State.Contingencies, c => c.PwoId == Offline.Pwo && c.Qty == 3 && c.FailureTypeId == "FT-01");
             foreach (var queue in new[] { "MilestonesOfflineTable", "DeleteContingencySyncTable", "AddContingencySyncTable" })
@@ -312,20 +317,25 @@ namespace AlnoVik.Tests
     /// <summary>Jobs 51-53: the sync log, its details, Retry and Cancel.</summary>
     public class SyncLogTests
     {
-        /// <summary>A date for the Handover milestone, which the server does not let the technician
-        /// edit, queued offline and sent: the sync ends with an error, shown in the log's details.</summary>
-        static Phone FailedSync(string url)
+        const string Refused = "The actual date of Commissioning can't be in the future.";
+        static readonly string Future = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+
+        /// <summary>An actual date for Commissioning queued offline and sent: the server refuses a date
+        /// in the future, or (closed) any date once the office has closed the milestone meanwhile.
+        /// The sync ends with an error, shown in the log's details.</summary>
+        static Phone FailedSync(ApiServerHost server, bool closed = false)
         {
-            var phone = Offline.Saved(url);
+            var phone = Offline.Saved(server.Url);
             phone.Do("network off");
-            Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
+            Offline.SaveMilestoneDate(phone, "Commissioning", closed ? "01/04/2024" : Future);
+            server.State.Milestones.First(m => m.Id == 9003).Enabled = !closed;
             Offline.BackOnline(phone);
             phone.Tap("Mode: ");
             phone.WaitFor("Synchronisation is finished with failures!");
             phone.Tap(Offline.Wo);
             phone.WaitFor("(SyncLogDetails)");
             Assert.Contains("Milestones", phone.Screen);
-            Assert.Contains("Milestone Handover is not editable.", phone.Screen);
+            Assert.Contains(closed ? "Milestone Commissioning is not editable." : Refused, phone.Screen);
             return phone;
         }
 
@@ -338,7 +348,7 @@ namespace AlnoVik.Tests
             Assert.Contains("No Synchronization Logs found", phone.WaitFor("(SyncLogPage)"));
             phone.Do("back");
             phone.Do("network off");
-            Offline.SaveMilestoneDate(phone, "Handover", "01/04/2024");
+            Offline.SaveMilestoneDate(phone, "Commissioning", Future);
             phone.Tap("Contingencies");
             phone.WaitFor("(ContingencyPage)");
             phone.Do("tap " + phone.In("Extra cable run", "image \"delete.png\""));
@@ -358,7 +368,7 @@ namespace AlnoVik.Tests
             for (var time = 0; time < 2; time++)
             {
                 phone.Tap(Offline.Wo);
-                Assert.Contains("Milestones | Milestone Handover is not editable.", phone.WaitFor("(SyncLogDetails)"));
+                Assert.Contains("Milestones | " + Refused, phone.WaitFor("(SyncLogDetails)"));
                 Assert.Contains("DeleteContingency | error", phone.Screen);
                 phone.Do("back");
                 phone.WaitFor("(SyncLogPage)");
@@ -369,12 +379,12 @@ namespace AlnoVik.Tests
         public async Task RetrySendsTheFailedActionAgain()
         {
             await using var server = await ApiServerHost.StartAsync();
-            using var phone = FailedSync(server.Url);
+            using var phone = FailedSync(server, closed: true);
             Assert.Equal(1, phone.Rows("MilestonesOfflineTable"));
-            server.State.Milestones.First(m => m.Id == 9004).Enabled = true;
+            server.State.Milestones.First(m => m.Id == 9003).Enabled = true;
             phone.Tap("button \"Retry\"");
-            phone.WaitFor(s => server.State.Milestones.First(m => m.Id == 9004).Actual == "01/04/2024");
-            Assert.Equal("Done", server.State.Milestones.First(m => m.Id == 9004).Status);
+            phone.WaitFor(s => server.State.Milestones.First(m => m.Id == 9003).Actual == "01/04/2024");
+            Assert.Equal("Done", server.State.Milestones.First(m => m.Id == 9003).Status);
             Assert.Equal(0, phone.Rows("MilestonesOfflineTable"));
         }
 
@@ -382,14 +392,14 @@ namespace AlnoVik.Tests
         public async Task CancelDropsTheQueuedChangeAndItsLog()
         {
             await using var server = await ApiServerHost.StartAsync();
-            using var phone = FailedSync(server.Url);
+            using var phone = FailedSync(server);
             phone.Tap("button \"Cancel Action\"");
             phone.WaitFor("No Synchronization Logs found");
             Assert.Equal(0, phone.Rows("MilestonesOfflineTable"));
             Assert.Equal(0, phone.Rows("WOSyncLogDetails"));
             Assert.Equal(0, phone.Rows("WOSyncLog"));
-            Assert.Equal(1, phone.Rows("MilestoneModel", "Subco_SR_WO_Milestone_Id = 9004 and (Actual_Date is null or Actual_Date = '')"));
-            Assert.Equal("", server.State.Milestones.First(m => m.Id == 9004).Actual);
+            Assert.Equal(1, phone.Rows("MilestoneModel", "Subco_SR_WO_Milestone_Id = 9003 and (Actual_Date is null or Actual_Date = '')"));
+            Assert.Equal("", server.State.Milestones.First(m => m.Id == 9003).Actual);
             phone.Do("back");
             Assert.Contains("No Synchronization Logs found", phone.WaitFor("(SyncLogPage)"));
         }

@@ -41,6 +41,7 @@ namespace AlnoVik.Tests
             using var phone = Phone.SignedIn(server.Url);
             phone.WaitFor("CAI-3001-0006");
             Assert.Equal(new[] { "0001", "0002", "0003", "0004", "0005", "0006" }, WorkOrders.Refs(phone.Screen));
+            Assert.Contains("Online Mode: Connected\n", phone.Screen);
             Assert.Contains("CAI-3001-0002 | LTE Rollout Cairo | Sample Customer A | Assigned | 10/03/2024 | [", phone.Screen);
             Assert.Single(Regex.Matches(phone.Screen, "accept.png"));
             Assert.Equal(new[] { 44600, 44601, 44602, 44603, 44604, 44605 }, phone.Local<WorkOrderModel>().Select(w => w.PWO_Id).OrderBy(i => i));
@@ -131,6 +132,9 @@ namespace AlnoVik.Tests
                 Assert.Equal(new[] { "0002" }, WorkOrders.Refs(phone.WaitFor("CAI-3001-0002")));
                 Assert.Contains("(ToDoListPage)", phone.Do("back"));
             }
+            phone.Do("network off");
+            phone.Do("menu");
+            Assert.Equal(new[] { "0005", "0002", "0004", "0003", "0001", "0006" }, WorkOrders.Refs(phone.Tap("Work Order(s)")));
         }
 
         [Fact]

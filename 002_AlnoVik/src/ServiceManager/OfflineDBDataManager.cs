@@ -56,13 +56,18 @@ namespace AlnoVik.ServiceManager
         }
 
         /// <summary>
-        /// notAssigned is never read. Only the id matters, and the result is 1 even when the inner
-        /// delete returned 0.
+        /// notAssigned is never read. Only the id matters: the copy is removed and the order goes
+        /// back to online mode. The result is 1 even when the inner delete returned 0.
         /// </summary>
         public static async Task<int> DeleteWorkOrderFromOffline(int CurrentWorkOrderId, int notAssigned = 0)
         {
 
-            await DeleteWorkOrderFromOffline(CurrentWorkOrderId, false);
+            if (await DeleteWorkOrderFromOffline(CurrentWorkOrderId, false) == 1)
+            {
+                WorkOrderModel StoredWorkOrder = woRepo.searchFor(wo => wo.PWO_Id == CurrentWorkOrderId).FirstOrDefault();
+                StoredWorkOrder.Is_Online_Mode = true;
+                await woRepo.editDataAsync(StoredWorkOrder);
+            }
 
             return 1;
         }

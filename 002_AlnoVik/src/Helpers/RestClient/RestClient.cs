@@ -11,9 +11,9 @@ using Xamarin.Forms;
 namespace AlnoVik.Helpers.RestClient
 {
     /// <summary>
-    /// Posts a PostDataObject to URL and reads the reply as T. When the server cannot be
-    /// reached or answers with an error, the footer is told ("ConnectionStatus" false) and the
-    /// result is default(T); a token the server keeps refusing sends the user to the login page
+    /// Posts a PostDataObject to URL and reads the reply as T. The footer is told whether the
+    /// server answered ("ConnectionStatus"); when it cannot be reached or answers with an error,
+    /// the result is default(T); a token the server keeps refusing sends the user to the login page
     /// ("CRM" with "Invalid User.").
     /// </summary>
     public class RestClient<T>
@@ -36,7 +36,10 @@ namespace AlnoVik.Helpers.RestClient
                         throw new Exception("Invalid User.");
                 }
                 if (response.IsSuccessStatusCode)
+                {
+                    await SendConnectionStatus(true);
                     return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
+                }
                 await SendErrorConnection();
             }
             catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
@@ -87,9 +90,11 @@ namespace AlnoVik.Helpers.RestClient
         /// Tells the app the server is out of reach: the footer shows it and the work-order home
         /// page switches to offline use.
         /// </summary>
-        public static Task SendErrorConnection()
+        public static Task SendErrorConnection() => SendConnectionStatus(false);
+
+        static Task SendConnectionStatus(bool isConnected)
         {
-            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send<string, bool>("App", "ConnectionStatus", false));
+            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send<string, bool>("App", "ConnectionStatus", isConnected));
             return Task.CompletedTask;
         }
 

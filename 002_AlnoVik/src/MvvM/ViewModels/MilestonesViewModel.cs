@@ -429,10 +429,10 @@ namespace AlnoVik.MvvM.ViewModels
                         foreach (var scItem in changedMilestones)
                         {
                             var item = scItem;
-                            var action = "";
+                            var action = "Status";
                             var current_status = item.Status;
-                            // Without an actual date, the pending row gets an empty action and the
-                            // edited status.
+                            // Without an actual date, the pending row is a status change that
+                            // carries the edited status.
                             if (item.Actual_Date != "")
                             {
                                 current_status = "Done";

@@ -221,13 +221,11 @@ namespace AlnoVik.MvvM.ViewModels
                     var answer = await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.DeleteWO_Offline, AppResources.Yes, AppResources.No);
                     if (answer)
                     {
-                        await OfflineDBDataManager.DeleteWorkOrderFromOffline(CurrentWorkOrder.PWO_Id, false);
+                        await OfflineDBDataManager.DeleteWorkOrderFromOffline(CurrentWorkOrder.PWO_Id, 0);
                         await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.WODeletedFromOffline, AppResources.OK);
-                        // The row is reloaded after the delete so Is_Available_Offline, and
-                        // therefore SaveText, match what storage now holds.
+                        // The row is reloaded after the delete so Is_Available_Offline and
+                        // Is_Online_Mode, and therefore SaveText, match what storage now holds.
                         CurrentWorkOrder = _WorkOrderRepository.searchFor(wo => wo.PWO_Id == CurrentWorkOrder.PWO_Id).FirstOrDefault();
-                        CurrentWorkOrder.Is_Online_Mode = true;
-                        await _WorkOrderRepository.editDataAsync(CurrentWorkOrder);
                         Read_Data_From_Online = false;
                         SaveText = AppResources.SaveWOOffline;
                         DisplayRefreshWOInfo = false;

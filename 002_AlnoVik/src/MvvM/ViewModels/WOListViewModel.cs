@@ -124,8 +124,10 @@ namespace AlnoVik.MvvM.ViewModels
                     if (WorkOrdersAPI != null)
                     {
                         List<WorkOrderModel> alreadyExistsOfflineWos = _WorkOrderRepository.GetAll();
-                        // Local rows whose PWO_Id the server no longer returns are deleted first.
-                        DeleteWONotAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
+                        // Local rows whose PWO_Id the server no longer returns are deleted first;
+                        // only the unfiltered list tells which orders are no longer assigned.
+                        if (string.IsNullOrEmpty(CurrentFilterAction))
+                            DeleteWONotAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
                         
                         // Re-read after the deletions so the insert/update step matches only
                         // against rows that are still stored.

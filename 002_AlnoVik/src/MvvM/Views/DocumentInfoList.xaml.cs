@@ -48,7 +48,7 @@ namespace AlnoVik.MvvM.Views
                 ((ListView)sender).SelectedItem = null;
 
                 // An empty send date is shown as "not sent yet" by the details page.
-                string uploadDate = version.Update_Date.HasValue ? version.Update_Date.Value.ToString(AppConfiguration.DeviceDateFormat) : "";
+                string uploadDate = version.Upload_Date.HasValue ? version.Upload_Date.Value.ToString(AppConfiguration.DeviceDateFormat) : "";
                 string sendDate = version.Send_Date.HasValue ? version.Send_Date.Value.ToString(AppConfiguration.DeviceDateFormat) : "";
                 await Navigation.PushAsync(new DocumentInfo(version.SR_Document_Id, version.File_Name, version.Document_Path, version.Version, version.Edition,
                     version.UpoaderName, uploadDate, version.SenderName, sendDate, version.Is_Link, version.Company_Name, version.FileSize));

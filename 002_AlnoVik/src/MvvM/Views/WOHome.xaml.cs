@@ -51,17 +51,17 @@ namespace AlnoVik.MvvM.Views
         private async void swtReadOnline_Toggled(object sender, ToggledEventArgs e)
         {
             var switchCntrl = sender as Switch;
+            var currentWO = woRepo.searchFor(wo =>
+                  wo.PWO_Id == _CurrentWorkOrder.PWO_Id)
+                .FirstOrDefault();
             // While the count is zero, or when the switch already shows the stored mode, it only
             // mirrors that mode and no sync or save runs.
-            if (opensCount == 0 || switchCntrl.IsToggled == !_CurrentWorkOrder.Is_Online_Mode)
-                switchCntrl.IsToggled = !_CurrentWorkOrder.Is_Online_Mode;
+            if (opensCount == 0 || switchCntrl.IsToggled == !currentWO.Is_Online_Mode)
+                switchCntrl.IsToggled = !currentWO.Is_Online_Mode;
             else
             {
                 App.ShowLoading();
                 bool newMode = !switchCntrl.IsToggled;
-                var currentWO = woRepo.searchFor(wo =>
-                      wo.PWO_Id == _CurrentWorkOrder.PWO_Id)
-                    .FirstOrDefault();
                 // Returning to online mode syncs every pending action first; the view model is
                 // rebuilt afterwards.
                 if (newMode && CrossConnectivity.Current.IsConnected)

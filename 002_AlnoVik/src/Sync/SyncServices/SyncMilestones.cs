@@ -76,7 +76,7 @@ namespace AlnoVik.Sync.SyncServices
                     }
                     else if (item.Action == "Status")
                     {
-                        StatusVal = item.NewValue;
+                        StatusVal = item.CurrentStatus;
                     }
                     else if (item.Action == "Comment")
                     {
