@@ -42,7 +42,8 @@ namespace AlnoVik
         {
             InitializeComponent();
             // Declared async void and not awaited, so the profile settings row may still be in the
-            // middle of being written when the constructor reads the current user below.
+            // middle of being written when the constructor reads the current user below; the
+            // remembered user's removal after an update is done before it returns.
             InitializeAppPropertise();
             
             if (Device.OS == TargetPlatform.Android && !CheckSDKVersion())
@@ -225,10 +226,11 @@ namespace AlnoVik
                         //First time using App after Update it's required to clear older data links
                             CurrentUserRepository currentUserRep = new CurrentUserRepository();
                             CurrentUserTable currentUser = currentUserRep.GetFirstOrDefault();
-                            // The user delete is not awaited; the edit below saves the settings
-                            // row with its new link, marked as updated.
+                            // The user delete is waited for, so the constructor, which reads the user
+                            // next, no longer finds it; the edit below saves the settings row with
+                            // its new link, marked as updated.
                             profileSetting.Version = 1;
-                            currentUserRep.deleteDataAsync(currentUser);
+                            currentUserRep.deleteDataAsync(currentUser).Wait();
                             profileSetting.WebApiLink = WebApiUrl;
                        
                     }
@@ -392,8 +394,9 @@ namespace AlnoVik
                     else
                     {
                         // A refused login replaces the menu page with the login page, so stale
-                        // credentials never keep the user signed in.
+                        // credentials never keep the user signed in; the menu page is gone too.
                         MainPage = new NavigationPage(new LoginPage());
+                        Master = null;
                     }
                     HideLoading();
                 }

@@ -175,9 +175,9 @@ sealed class Api
 
     // ---- request reading ----
 
-    /// <summary>Splits on '&amp;' and the first '='; no URL decoding, values are trimmed when read.
-    /// A piece that is no "key=value" (free text holding '&amp;') goes back into the previous
-    /// value; later keys win.</summary>
+    /// <summary>Splits on '&amp;' and the first '='; values are URL-decoded (the app escapes free
+    /// text) and trimmed when read. A piece that is no "key=value" (unescaped text holding '&amp;')
+    /// goes back into the previous value; later keys win.</summary>
     static Dictionary<string, string> ParseParams(string raw)
     {
         var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -188,10 +188,10 @@ sealed class Api
             var key = i > 0 ? piece[..i].Trim() : "";
             if (key.Length == 0 || key.Any(char.IsWhiteSpace))
             {
-                if (last != null) d[last] += "&" + piece;
+                if (last != null) d[last] += "&" + Uri.UnescapeDataString(piece);
                 continue;
             }
-            d[last = key] = piece[(i + 1)..];
+            d[last = key] = Uri.UnescapeDataString(piece[(i + 1)..]);
         }
         return d;
     }

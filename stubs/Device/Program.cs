@@ -19,11 +19,16 @@ using Android.Runtime;
 static class Program
 {
     public const string Separator = "-----";
+    /// <summary>The screen channel. The app's own Console output goes to the log, as on a phone it
+    /// goes to logcat.</summary>
+    static TextWriter screenOut;
     /// <summary>The "> command" line the next screen starts with.</summary>
     static string header = "";
 
     static int Main()
     {
+        screenOut = Console.Out;
+        Console.SetOut(Console.Error);
         var data = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
         foreach (var folder in new[] { "Download", "Gallery", "Camera", "Pictures" })
             Directory.CreateDirectory(Path.Combine(data, folder));
@@ -34,7 +39,7 @@ static class Program
         ActivityThread.Killed += () =>
         {
             // The notification shade outlives the app's process.
-            Console.Write(header + "(app killed)\n" + string.Concat(NotificationManager.Posted.Select(p =>
+            screenOut.Write(header + "(app killed)\n" + string.Concat(NotificationManager.Posted.Select(p =>
                 "notification " + p.Key + ": \"" + p.Value.ContentTitle + "\" " + p.Value.ContentText + "\n")) + Separator + "\n");
             System.Environment.Exit(0);
         };
@@ -57,7 +62,7 @@ static class Program
         catch (Exception e)
         {
             Console.Error.WriteLine(e);
-            Console.Write("(app crashed: " + e.GetType().Name + ": " + e.Message + ")\n" + Separator + "\n");
+            screenOut.Write("(app crashed: " + e.GetType().Name + ": " + e.Message + ")\n" + Separator + "\n");
             return 1;
         }
     }
@@ -104,7 +109,7 @@ static class Program
                 sinceRender.Restart();
                 if (text != null && (mustPrint || text != last))
                 {
-                    Console.Write(header + text + Separator + "\n");
+                    screenOut.Write(header + text + Separator + "\n");
                     last = text;
                     header = "";
                     mustPrint = false;

@@ -302,9 +302,10 @@ namespace AlnoVik.Tests
             {
                 phone.Tap("button \"Add Document\"");
                 phone.WaitFor("{SAVC | Other}");
-                phone.Type("Name", "Permit copy");
-                phone.Do("pick " + phone.Number("picker \"Type\"") + " 1");
+                phone.Type("Name", "Permit & copy = 1");
                 phone.Do("pick " + phone.Number("picker \"Owner\"") + " 2");
+                Assert.Contains("button \"Add Document\" (disabled)", phone.Screen);
+                phone.Do("pick " + phone.Number("picker \"Type\"") + " 1");
                 phone.Do("pick " + phone.Number("picker \"Language\"") + " 1");
                 phone.Tap("button \"Add Document\"");
                 if (i == 0)
@@ -315,11 +316,11 @@ namespace AlnoVik.Tests
                 }
             }
             Assert.Contains("You Can't Add a document with the same name.", phone.Screen);
-            var added = server.State.Documents.Single(d => d.Name == "Permit copy");
+            var added = server.State.Documents.Single(d => d.Name == "Permit & copy = 1");
             Assert.Equal((44600, "Other", "English", true), (added.PwoId.Value, added.Category, added.Language, added.Misc));
             phone.Answer("OK");
             phone.Do("back");
-            phone.WaitFor("CAI-3001-0001-M" + added.Id + " | Permit copy | Other | Other | Version | 0 | English");
+            phone.WaitFor("CAI-3001-0001-M" + added.Id + " | Permit & copy = 1 | Other | Other | Version | 0 | English");
         }
 
         [Fact]

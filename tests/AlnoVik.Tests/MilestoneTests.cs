@@ -62,12 +62,12 @@ namespace AlnoVik.Tests
             using var phone = Milestones(server.Url);
             phone.Do("tap " + phone.In("Installation", "3/20/2024"));
             Assert.Contains("date 20/03/2024", phone.Line("Installation"));
-            phone.Do("type " + phone.In("Installation", "entry") + " ladder needed");
+            phone.Do("type " + phone.In("Installation", "entry") + " ladder & rope = needed");
             phone.Do("pick " + phone.In("Commissioning", "picker") + " 1");
             phone.Tap("Save All");
             phone.WaitFor(Alert + "Milestone/Task Saved Successfully. {OK}");
             var installation = server.State.Milestones.Single(m => m.Id == 9002);
-            Assert.Equal(("20/03/2024", "Done", "ladder needed"), (installation.Actual, installation.Status, installation.Comment));
+            Assert.Equal(("20/03/2024", "Done", "ladder & rope = needed"), (installation.Actual, installation.Status, installation.Comment));
             Assert.Equal("Pending", server.State.Milestones.Single(m => m.Id == 9003).Status);
             phone.Answer("OK");
             Assert.Contains("picker \"-\": Done", phone.WaitFor(s => s.Contains("picker \"-\": Done") && !s.Contains("alert")));

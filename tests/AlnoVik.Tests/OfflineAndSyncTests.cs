@@ -14,18 +14,18 @@ namespace AlnoVik.Tests
         public const string Wo = "CAI-3001-0001";
         public const int Pwo = 44600;
 
-        public static Phone OnHome(string url)
+        public static Phone OnHome(string url, string home = null)
         {
-            var phone = Phone.SignedIn(url);
+            var phone = Phone.SignedIn(url, home: home);
             phone.Tap(Wo);
             phone.WaitFor("(WOHome)");
             return phone;
         }
 
         /// <summary>Work order 44600 saved offline through its switch, so it is in offline mode.</summary>
-        public static Phone Saved(string url, bool attachments = false)
+        public static Phone Saved(string url, bool attachments = false, string home = null)
         {
-            var phone = OnHome(url);
+            var phone = OnHome(url, home);
             phone.Tap("switch off");
             phone.Answer("Yes");
             phone.Answer(attachments ? "Yes" : "No");
@@ -34,14 +34,18 @@ namespace AlnoVik.Tests
             return phone;
         }
 
-        /// <summary>Saves a milestone's actual date, and sets another one's status to Pending.</summary>
+        /// <summary>Saves a milestone's actual date, and sets another one's status to Pending with a
+        /// comment.</summary>
         public static void SaveMilestoneDate(Phone phone, string milestone, string date, string pending = null)
         {
             phone.Tap("Milestones");
             phone.WaitFor("(WorkOrderMilestonesPage)");
             phone.Do("type " + phone.In(milestone, "date") + " " + date);
             if (pending != null)
+            {
                 phone.Do("pick " + phone.In(pending, "picker") + " 1");
+                phone.Do("type " + phone.In(pending, "entry") + " crane & crew late");
+            }
             phone.Tap("button \"Save All\"");
             phone.WaitFor("Saved to Offline Successfully");
             phone.Answer("OK");
@@ -80,6 +84,19 @@ namespace AlnoVik.Tests
             Assert.True(phone.Rows("DocumentPlaceholderModel", "PWO_ID = ?", Offline.Pwo) >= 6);
             Assert.True(File.Exists(Path.Combine(phone.Home, ".alnovik", "files", "ATLAS-DOCs", "survey_report_" + Offline.Wo + ".txt")));
             Assert.Equal(0, phone.Rows("DocumentDwonloadTable", "FilePath is null or FilePath = 'failure'"));
+        }
+
+        [Fact]
+        public async Task AnAttachmentThatCannotBeWrittenIsReportedAndStaysQueued()
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            using var home = new PhoneHome();
+            // A folder in the way of the file makes its write fail.
+            Directory.CreateDirectory(Path.Combine(home, ".alnovik", "files", "ATLAS-DOCs", "survey_report_" + Offline.Wo + ".txt"));
+            using var phone = Offline.Saved(server.Url, attachments: true, home: home);
+            phone.WaitFor("\"Attachment downloaded failed\" " + Offline.Wo);
+            Assert.True(phone.Rows("SaveAttachmentOfflineTable", "PWO_ID = ?", Offline.Pwo) > 0);
+            Assert.Equal(0, phone.Rows("DocumentDwonloadTable", "FilePath like '%survey_report%'"));
         }
 
         /// <summary>The searches behind each section find the local rows with the network off.</summary>
@@ -217,7 +234,7 @@ namespace AlnoVik.Tests
             phone.Do("back");
             Offline.BackOnline(phone);
             Assert.Equal("15/03/2024", server.State.Milestones.First(m => m.Id == 9002).Actual);
-            Assert.Equal("Pending", server.State.Milestones.First(m => m.Id == 9003).Status);
+            Assert.Equal(("Pending", "crane & crew late"), (server.State.Milestones.First(m => m.Id == 9003).Status, server.State.Milestones.First(m => m.Id == 9003).Comment));
             Assert.DoesNotContain(server.State.Contingencies, c => c.Id == 4001);
             Assert.Contains(server.State.Contingencies, c => c.PwoId == Offline.Pwo && c.Qty == 3 && c.FailureTypeId == "FT-01");
             foreach (var queue in new[] { "MilestonesOfflineTable", "DeleteContingencySyncTable", "AddContingencySyncTable" })

@@ -1,7 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AlnoVik.ApiServer;
 using AlnoVik.DL.SQLite.Tables;
+using SQLite;
 using Xunit;
 
 namespace AlnoVik.Tests
@@ -32,8 +35,12 @@ namespace AlnoVik.Tests
                 phone = Phone.SignedIn(server.Url);
             using (phone)
             {
+                // The token is due for renewal: a renewal that cannot reach the server keeps the user.
+                using (var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3")))
+                    db.Execute("update CurrentUserTable set Saved_Time = ?", DateTime.Now.AddMinutes(-30));
                 phone.Do("refresh " + phone.Number("list (pull to refresh)"));
                 phone.WaitFor("Offline Mode: Not Connected");
+                Assert.Single(phone.Local<CurrentUserTable>());
                 phone.Do("menu");
                 phone.Tap("Log out");
                 phone.Type("Username", "tech1@alnovik.test");

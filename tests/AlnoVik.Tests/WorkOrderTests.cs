@@ -94,6 +94,24 @@ namespace AlnoVik.Tests
         }
 
         [Fact]
+        public async Task AnAcceptThatCannotReachTheServerSaysSo()
+        {
+            var server = await ApiServerHost.StartAsync();
+            Phone phone;
+            await using (server)
+            {
+                phone = Phone.SignedIn(server.Url);
+                phone.WaitFor("accept.png");
+            }
+            using (phone)
+            {
+                phone.Tap("accept.png");
+                phone.Answer("OK");
+                phone.WaitFor("alert \"ATLAS Message\": The connection to the Atlas Server is failed");
+            }
+        }
+
+        [Fact]
         public async Task RejectingAnOrderSendsTheCommentUnlessThePromptIsCancelled()
         {
             await using var server = await ApiServerHost.StartAsync();
@@ -106,11 +124,11 @@ namespace AlnoVik.Tests
 
             phone.Tap("reject.png");
             phone.Answer("OK");
-            phone.Answer("No crane on site");
+            phone.Answer("No crane & crew=2 short");
             phone.WaitFor("Work Order rejected successfully");
             Assert.Contains("CAI-3001-0002 | LTE Rollout Cairo | Sample Customer A | RejectedByTech", phone.Screen);
             Assert.Equal("RejectedByTech", WorkOrders.Stored(server, 44601).Status);
-            Assert.Equal("No crane on site", WorkOrders.Stored(server, 44601).Comment);
+            Assert.Equal("No crane & crew=2 short", WorkOrders.Stored(server, 44601).Comment);
         }
 
         [Fact]

@@ -266,17 +266,16 @@ namespace AlnoVik.SAL
 
 
         /// <summary>
-        /// Values are concatenated without URL encoding, so a name containing '&amp;', '=' or '#'
-        /// changes the parameters. The date uses a fixed month-first 24-hour format, for example
-        /// 03/14/2024 09:05:00. The culture is not fixed, so the separator follows the current
-        /// culture.
+        /// The name is URL-escaped, so '&amp;', '=' or '#' in it stay part of the name. The date uses
+        /// a fixed month-first 24-hour format with the invariant culture, for example
+        /// 03/14/2024 09:05:00.
         /// </summary>
         private static string GetMiscellaneousParams(MiscellaneousAdd miscellaneousToAdd)
         {
-            return "pWoId=" + miscellaneousToAdd.pWoId + "&sRDocName=" + miscellaneousToAdd.sRDocName + "&sRDocScopeId="
+            return "pWoId=" + miscellaneousToAdd.pWoId + "&sRDocName=" + Uri.EscapeDataString(miscellaneousToAdd.sRDocName) + "&sRDocScopeId="
                 + miscellaneousToAdd.sRDocScopeId + "&sRDocCategoryId=" + miscellaneousToAdd.sRDocCategoryId + "&Owner=" + miscellaneousToAdd.Owner
                 + "&languageId=" + miscellaneousToAdd.languageId + "&lastUpdateId=" + miscellaneousToAdd.lastUpdateId
-                + "&lastUpdateDate=" + miscellaneousToAdd.lastUpdateDate.ToString("MM/dd/yyyy HH:mm:ss")
+                + "&lastUpdateDate=" + miscellaneousToAdd.lastUpdateDate.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
                 + "&creatorId=" + miscellaneousToAdd.creatorId + "&groupId=" + miscellaneousToAdd.groupId + "&companyId=" + miscellaneousToAdd.companyId
                 + "&accessGroup=" + miscellaneousToAdd.accessGroup + "&isMiscellaneous=" + miscellaneousToAdd.isMiscellaneous + "&loginId=" + ServiceManager.CurrentUser.UserId;
         }

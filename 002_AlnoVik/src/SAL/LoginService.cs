@@ -73,16 +73,21 @@ namespace AlnoVik.SAL
                     }
                 }
                 // First failure switches to the server address from GetAPIUrl and retries once;
-                // setting ExceptionApi before the retry stops endless recursion.
+                // setting ExceptionApi before the retry stops endless recursion. An empty address
+                // keeps the stored link and skips the retry.
                 if (!ExceptionApi)
                 {
                     if (!(await ValidationServiceManager.IsAPIAlive()))
                     {
                         await RestClient<bool>.SendErrorConnection();
                     }
-                    await EditSetting(await RestClient<string>.GetAPIUrl());
-                    ExceptionApi = true;
-                    return await Login(Mail, Password);
+                    var currentServer = await RestClient<string>.GetAPIUrl();
+                    if (!string.IsNullOrEmpty(currentServer))
+                    {
+                        await EditSetting(currentServer);
+                        ExceptionApi = true;
+                        return await Login(Mail, Password);
+                    }
                 }
 
                 // Second failure: if the server is down, report the connection error and return
@@ -274,8 +279,9 @@ namespace AlnoVik.SAL
 	                        // saved.
 	                        EditSetting(currentServer);
 	                        ExceptionApi = true;
-	                        // Falls back to the async Login and blocks on its result.
-	                        return Login(Mail, Password).Result;
+	                        // Falls back to the async Login and blocks on its result. It runs on the
+	                        // thread pool, so its continuations do not wait for this blocked thread.
+	                        return Task.Run(() => Login(Mail, Password)).Result;
 
 	                    }
 	                    currentServer = RestClient<string>.GetAPIUrl().Result;
@@ -283,7 +289,7 @@ namespace AlnoVik.SAL
 	                    {
 	                        EditSetting(currentServer);
 	                        ExceptionApi = true;
-	                        return Login(Mail, Password).Result;
+	                        return Task.Run(() => Login(Mail, Password)).Result;
 
 	                    }
 	                    RestClient<bool>.SendErrorConnection();
@@ -292,8 +298,9 @@ namespace AlnoVik.SAL
 	                        ErrorMessage = AppResources.AtlasServerConnectionFailed
 	                    };
 	                }
-                    var isAlive = ValidationServiceManager.IsAPIAlive();
-	                // The liveness task is started here and awaited through .Result.
+                    var isAlive = Task.Run(() => ValidationServiceManager.IsAPIAlive());
+	                // The liveness task is started here, on the thread pool, and awaited through
+	                // .Result.
 	                if (isAlive == null || !isAlive.Result)
 	                {
                         RestClient<bool>.SendErrorConnection();
@@ -307,7 +314,7 @@ namespace AlnoVik.SAL
 	            }
 	            catch(Exception)
 	            {
-	                var isAlive = ValidationServiceManager.IsAPIAlive();
+	                var isAlive = Task.Run(() => ValidationServiceManager.IsAPIAlive());
                     if (isAlive == null || !isAlive.Result)
                     {
                         RestClient<bool>.SendErrorConnection();
@@ -322,8 +329,8 @@ namespace AlnoVik.SAL
 	    }
 
 	    /// <summary>
-	    /// Null from LoginSync leaves the stored user unchanged; a non-empty ErrorMessage removes
-	    /// the user.
+	    /// Null from LoginSync, or a failed connection, leaves the stored user unchanged; any other
+	    /// ErrorMessage removes the user.
 	    /// </summary>
 	    public static void RefreshToken(CurrentUserTable currentUser)
 	    {
@@ -338,7 +345,7 @@ namespace AlnoVik.SAL
 	                // Not awaited; the saved token and time are written in the background.
 	                currentUserDatamanagement.editDataAsync(currentUser);
 	            }
-	            else
+	            else if (data.ErrorMessage != AppResources.AtlasServerConnectionFailed)
 	            {
 	                currentUserDatamanagement.deleteDataAsync(currentUser);
 	                // On iOS the invalid-user error is sent on the "CRM" message channel instead

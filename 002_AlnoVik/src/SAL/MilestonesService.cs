@@ -170,8 +170,7 @@ namespace AlnoVik.SAL
         }
 
         /// <summary>
-        /// actual_date and comment go into the query string unencoded, so '&amp;' or '=' in them
-        /// would split the parameters.
+        /// The comment is URL-escaped, so '&amp;' or '=' in it stay part of the comment.
         /// </summary>
         public static async Task<string> ChangeMilestoneData(int subco_sr_wo_milestone_id, string actual_date, string Status_Id, string comment, int PWO_Id)
         {
@@ -184,7 +183,7 @@ namespace AlnoVik.SAL
                 callBackMethod = "/Milestones/ChangeMilestoneData",
                 methodType = "POST",
                 @params = string.Format("login_id={0}&subco_sr_wo_milestone_id={1}&actual_date={2}&status={3}&comment={4}&woId={5}",
-                    CurrentUser.UserId, subco_sr_wo_milestone_id, actual_date, Status_Id, comment , PWO_Id)
+                    CurrentUser.UserId, subco_sr_wo_milestone_id, actual_date, Status_Id, Uri.EscapeDataString(comment ?? "") , PWO_Id)
             };
 
             return await _webData.ReadDataPostAsync(data, CurrentUser.GetToken());

@@ -183,9 +183,8 @@ namespace AlnoVik.SAL
         }
 
         /// <summary>
-        /// action and comment go into the params string unescaped, so an '&amp;' or '=' in the
-        /// comment changes how the server reads the pairs. The default empty comment is sent as
-        /// "comment=".
+        /// The comment is URL-escaped, so an '&amp;' or '=' in it stays part of the comment. The
+        /// default empty comment is sent as "comment=".
         /// </summary>
         public static async Task<string> AcceptRejectWorkOrder(int PWO_Id, string action, string comment="")
         {
@@ -195,7 +194,7 @@ namespace AlnoVik.SAL
            {
                 callBackMethod = "Workorders/AcceptRejectWorkOrder",
                methodType = "POST",
-                @params = string.Format("woId={0}&action={1}&comment={2}&loginId={3}", PWO_Id, action, comment, ServiceManager.CurrentUser.UserId),
+                @params = string.Format("woId={0}&action={1}&comment={2}&loginId={3}", PWO_Id, action, Uri.EscapeDataString(comment), ServiceManager.CurrentUser.UserId),
             };
 
             return await WOClient.ReadDataPostAsync(postData, ServiceManager.CurrentUser.GetToken());

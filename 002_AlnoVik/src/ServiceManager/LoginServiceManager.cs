@@ -110,10 +110,11 @@ namespace AlnoVik.ServiceManager
 
             // A token saved more than 20 minutes ago, or no token at all, gets refreshed before it
             // is returned. For example, a token saved 25 minutes ago is refreshed.
-            if (timePassedMin > 20 || currentUser.Token == null)
+            if (currentUser != null && (timePassedMin > 20 || currentUser.Token == null))
                 LoginServiceManager.RefreshToken(currentUser);
 
-            return currentUser.Token;
+            // With no stored user there is no token.
+            return currentUser?.Token;
         }
     }
 }

@@ -21,8 +21,8 @@ namespace AlnoVik.ServiceManager
             List<DocumentPlaceholderModel> documentsList = await DocumentServiceManager.GetWoDocuments(null, masterMissionId, SiteId, CompanyId, null);
             foreach (var documentItem in documentsList)
             {
-                // A stored record matches on PWO_ID and SR_Document_Id together.
-                if (!docsContext.searchFor(db => db.PWO_ID == documentItem.PWO_ID && db.SR_Document_Id == documentItem.SR_Document_Id).Any())
+                // A stored record matches on the PWO_Id it is stored under and SR_Document_Id.
+                if (!docsContext.searchFor(db => db.PWO_ID == PWO_Id && db.SR_Document_Id == documentItem.SR_Document_Id).Any())
                 {
                     documentItem.Scope_Name = "Site";
                     // Every stored record is tied to the PWO_Id passed in, whatever PWO_ID the
@@ -66,6 +66,14 @@ namespace AlnoVik.ServiceManager
 
 
                             });
+                            if (doucumentDWTable != null)
+                            {
+                                // A row still waiting for its file is linked to the new attachment
+                                // row instead of being repeated.
+                                doucumentDWTable.AttachmentOfflineID = AttachmentOfflineID;
+                                await repositoryDocumentDwonloadTable.editDataAsync(doucumentDWTable);
+                            }
+                            else
                             repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
                             {
                                 SR_Document_Id = documentItem.SR_Document_Id,
@@ -93,8 +101,8 @@ namespace AlnoVik.ServiceManager
             var docsContext = new DocumentPlaceholderRepository();
             foreach (var documentItem in documentsList)
             {
-                // A stored record matches on PWO_ID and SR_Document_Id together.
-                if (!docsContext.searchFor(db => db.PWO_ID == documentItem.PWO_ID && db.SR_Document_Id == documentItem.SR_Document_Id).Any())
+                // A stored record matches on the PWO_Id it is stored under and SR_Document_Id.
+                if (!docsContext.searchFor(db => db.PWO_ID == PWO_Id && db.SR_Document_Id == documentItem.SR_Document_Id).Any())
                 {
                     documentItem.Scope_Name = "Site";
                     documentItem.PWO_ID = PWO_Id;
@@ -134,6 +142,14 @@ namespace AlnoVik.ServiceManager
 
 
                             });
+                            if (doucumentDWTable != null)
+                            {
+                                // A row still waiting for its file is linked to the new attachment
+                                // row instead of being repeated.
+                                doucumentDWTable.AttachmentOfflineID = AttachmentOfflineID;
+                                await repositoryDocumentDwonloadTable.editDataAsync(doucumentDWTable);
+                            }
+                            else
                             repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
                             {
                                 SR_Document_Id = documentItem.SR_Document_Id,

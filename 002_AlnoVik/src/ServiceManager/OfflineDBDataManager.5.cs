@@ -22,9 +22,9 @@ namespace AlnoVik.ServiceManager
             List<DocumentPlaceholderModel> CompanyDocuments = await DocumentServiceManager.GetWoDocuments(null, masterMissionId, null, CompanyId, null);
             foreach (var DocumentItem in CompanyDocuments)
             {
-                // The lookup matches on the PWO_ID the server returned, because this runs before
-                // PWO_ID is replaced with PWO_Id below.
-                if (!documentplaceholderRepo.searchFor(db => db.PWO_ID == DocumentItem.PWO_ID && db.SR_Document_Id == DocumentItem.SR_Document_Id).Any())
+                // The lookup matches on the local PWO_Id that the rows are stored under, not on the
+                // PWO_ID the server returned.
+                if (!documentplaceholderRepo.searchFor(db => db.PWO_ID == PWO_Id && db.SR_Document_Id == DocumentItem.SR_Document_Id).Any())
                 {
                     // Every document saved here is filed under the "Project" scope and tied to the
                     // local work order id.
@@ -71,6 +71,17 @@ namespace AlnoVik.ServiceManager
                                 WO_Ref = WO_Ref
 
                             });
+                            // A row for this document still waiting for its file is pointed at this
+                            // version and attachment row instead of being repeated.
+                            if (DocumentDownloaded != null)
+                            {
+                                DocumentDownloaded.SR_Document_Version_ID = DocumentItem.SR_Document_Version_ID;
+                                DocumentDownloaded.version = DocumentItem.version;
+                                DocumentDownloaded.FileSize = DocumentItem.FileSize;
+                                DocumentDownloaded.AttachmentOfflineID = InsertedId;
+                                await documetnDownloadRepo.editDataAsync(DocumentDownloaded);
+                            }
+                            else
                             documetnDownloadRepo.insertData(new DocumentDwonloadTable()
                             {
                                 SR_Document_Id = DocumentItem.SR_Document_Id,

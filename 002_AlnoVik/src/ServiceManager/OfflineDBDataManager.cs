@@ -162,9 +162,9 @@ namespace AlnoVik.ServiceManager
             {
                 int saveResult = 0;
                 var result = await DeleteWorkOrderMilestones(PWO_Id);
-                // Milestones are written only when the delete reports at least one removed row.
-                // With nothing stored yet for this order, nothing is saved and 0 is returned.
-                if (result > 0)
+                // Milestones are written unless the delete failed (-1); with nothing stored yet for
+                // this order the delete reports 0 and the list is still saved.
+                if (result >= 0)
                     saveResult = DependencyService.Get<IModelRepository<MilestoneModel>>().saveDataList(WOMilestones);
                 
                 return saveResult;
@@ -183,9 +183,8 @@ namespace AlnoVik.ServiceManager
             {
                 int saveResult = 0;
                 var result = await DeleteWorkOrderDocuments(PWO_Id);
-                // As with milestones, documents are gathered only when the delete removed rows for
-                // this order.
-                if (result > 0)
+                // As with milestones, documents are gathered unless the delete failed.
+                if (result >= 0)
                 {
                     var documents = AttachementServices.GetWorkOrderDocuments(PWO_Id);
 
@@ -215,9 +214,9 @@ namespace AlnoVik.ServiceManager
                     if(WODocumentsInfo.Any())
                     {
                         // DeleteDocInfo runs before each batch is saved. The new list is stored
-                        // only when that delete removed at least one row.
+                        // unless that delete failed.
                         var documentsinfoResult = await DeleteDocInfo();
-                        if (documentsinfoResult > 0)
+                        if (documentsinfoResult >= 0)
                             saveResult = await SaveDocumentsInfo(PWO_Id, WODocumentsInfo);
                     
                     }
@@ -238,7 +237,7 @@ namespace AlnoVik.ServiceManager
             {
                 int saveResult = 0;
                 var result = await DeleteSiteWorkOrderDocuments(PWO_Id);
-                if (result > 0)
+                if (result >= 0)
                 {
                     var documents = AttachementServices.GetWorkOrderSiteDocuments(PWO_Id);
 
@@ -259,7 +258,7 @@ namespace AlnoVik.ServiceManager
                     if (WODocumentsInfo.Any())
                     {
                         var documentsinfoResult = await DeleteDocInfo();
-                        if (documentsinfoResult > 0)
+                        if (documentsinfoResult >= 0)
                             saveResult = await SaveDocumentsInfo(PWO_Id, WODocumentsInfo);
 
                     }
@@ -283,7 +282,7 @@ namespace AlnoVik.ServiceManager
                 // share one clear-then-save cycle. The order of the calls decides which rows
                 // remain.
                 var result = await DeleteSiteWorkOrderDocuments(PWO_Id);
-                if (result > 0)
+                if (result >= 0)
                 {
                     var documents = AttachementServices.GetWorkOrderProjectDocuments(masterMissionId, CompanyId, SiteId, PWO_Id);
 
@@ -304,7 +303,7 @@ namespace AlnoVik.ServiceManager
                     if (WODocumentsInfo.Any())
                     {
                         var documentsinfoResult = await DeleteDocInfo();
-                        if (documentsinfoResult > 0)
+                        if (documentsinfoResult >= 0)
                             saveResult = await SaveDocumentsInfo(PWO_Id, WODocumentsInfo);
 
                     }
@@ -413,10 +412,9 @@ namespace AlnoVik.ServiceManager
             {
                 int saveResult = 0;
                 var result = await DeleteWorkOrderContingencies(PWO_Id);
-                // The save count is not kept, so this method returns 0 even after a successful
-                // save.
-                if (result > 0)
-                    await DependencyService.Get<IModelRepository<ContingencyModel>>().saveDataListAsync(WOContingencies);
+                // Saved unless the delete failed; the save count is returned.
+                if (result >= 0)
+                    saveResult = await DependencyService.Get<IModelRepository<ContingencyModel>>().saveDataListAsync(WOContingencies);
 
                 return saveResult;
             }
@@ -446,7 +444,7 @@ namespace AlnoVik.ServiceManager
             {
                 int saveResult = 0;
                 var result = await DeleteWorkOrderItems(PWO_Id);
-                if (result > 0)
+                if (result >= 0)
                 {
 
 
@@ -473,8 +471,8 @@ namespace AlnoVik.ServiceManager
                     }
                 }
 
-                // The item list is saved even when the delete above removed nothing; in that case
-                // no enrichment was done.
+                // The item list is saved even when the delete above failed; in that case no
+                // enrichment was done.
                 SqliteRepository<WOItemModel> wOItemModels = new SqliteRepository<WOItemModel>();
                 saveResult = await wOItemModels.saveDataListAsync(WOItems);
                 return saveResult;
@@ -532,8 +530,8 @@ namespace AlnoVik.ServiceManager
 
         static async Task<int> DeleteWorkOrderMilestones(int PWO_Id)
         {
-            // Removes every local milestone of the order and returns the count, which the save
-            // methods use as their go-ahead.
+            // Removes every local milestone of the order and returns the count, or -1 on failure,
+            // which the save methods check before saving.
             return await DependencyService.Get<IModelRepository<MilestoneModel>>().deleteDataAsync(x => x.PWO_Id == PWO_Id);
         }
 

@@ -32,14 +32,15 @@ namespace AlnoVik.Droid
         /// <summary>
         /// An extra SR_Document_Version_ID selects a single-document download; otherwise PWO_ID
         /// selects a bulk download of every offline attachment for that work order. A zero value
-        /// means the extra was absent.
+        /// means the extra was absent. The work is waited for here, so the service handles one
+        /// intent at a time and stops only when it is done.
         /// </summary>
-        protected override async void OnHandleIntent(Intent intent)
+        protected override void OnHandleIntent(Intent intent)
         {
             int SR_Document_Version_ID = intent.GetIntExtra("SR_Document_Version_ID", 0);
             if (SR_Document_Version_ID != 0)
             {
-                DownloadDocumentObj item = await DocumentServiceManager.DownloadDocument(SR_Document_Version_ID);
+                DownloadDocumentObj item = DocumentServiceManager.DownloadDocument(SR_Document_Version_ID).Result;
                 // The message name carries the version ID so that only the page waiting for this
                 // document receives the result.
                 Xamarin.Forms.MessagingCenter.Send<string, DownloadDocumentObj>("Doc", "DownloadDocument" + SR_Document_Version_ID, item);
@@ -59,7 +60,7 @@ namespace AlnoVik.Droid
                         List<SaveAttachmentOfflineTable> att = attachments.searchFor(db => db.PWO_ID == PWO_ID);
                         foreach (var item in att)
                         {
-                            var tempRes = await DocumentServiceManager.DownloadDocument(item.SR_Document_Version_ID);
+                            var tempRes = DocumentServiceManager.DownloadDocument(item.SR_Document_Version_ID).Result;
                             // Only file names with a dot after the first character are saved. For
                             // "report.v2.pdf" with WO_Ref 77, the name becomes "report_77.v2.pdf",
                             // because the split is at the first dot.
@@ -74,14 +75,18 @@ namespace AlnoVik.Droid
                                         var ext = tempRes.file_name.Substring(tempRes.file_name.IndexOf("."));
                                         temp[0].FilePath = SaveFile(fileName + "_" + item.WO_Ref + ext, tempRes.document_stream);
                                         if (temp[0].FilePath != "failure")
-                                            await docs.editDataAsync(temp[0]);
+                                            docs.editDataAsync(temp[0]).Wait();
+                                        else
+                                            Status = false;
                                     }
                                 }
                             }
                         }
-                        // The attachment rows are removed only after every download succeeded; any
-                        // exception skips this and reports Status false.
-                        await attachments.deleteAllDataAsync(att);
+                        // The attachment rows are removed only after every download succeeded; a file
+                        // that could not be saved, or any exception, skips this and reports Status
+                        // false.
+                        if (Status)
+                            attachments.deleteAllDataAsync(att).Wait();
                     }
                     catch (System.Exception)
                     {
@@ -93,8 +98,7 @@ namespace AlnoVik.Droid
         }
         /// <summary>
         /// Returns the full saved path, or "failure" when the name would escape the ATLAS-DOCs
-        /// folder or the folder cannot be made. An exception while writing still returns the
-        /// intended path.
+        /// folder, the folder cannot be made or the file cannot be written.
         /// </summary>
         public static string SaveFile(string filename, byte[] FileData)
         {
@@ -139,6 +143,7 @@ namespace AlnoVik.Droid
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                path_name = "failure";
             }
 
             return path_name;

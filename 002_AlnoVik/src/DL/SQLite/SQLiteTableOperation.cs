@@ -51,10 +51,10 @@ namespace AlnoVik.DL.SQLite
 
         }
         /// <summary>
-        /// Static, so it is shared by every instance with the same T; instances with different T
-        /// each get their own lock.
+        /// The connection's lock, so instances of every T share it, and an insert on one table
+        /// cannot run between another table's insert and its last_insert_rowid.
         /// </summary>
-        static object locker = new object();
+        static object locker = AtlasOfflineDB.Locker;
         public Task<int> insertDataAsync(T data)
         {
             return Task.Run<int>(() =>

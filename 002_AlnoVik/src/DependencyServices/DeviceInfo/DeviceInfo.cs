@@ -14,7 +14,9 @@ namespace AlnoVik.DependencyServices.DeviceInfo
         {
             try
             {
-                return (ConvertToShortDateTime(Date)).Value.ToString(AppConfiguration.DeviceDateFormat);
+                // A string not in the server format comes back as MinValue and is returned unchanged.
+                var dateTime = ConvertToShortDateTime(Date);
+                return dateTime == DateTime.MinValue ? Date : dateTime.Value.ToString(AppConfiguration.DeviceDateFormat);
             }
             catch (Exception ex)
             {
@@ -36,8 +38,8 @@ namespace AlnoVik.DependencyServices.DeviceInfo
             try
             {
                 // Drops a midnight time part so that a DateTime.ToString value can match the
-                // date-only server format, such as "05/03/2024 12:00:00 AM" giving "05/03/2024 ".
-                Date = Date.Replace("12:00:00 AM", "");
+                // date-only server format, such as "05/03/2024 12:00:00 AM" giving "05/03/2024".
+                Date = Date.Replace("12:00:00 AM", "").Trim();
                 DateTime dateTime;
                 // The result of TryParseExact is ignored; on a failed parse dateTime is
                 // DateTime.MinValue, which is returned as a valid value.

@@ -25,14 +25,14 @@ namespace AlnoVik.MvvM.Models
         public string Service_Code { get; set; }
 
         /// <summary>
-        /// Truncates the stored name itself, not just the returned text, and throws when
+        /// Shows a long name cut to 30 characters; the stored name stays whole. Throws when
         /// Service_Name is null.
         /// </summary>
         public override string ToString()
         {
             if (Service_Name.Length > 30)
             {
-                Service_Name = Service_Name.Substring(0, 30) + "...";
+                return Service_Name.Substring(0, 30) + "...";
             }
             return Service_Name;
         }

@@ -238,7 +238,7 @@ namespace AlnoVik.MvvM.ViewModels
 			set
 			{
 				_DateFailerSelected = value;
-				DateSetLocal = value.Value.ToString("MM/dd/yyyy");
+				DateSetLocal = value?.ToString("MM/dd/yyyy");
 				// _DateFailer keeps the server-format string. The DateFailerSelected getter parses
 				// it again through DeviceInfo instead of returning _DateFailerSelected.
 				_DateFailer = value.HasValue ? value.Value.ToString(AppConfiguration.ServerDateFormat) : "";
@@ -461,14 +461,16 @@ namespace AlnoVik.MvvM.ViewModels
 			{
 				if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
 				{
-					// The continuation runs without a UI scheduler, so these assignments may raise
-					// PropertyChanged off the UI thread. a.Result rethrows any failure of the
-					// read.
-					await ContingencyServiceManager.ReadContingencyFailerProjectServices(PWO_Id).ContinueWith(a =>
-						{
-							PickerDataContangencyFailerProjectServices = a.Result;
-							CheckAvaiblity(Project_Service_Ref, Project_Service_Slip_Name);
-						});
+					// Awaited on the calling thread, so PropertyChanged is raised there; a failed read
+					// leaves the pickers as they were.
+					try
+					{
+						PickerDataContangencyFailerProjectServices = await ContingencyServiceManager.ReadContingencyFailerProjectServices(PWO_Id);
+						CheckAvaiblity(Project_Service_Ref, Project_Service_Slip_Name);
+					}
+					catch (Exception)
+					{
+					}
 				}
 				else
 				{
@@ -480,7 +482,7 @@ namespace AlnoVik.MvvM.ViewModels
 				asncContingencyFailerProjectServicesOffline(PWO_Id, Project_Service_Ref, Project_Service_Slip_Name);
 			}
 			// On the offline path everything above runs synchronously. On the online path this
-			// line runs only after the continuation finishes.
+			// line runs only after the read finishes.
 			App.HideLoading();
 		}
 

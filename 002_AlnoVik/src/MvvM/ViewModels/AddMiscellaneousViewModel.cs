@@ -139,6 +139,7 @@ namespace AlnoVik.MvvM.ViewModels
             {
                 _selectedCategory = value;
                 RaisePropertyChanged(() => selectedCategory);
+                RaisePropertyChanged(() => IsVisible);
             }
         }
       
@@ -175,15 +176,15 @@ namespace AlnoVik.MvvM.ViewModels
         }
         /// <summary>
         /// Enables the add action only when the name is non-blank, no longer than 50 characters,
-        /// and an owner is chosen. DocumentName and SelectedOwner raise this property on change so
-        /// the binding re-evaluates.
+        /// and an owner and a category are chosen. DocumentName, SelectedOwner and
+        /// selectedCategory raise this property on change so the binding re-evaluates.
         /// </summary>
         public bool IsVisible
         {
             get
             {
                 return !String.IsNullOrWhiteSpace(DocumentName) &&
-                   SelectedOwner != null &&
+                   SelectedOwner != null && selectedCategory != null &&
                    DocumentName.Length <= 50;
             }
         }
@@ -228,7 +229,7 @@ namespace AlnoVik.MvvM.ViewModels
         #endregion
         /// <summary>
         /// Loads picker data from the server for the user's country. Only the first two rows are
-        /// read, each giving one type and one category. Owners and languages are fixed lists set
+        /// read (one when there is only one), each giving one type and one category. Owners and languages are fixed lists set
         /// even when the server returns nothing.
         /// </summary>
         async void GetMiscellanousAsync()
@@ -237,15 +238,9 @@ namespace AlnoVik.MvvM.ViewModels
 
             if (result != null && result.Count > 0)
             {
-                Types = new List<PickerDictionary>{
-                    new PickerDictionary{ID=result[0].SR_Doc_Type_Id,Name=result[0].SR_Doc_Type_Name},
-                    new PickerDictionary{ID=result[1].SR_Doc_Type_Id,Name=result[1].SR_Doc_Type_Name},
-                };
+                Types = result.Take(2).Select(r => new PickerDictionary{ID=r.SR_Doc_Type_Id,Name=r.SR_Doc_Type_Name}).ToList();
 
-                Categories = new List<PickerDictionary>{
-                    new PickerDictionary{ID=result[0].SR_Doc_Category_Id,Name=result[0].SR_Doc_Category_Name},
-                    new PickerDictionary{ID=result[1].SR_Doc_Category_Id,Name=result[1].SR_Doc_Category_Name},
-                };
+                Categories = result.Take(2).Select(r => new PickerDictionary{ID=r.SR_Doc_Category_Id,Name=r.SR_Doc_Category_Name}).ToList();
 
             }
             // These IDs are what gets stored as Owner and languageId. When nothing is selected,
@@ -275,15 +270,9 @@ namespace AlnoVik.MvvM.ViewModels
 
             if (result != null && result.Count > 0)
             {
-                Types = new List<PickerDictionary>{
-                    new PickerDictionary{ID=int.Parse(result[0].SR_Doc_Type_Id),Name=result[0].SR_Doc_Type_Name},
-                    new PickerDictionary{ID=int.Parse(result[1].SR_Doc_Type_Id),Name=result[1].SR_Doc_Type_Name},
-                };
+                Types = result.Take(2).Select(r => new PickerDictionary{ID=int.Parse(r.SR_Doc_Type_Id),Name=r.SR_Doc_Type_Name}).ToList();
 
-                Categories = new List<PickerDictionary>{
-                    new PickerDictionary{ID=int.Parse(result[0].SR_Doc_Category_Id),Name=result[0].SR_Doc_Category_Name},
-                    new PickerDictionary{ID=int.Parse(result[1].SR_Doc_Category_Id),Name=result[1].SR_Doc_Category_Name},
-                };
+                Categories = result.Take(2).Select(r => new PickerDictionary{ID=int.Parse(r.SR_Doc_Category_Id),Name=r.SR_Doc_Category_Name}).ToList();
 
             }
             Owners = new List<PickerDictionary>{
@@ -346,11 +335,8 @@ namespace AlnoVik.MvvM.ViewModels
                     App.HideLoading();
                     // The name is cleared only after the alert is dismissed. Clearing it also
                     // disables the add action again through IsVisible.
-                    await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.DocumentAddedSuccessfully, AppResources.OK)
-                                 .ContinueWith(s =>
-                                 {
-                            DocumentName = string.Empty;
-                                 });
+                    await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.DocumentAddedSuccessfully, AppResources.OK);
+                    DocumentName = string.Empty;
                     await Navigation.PopAsync();
                 }
                 else if (addResult == -1)

@@ -101,6 +101,9 @@ namespace AlnoVik.MvvM.ViewModels
             }
             catch(Exception ex)
             {
+                EmptyDataValue = AppResources.NoDataExists;
+                IsVisibleEmptyData = true;
+                IsVisibleContingency = false;
                 App.HideLoading();
             }
         }

@@ -126,8 +126,8 @@ namespace AlnoVik.MvvM.ViewModels
             {
                 var documentScopeRepo = new DocumentScopeRepository();
                 // Offline, the first local scope row with this work order and scope "Wo" supplies
-                // the count as a string.
-                totalWoDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == pwoId && x.Scope == "Wo").FirstOrDefault().Count;
+                // the count as a string; with no such row the label shows "0".
+                totalWoDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == pwoId && x.Scope == "Wo").FirstOrDefault()?.Count ?? "0";
             }
             // No separator is added between prefix and count. For example, a prefix P and a count
             // "3" give P immediately followed by "3".
@@ -152,7 +152,7 @@ namespace AlnoVik.MvvM.ViewModels
                 var documentScopeRepo = new DocumentScopeRepository();
                 // Filters on the stored _pwoId field, because the pwoId argument is null for this
                 // scope.
-                totalSiteDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == _pwoId && x.Scope == "Site").FirstOrDefault().Count;
+                totalSiteDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == _pwoId && x.Scope == "Site").FirstOrDefault()?.Count ?? "0";
             }
             SitDocumentCount = string.Format("{0}{1}", Resx.AppResources.DocTypes_Site, totalSiteDocumentToShow);
         }
@@ -163,7 +163,7 @@ namespace AlnoVik.MvvM.ViewModels
             {
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    totalProjectDocumentToShow = await DocumentServiceManager.ReadSiteDocumentsCount(pwoId, masterMissionId, siteId, companyId,companyContactId);
+                    totalProjectDocumentToShow = await DocumentServiceManager.ReadProjectDocumentsCount(pwoId, masterMissionId, siteId, companyId,companyContactId);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace AlnoVik.MvvM.ViewModels
             else
             {
                 var documentScopeRepo = new DocumentScopeRepository();
-                totalProjectDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == _pwoId && x.Scope == "Project").FirstOrDefault().Count;
+                totalProjectDocumentToShow = documentScopeRepo.searchFor(x => x.PWO_ID == _pwoId && x.Scope == "Project").FirstOrDefault()?.Count ?? "0";
             }
             ProjectDocumentCount = string.Format("{0}{1}", Resx.AppResources.DocTypes_Project, totalProjectDocumentToShow);
             // The overlay is hidden only once this method reaches this line. If it stops earlier,

@@ -73,7 +73,7 @@ namespace AlnoVik.MvvM.ViewModels
             }
             catch (Exception)
             {
-                throw;
+                App.HideLoading();
             }
         }
        

@@ -91,7 +91,7 @@ namespace AlnoVik.MvvM.ViewModels
             }
             catch (Exception)
             {
-                throw;
+                App.HideLoading();
             }
         }
 

@@ -83,12 +83,9 @@ namespace AlnoVik.MvvM.ViewModels
 
             App.HideLoading();
 
-            // The reload runs in a continuation after the alert closes, on whatever thread that
-            // continuation gets.
-            await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Success, AppResources.OK).ContinueWith(s =>
-            {
-                GetMailNotificationsAsync();
-            });
+            // The reload runs after the alert closes, on the same thread.
+            await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Success, AppResources.OK);
+            GetMailNotificationsAsync();
         }
 
         public bool HasChanges

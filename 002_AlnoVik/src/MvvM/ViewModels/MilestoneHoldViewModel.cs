@@ -72,6 +72,7 @@ namespace AlnoVik.MvvM.ViewModels
             }
             catch (Exception ex)
             {
+                EmptyValues = true;
                 App.HideLoading();
             }
         }

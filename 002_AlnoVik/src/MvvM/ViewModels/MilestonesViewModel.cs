@@ -128,7 +128,7 @@ namespace AlnoVik.MvvM.ViewModels
 
                 // The snapshot is built in the same order and with the same count as Milestones.
                 // ReadChangesList depends on that because it pairs items by index.
-                foreach(MilestoneModel ms in Milestones)
+                foreach(MilestoneModel ms in Milestones ?? new List<MilestoneModel>())
                 {
                     OldMilestones.Add(new MilestoneModel
                     {
@@ -271,9 +271,13 @@ namespace AlnoVik.MvvM.ViewModels
                     {
                         App.HideLoading();
                         await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.MilestonesSubmitted, AppResources.OK);
-                        // After a successful submit, the list is re-read from the server, but
-                        // OldMilestones is not rebuilt here.
-                        Milestones = await MilestonesServiceManager.ReadWorkOrderMilestones(CurrentPWO_Id);
+                        // After a successful submit, the list and its snapshot are re-read.
+                        fetchData(CurrentPWO_Id);
+                    }
+                    else
+                    {
+                        App.HideLoading();
+                        await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, response, AppResources.OK);
                     }
                 }
                 else if (!Is_Online_Mode)
@@ -298,8 +302,8 @@ namespace AlnoVik.MvvM.ViewModels
                 if (Is_Online_Mode && IsConnectedToInternet)
                 {
                     string response = await MilestonesServiceManager.AckAllMilestones(CurrentPWO_Id);
-                    // The same reply handling as submit. A reply containing neither phrase hides
-                    // nothing and shows nothing, so the loading indicator stays up.
+                    // The same reply handling as submit. A reply containing neither phrase is shown
+                    // as it is.
                     if (response.ToLower().Contains("not assigned"))
                     {
                         await OfflineDBDataManager.DeleteWorkOrderFromOffline(CurrentPWO_Id, (int)ePWOTables.Milestones);
@@ -310,7 +314,12 @@ namespace AlnoVik.MvvM.ViewModels
                     {
                         App.HideLoading();
                         await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.MilestonesAcknowledged, AppResources.OK);
-                        Milestones = await MilestonesServiceManager.ReadWorkOrderMilestones(CurrentPWO_Id);
+                        fetchData(CurrentPWO_Id);
+                    }
+                    else
+                    {
+                        App.HideLoading();
+                        await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, response, AppResources.OK);
                     }
                 }
                 else if (!Is_Online_Mode)
@@ -454,26 +463,27 @@ namespace AlnoVik.MvvM.ViewModels
                             if (item.Actual_Date_DT != null)
                                 actual_date = item.Actual_Date_DT.Value.ToString(AppConfiguration.ServerDateFormat, System.Globalization.CultureInfo.InvariantCulture);
 
-                            // NewValue holds the server-formatted date, or an empty string when no
-                            // date was picked.
+                            // NewValue holds the server-formatted date, or for a status change the
+                            // comment.
                             await MilestoneOfflineRep.insertDataAsync(new MilestonesOfflineTable
                             {
                                 PWO_Id = CurrentPWO_Id,
                                 Action = action,
                                 CurrentStatus = current_status,
-                                NewValue = actual_date,
+                                NewValue = action == "Status" ? item.Comment : actual_date,
                                 Subco_WO_Milestone_Id = item.Subco_SR_WO_Milestone_Id
                             });
 
                             // The local copy is updated so the reload below shows the edit while
                             // offline. Its status is set from current_status, which is "Done" or
-                            // the edited status, and the comment is not stored.
+                            // the edited status, and the comment is stored with it.
                             MilestoneModel updatedMilestone = MilestoneRepository.searchFor(ms => ms.Subco_SR_WO_Milestone_Id == item.Subco_SR_WO_Milestone_Id).FirstOrDefault();
 
                             if (updatedMilestone != null)
                             {
                                 updatedMilestone.Status = current_status;
                                 updatedMilestone.Actual_Date = item.Actual_Date;
+                                updatedMilestone.Comment = item.Comment;
 
                                 await MilestoneRepository.editDataAsync(updatedMilestone);
                             }
@@ -496,6 +506,8 @@ namespace AlnoVik.MvvM.ViewModels
             catch (Exception ex)
             {
                 App.HideLoading();
+                EnableAllActions = true;
+                await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.AtlasServerConnectionFailed, AppResources.OK);
             }
         }
 

@@ -7,6 +7,7 @@ using AlnoVik.ServiceManager;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -178,7 +179,7 @@ namespace AlnoVik.MvvM.ViewModels
         {
             get
             {
-                return new Command(() =>
+                return new Command(async () =>
                 {
 
                     //validate if values are valid
@@ -187,13 +188,12 @@ namespace AlnoVik.MvvM.ViewModels
                         return;
                     }
 
-                    // Not awaited: the success alert and HasChanges refresh run before the
-                    // repository write has finished, so HasChanges still compares against the old
-                    // AppSetting values.
-                    SaveSettingAsync();
+                    // Awaited, so the success alert and HasChanges refresh come after the
+                    // repository write, and HasChanges compares against the new AppSetting values.
+                    await SaveSettingAsync();
 
 
-                    Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Setting_SuccessSave, AppResources.OK);
+                    await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Setting_SuccessSave, AppResources.OK);
                     //Notify detectChanges
                     RaisePropertyChanged(() => HasChanges);
                 });
@@ -204,7 +204,7 @@ namespace AlnoVik.MvvM.ViewModels
         /// Updates the first stored ProfileSetting row; DataStorage is only written where the
         /// option is displayed (Android).
         /// </summary>
-        async private void SaveSettingAsync()
+        async private Task SaveSettingAsync()
         {
             ProfileSettingRepository _repo = new ProfileSettingRepository();
             ProfileSetting _setting = _repo.GetFirstOrDefault();

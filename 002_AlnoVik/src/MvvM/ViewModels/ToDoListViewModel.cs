@@ -80,7 +80,7 @@ namespace AlnoVik.MvvM.ViewModels
         private async void populateToDoList()
         {            
             // One service call is made per key, one after another, so the list order follows this
-            // order and a failure on any key stops the rest and leaves IsRunning true.
+            // order; a key whose read fails is left out and the rest are still read.
             List<string> Query_Keys = new List<string> { "waiting_acceptance",
                                     "Milestone_Updated_New", "Milestone_update_required_New",
                                     "Waiting_for_Milestone_validation_New",
@@ -96,9 +96,15 @@ namespace AlnoVik.MvvM.ViewModels
             IsRunning = true;
             foreach (var key in Query_Keys)
             {
-                var record = await ToDoListServiceManager.ReadAllToDoList(key);
-                record.MyToDoList = AlnoVik.Resx.AppResources.ResourceManager.GetString("ToDo_" + record.query);
-                _ToDoListInfo.Add(record);
+                try
+                {
+                    var record = await ToDoListServiceManager.ReadAllToDoList(key);
+                    record.MyToDoList = AlnoVik.Resx.AppResources.ResourceManager.GetString("ToDo_" + record.query);
+                    _ToDoListInfo.Add(record);
+                }
+                catch (Exception)
+                {
+                }
             }
             IsRunning = false;
 

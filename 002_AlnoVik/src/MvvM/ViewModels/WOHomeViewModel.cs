@@ -309,6 +309,8 @@ namespace AlnoVik.MvvM.ViewModels
             catch (Exception ex)
             {
                 App.HideLoading();
+                EnableSaveWO = true;
+                await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.ATLASException, AppResources.OK);
                 return false;
             }
 
@@ -322,9 +324,9 @@ namespace AlnoVik.MvvM.ViewModels
             }
         }
         /// <summary>
-        /// Re-downloads the local copy by deleting it and saving it again. The result of the save
-        /// is ignored, and the success message is shown either way. Returns true on every path,
-        /// including after an exception.
+        /// Re-downloads the local copy by deleting it and saving it again. A failed save is handled
+        /// as in the first save: the order goes back online and the error is shown. Returns false
+        /// after an exception.
         /// </summary>
         public async Task<bool> RefreshWOInfoAction()
         {
@@ -339,19 +341,28 @@ namespace AlnoVik.MvvM.ViewModels
                     // The delete runs before the new save, so if the save fails the order is left
                     // with no local copy.
                     await OfflineDBDataManager.DeleteWorkOrderFromOffline(CurrentWorkOrder.PWO_Id, false);
+                    var res = 0;
                     if (answer.ToString().ToLower() == "true")
                     {
-                        var res = await OfflineDBDataManager.SaveWorkOrderOffline(CurrentWorkOrder, true);
+                        res = await OfflineDBDataManager.SaveWorkOrderOffline(CurrentWorkOrder, true);
                     }
                     else
                     {
-                        var res = await OfflineDBDataManager.SaveWorkOrderOffline(CurrentWorkOrder, false);
+                        res = await OfflineDBDataManager.SaveWorkOrderOffline(CurrentWorkOrder, false);
                     }
 
                     App.HideLoading();
+                    EnableSaveWO = true;
+                    if (res != 1)
+                    {
+                        await OfflineDBDataManager.DeleteWorkOrderFromOffline(CurrentWorkOrder.PWO_Id, 0);
+                        SaveText = AppResources.SaveWOOffline;
+                        DisplayRefreshWOInfo = false;
+                        await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.ATLASException, AppResources.OK);
+                        return false;
+                    }
                     await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, string.Format(AppResources.WOSavedToOffline, CurrentWorkOrder.WO_Ref), AppResources.OK);
                     SaveText = AppResources.DeleteFromOffline;
-                    EnableSaveWO = true;
                 }
                 else
                 {
@@ -363,7 +374,9 @@ namespace AlnoVik.MvvM.ViewModels
             catch (Exception ex)
             {
                 App.HideLoading();
-                return true;
+                EnableSaveWO = true;
+                await App.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.ATLASException, AppResources.OK);
+                return false;
             }
         }
 
@@ -436,10 +449,9 @@ namespace AlnoVik.MvvM.ViewModels
                     else
                     {
                         SiteInfoRepository siteInfoRepository = new SiteInfoRepository();
-                        // int.Parse throws when Site_A_ID is null or not numeric. The method is
-                        // async void, so that exception is not caught here and the tap lock is not
-                        // released.
-                        var siteA = int.Parse(_CurrentWorkOrder.Site_A_ID);
+                        // A Site_A_ID that is empty or not numeric finds no site and gets the
+                        // no-data alert.
+                        int.TryParse(_CurrentWorkOrder.Site_A_ID, out var siteA);
                         var availableOfflineData = siteInfoRepository.searchFor(st => st.Site_ID == siteA).Any();
                         if (availableOfflineData == true)
                         {

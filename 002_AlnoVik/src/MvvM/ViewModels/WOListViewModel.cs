@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AlnoVik.ServiceManager;
 using AlnoVik.MvvM.Models;
 using AlnoVik.Resx;
@@ -111,6 +112,7 @@ namespace AlnoVik.MvvM.ViewModels
             // EntityViewModelPropertyChanged subscribed.
             _workOrders = new ObservableCollection<WorkOrderModel>();
             _workOrders.CollectionChanged += ContentCollectionChanged;
+            RaisePropertyChanged(() => WorkOrders);
             try
             {
                 
@@ -127,12 +129,12 @@ namespace AlnoVik.MvvM.ViewModels
                         // Local rows whose PWO_Id the server no longer returns are deleted first;
                         // only the unfiltered list tells which orders are no longer assigned.
                         if (string.IsNullOrEmpty(CurrentFilterAction))
-                            DeleteWONotAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
+                            await DeleteWONotAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
                         
                         // Re-read after the deletions so the insert/update step matches only
                         // against rows that are still stored.
                         alreadyExistsOfflineWos = _WorkOrderRepository.GetAll();
-                        InsertWOAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
+                        await InsertWOAssign(alreadyExistsOfflineWos, WorkOrdersAPI);
                         
                     }
                 }
@@ -193,7 +195,7 @@ namespace AlnoVik.MvvM.ViewModels
         /// Removes stored work orders whose PWO_Id is missing from the server list. An empty server
         /// list removes every stored row.
         /// </summary>
-        public async void DeleteWONotAssign(List<WorkOrderModel> alreadyExistsOfflineWos, List<WorkOrderModel> WorkOrdersAPI)
+        public async Task DeleteWONotAssign(List<WorkOrderModel> alreadyExistsOfflineWos, List<WorkOrderModel> WorkOrdersAPI)
         {
             foreach (var Wo in alreadyExistsOfflineWos)
             {
@@ -208,7 +210,7 @@ namespace AlnoVik.MvvM.ViewModels
         /// Stores each server work order (update if its PWO_Id is stored, insert if not), colours
         /// it by status and adds it to the list.
         /// </summary>
-        public async void InsertWOAssign(List<WorkOrderModel> alreadyExistsOfflineWos, List<WorkOrderModel> WorkOrdersAPI)
+        public async Task InsertWOAssign(List<WorkOrderModel> alreadyExistsOfflineWos, List<WorkOrderModel> WorkOrdersAPI)
         {
             foreach (WorkOrderModel workOrder in WorkOrdersAPI)
             {

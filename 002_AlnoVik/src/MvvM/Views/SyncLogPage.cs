@@ -29,14 +29,14 @@ namespace AlnoVik.MvvM.Views
 
 			IsOpened = true;
 
-			// Handlers are attached on appearing and detached on disappearing so repeated visits
-			// do not stack duplicate handlers.
+			// Handlers and the message below are attached on appearing and detached on
+			// disappearing so repeated visits do not stack duplicates.
 			syncLogsList.Refreshing += syncLogsList_Refreshing;
 			syncLogsList.ItemSelected += syncLogsList_ItemSelected;
 
 			// Another sender posting "Refresh" on this message rebuilds the view model; other sync
 			// messages are ignored.
-			MessagingCenter.Subscribe<string, SyncResult>("Looger", "SyncLogPage",
+			MessagingCenter.Subscribe<string, SyncResult>(this, "SyncLogPage",
 			(sender, result) =>
 			{
 				if (result.SyncMessage == "Refresh")
@@ -55,6 +55,7 @@ namespace AlnoVik.MvvM.Views
 
 			syncLogsList.Refreshing -= syncLogsList_Refreshing;
 			syncLogsList.ItemSelected -= syncLogsList_ItemSelected;
+			MessagingCenter.Unsubscribe<string, SyncResult>(this, "SyncLogPage");
 		}
 
 		public void syncLogsList_Refreshing(object sender, EventArgs e)

@@ -40,10 +40,13 @@ namespace AlnoVik.MvvM.Views
             {
                 var todo = sender as ListView;
 
-                // Setting SelectedItem to null below raises this event again with no item, and
-                // this return ignores it.
+                // Setting SelectedItem to null below raises this event again while the lock is held.
+                // A selection cleared elsewhere gets here with no item and frees the lock.
                 if (todo.SelectedItem == null)
+                {
+                    this.ReleaseTapLock();
                     return;
+                }
 
                 var selectedToDo = e.SelectedItem as ToDoList;
                 // An Action of "0" marks an entry that opens no list, so the lock is released and

@@ -28,7 +28,8 @@ namespace AlnoVik.MvvM.Views
             swtReadOnline.Toggled += swtReadOnline_Toggled;
             // Going offline forces the switch on; the toggled handler then runs as an offline-mode
             // request.
-            MessagingCenter.Subscribe<string, bool>("WOHome", "ConnectionStatus",
+            // Subscribed as the page itself, so the subscription ends when the page is collected.
+            MessagingCenter.Subscribe<string, bool>(this, "ConnectionStatus",
               (sender, connectedToInternet) =>
               {
                   if (!connectedToInternet)

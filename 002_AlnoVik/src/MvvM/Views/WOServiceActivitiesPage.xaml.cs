@@ -170,8 +170,9 @@ namespace AlnoVik.MvvM.Views
             }
             catch (Exception)
             {
-                // Failures are swallowed; only the loader is cleared.
+                // The loader is cleared and the failure shown; the activity stays unacknowledged.
                 App.HideLoading();
+                await this.DisplayAlert(AppResources.ATLASMessage, AppResources.AtlasServerConnectionFailed, AppResources.OK);
             }
         }
 

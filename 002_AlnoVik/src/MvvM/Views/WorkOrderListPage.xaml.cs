@@ -117,10 +117,11 @@ namespace AlnoVik.MvvM.Views
 
 		public async void btnOrderBy_Tapped(object sender, EventArgs e)
 		{
-			// When the sheet is dismissed, DisplayActionSheet returns the Cancel text.
-			// CurrentSortBy then holds that text, no branch below matches, and the list keeps its
-			// order.
-			CurrentSortBy = await DisplayActionSheet(Resx.AppResources.Sort_By + "( " + CurrentSortBy + " )", Resx.AppResources.Cancel, null, Resx.AppResources.Start_Date_Asc, Resx.AppResources.Start_Date_Desc, Resx.AppResources.Assigned_Date_Asc, Resx.AppResources.Assigned_Date_Desc);
+			// When the sheet is dismissed, DisplayActionSheet returns the Cancel text or null;
+			// CurrentSortBy then keeps the sort chosen before.
+			var sortBy = await DisplayActionSheet(Resx.AppResources.Sort_By + "( " + CurrentSortBy + " )", Resx.AppResources.Cancel, null, Resx.AppResources.Start_Date_Asc, Resx.AppResources.Start_Date_Desc, Resx.AppResources.Assigned_Date_Asc, Resx.AppResources.Assigned_Date_Desc);
+			if (sortBy != null && sortBy != Resx.AppResources.Cancel)
+				CurrentSortBy = sortBy;
 
             // ascending
             if (CurrentSortBy == Resx.AppResources.Start_Date_Asc )
@@ -234,6 +235,7 @@ namespace AlnoVik.MvvM.Views
 			catch (Exception)
 			{
 				App.HideLoading();
+				await DisplayAlert(Resx.AppResources.ATLASMessage, Resx.AppResources.AtlasServerConnectionFailed, Resx.AppResources.OK);
 			}
 		}
 

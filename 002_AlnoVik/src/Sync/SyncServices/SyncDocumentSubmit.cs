@@ -51,7 +51,9 @@ namespace AlnoVik.Sync.SyncServices
                 foreach (DocumentSubmit_Table item in data)
                 {
                     DocumentPlaceholderModel doc = documentplaceholderRepo.searchFor(db => db.Id == item.DocumentPlaceholderModel_Id).FirstOrDefault();
-                    item.SR_Document_Version_ID = doc.SR_Document_Version_ID;
+                    // Without its placeholder the item is sent with the version id it was queued with.
+                    if (doc != null)
+                        item.SR_Document_Version_ID = doc.SR_Document_Version_ID;
 
 
                     var flag = await DocumentServiceManager.SubmitDocument(item.SR_Document_Version_ID, item.PWO_ID);
@@ -68,8 +70,11 @@ namespace AlnoVik.Sync.SyncServices
                     // the catch below logs one general error and skips the remaining items.
                     if (int.Parse(flag.ToString()) > 0)
                     {
-                        doc.SR_Document_Approval_Status_Id = 2; // submit
-                        await documentplaceholderRepo.editDataAsync(doc);
+                        if (doc != null)
+                        {
+                            doc.SR_Document_Approval_Status_Id = 2; // submit
+                            await documentplaceholderRepo.editDataAsync(doc);
+                        }
                         // The queue entry is deleted only after the placeholder is saved as
                         // submitted, so a failure in between leaves the item queued for the next
                         // sync.

@@ -77,6 +77,7 @@ namespace AlnoVik.Sync.SyncServices
                     else if (item.Action == "Status")
                     {
                         StatusVal = item.CurrentStatus;
+                        CommentVal = item.NewValue;
                     }
                     else if (item.Action == "Comment")
                     {

@@ -34,7 +34,9 @@ namespace AlnoVik.UI.Controls
 
 			this.Children.Add(lbl);
 
-			MessagingCenter.Subscribe<string, bool>("me", "ConnectionStatus", 
+			// Each control subscribes as itself, and the handlers reach only its own fields, so
+			// the subscriptions end when the control is collected with its page.
+			MessagingCenter.Subscribe<string, bool>(this, "ConnectionStatus", 
 					(sender, isConnected) => {
 						isConnectedToInternet = isConnected;
 						if(isConnected)
@@ -51,14 +53,14 @@ namespace AlnoVik.UI.Controls
 
 			// Replaces the text with the given message in orange, but leaves isConnectedToInternet
 			// unchanged.
-			MessagingCenter.Subscribe<string, string>("me", "ConnectionStatusText",
+			MessagingCenter.Subscribe<string, string>(this, "ConnectionStatusText",
 				(sender, message) =>
 				{
 					lbl.Text = message;
 					lbl.TextColor = Color.FromHex("#E69434");
 				});
 
-			MessagingCenter.Subscribe<string, SyncResult>("Footer", "SyncLog",
+			MessagingCenter.Subscribe<string, SyncResult>(this, "SyncLog",
 				(sender, result) =>
 				{
 					var c = "";

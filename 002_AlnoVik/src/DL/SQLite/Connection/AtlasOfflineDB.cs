@@ -14,6 +14,8 @@ namespace AlnoVik.DL.SQLite.Connection
     {
         private static global::SQLite.SQLiteConnection database;
         private static AtlasOfflineDB _object;
+        /// <summary>The one lock for every write on the shared connection, whatever the table.</summary>
+        public static readonly object Locker = new object();
         public static AtlasOfflineDB getInstance()
         {
             if (_object == null)

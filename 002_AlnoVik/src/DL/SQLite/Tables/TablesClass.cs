@@ -48,9 +48,9 @@ namespace AlnoVik.DL.SQLite.Tables
     public class DocumentPlaceholderTable
     {
         /// <summary>
-        /// Marked AutoIncrement, so inserting a zero id lets SQLite assign the id instead.
+        /// The server's document id, kept as given on insert.
         /// </summary>
-        [PrimaryKey, AutoIncrement]
+        [PrimaryKey]
         public int SrDocumentId { get; set; }
         public int SR_Document_Version_ID { get; set; }
         public int UserId { get; set; }
