@@ -60,9 +60,9 @@ namespace AlnoVik.ServiceManager
             foreach (var task in WOItems)
             {
 
-                // The check is on PWO_Id alone, so once any item exists for this order every
-                // remaining item in the list is skipped, not just duplicates.
-                if (WorkOrderItemsRepo.searchFor(db => db.PWO_Id == PWO_Id).Any())
+                // An item already stored for this order under the same part number is skipped, so
+                // rerunning the sync adds no duplicate rows.
+                if (WorkOrderItemsRepo.searchFor(db => db.PWO_Id == PWO_Id && db.Sup_PN == task.Sup_PN).Any())
                     continue;
 
                 task.PWO_Id = PWO_Id;
