@@ -235,11 +235,7 @@ namespace AlnoVik.Tests
         [Fact]
         public async Task AFailedVersionCheckShowsTheErrorPagesAndQueuesTheException()
         {
-            var server = await ApiServerHost.StartAsync();
-            Phone phone;
-            await using (server)
-                phone = Phone.SignedIn(server.Url);
-            using (phone)
+            using (var phone = await Phone.SignedInThenServerStopped())
             {
                 Open(phone, "About");
                 phone.Tap("Check version");

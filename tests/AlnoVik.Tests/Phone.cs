@@ -7,6 +7,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using AlnoVik.ApiServer;
 using SQLite;
 
 namespace AlnoVik.Tests
@@ -64,6 +66,15 @@ namespace AlnoVik.Tests
             phone.Type("Password", "Passw0rd!");
             phone.Tap("button \"LOGIN\"");
             phone.WaitFor("(WorkOrderListPage)");
+            return phone;
+        }
+
+        /// <summary>A signed-in phone whose server stopped once <paramref name="loaded"/> showed.</summary>
+        public static async Task<Phone> SignedInThenServerStopped(string loaded = "(WorkOrderListPage)")
+        {
+            await using var server = await ApiServerHost.StartAsync();
+            var phone = SignedIn(server.Url);
+            phone.WaitFor(loaded);
             return phone;
         }
 

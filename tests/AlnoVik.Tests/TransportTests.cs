@@ -29,11 +29,7 @@ namespace AlnoVik.Tests
         [Fact]
         public async Task AnUnreachableServerIsShownAsNotConnectedAndRefusesTheLogin()
         {
-            var server = await ApiServerHost.StartAsync();
-            Phone phone;
-            await using (server)
-                phone = Phone.SignedIn(server.Url);
-            using (phone)
+            using (var phone = await Phone.SignedInThenServerStopped())
             {
                 // The token is due for renewal: a renewal that cannot reach the server keeps the user.
                 using (var db = new SQLiteConnection(Path.Combine(phone.Home, ".alnovik", "files", "AlnoVik.db3")))

@@ -96,14 +96,7 @@ namespace AlnoVik.Tests
         [Fact]
         public async Task AnAcceptThatCannotReachTheServerSaysSo()
         {
-            var server = await ApiServerHost.StartAsync();
-            Phone phone;
-            await using (server)
-            {
-                phone = Phone.SignedIn(server.Url);
-                phone.WaitFor("accept.png");
-            }
-            using (phone)
+            using (var phone = await Phone.SignedInThenServerStopped("accept.png"))
             {
                 phone.Tap("accept.png");
                 phone.Answer("OK");

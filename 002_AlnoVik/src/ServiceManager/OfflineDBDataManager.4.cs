@@ -74,15 +74,17 @@ namespace AlnoVik.ServiceManager
                                 await repositoryDocumentDwonloadTable.editDataAsync(doucumentDWTable);
                             }
                             else
-                            repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
                             {
-                                SR_Document_Id = documentItem.SR_Document_Id,
-                                SR_Document_Version_ID = documentItem.SR_Document_Version_ID,
-                                version = documentItem.version,
-                                FileSize = documentItem.FileSize,
-                                Document_Name = documentItem.Document_Name,
-                                AttachmentOfflineID = AttachmentOfflineID
-                            });
+                                repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
+                                {
+                                    SR_Document_Id = documentItem.SR_Document_Id,
+                                    SR_Document_Version_ID = documentItem.SR_Document_Version_ID,
+                                    version = documentItem.version,
+                                    FileSize = documentItem.FileSize,
+                                    Document_Name = documentItem.Document_Name,
+                                    AttachmentOfflineID = AttachmentOfflineID
+                                });
+                            }
                         }
 
                     }
@@ -150,15 +152,17 @@ namespace AlnoVik.ServiceManager
                                 await repositoryDocumentDwonloadTable.editDataAsync(doucumentDWTable);
                             }
                             else
-                            repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
                             {
-                                SR_Document_Id = documentItem.SR_Document_Id,
-                                SR_Document_Version_ID = documentItem.SR_Document_Version_ID,
-                                version = documentItem.version,
-                                FileSize = documentItem.FileSize,
-                                Document_Name = documentItem.Document_Name,
-                                AttachmentOfflineID = AttachmentOfflineID
-                            });
+                                repositoryDocumentDwonloadTable.insertData(new DocumentDwonloadTable()
+                                {
+                                    SR_Document_Id = documentItem.SR_Document_Id,
+                                    SR_Document_Version_ID = documentItem.SR_Document_Version_ID,
+                                    version = documentItem.version,
+                                    FileSize = documentItem.FileSize,
+                                    Document_Name = documentItem.Document_Name,
+                                    AttachmentOfflineID = AttachmentOfflineID
+                                });
+                            }
                         }
 
                     }

@@ -82,16 +82,18 @@ namespace AlnoVik.ServiceManager
                                 await documetnDownloadRepo.editDataAsync(DocumentDownloaded);
                             }
                             else
-                            documetnDownloadRepo.insertData(new DocumentDwonloadTable()
                             {
-                                SR_Document_Id = DocumentItem.SR_Document_Id,
-                                SR_Document_Version_ID = DocumentItem.SR_Document_Version_ID,
-                                version = DocumentItem.version,
-                                FileSize = DocumentItem.FileSize,
-                                Document_Name = DocumentItem.Document_Name,
-                                AttachmentOfflineID = InsertedId
+                                documetnDownloadRepo.insertData(new DocumentDwonloadTable()
+                                {
+                                    SR_Document_Id = DocumentItem.SR_Document_Id,
+                                    SR_Document_Version_ID = DocumentItem.SR_Document_Version_ID,
+                                    version = DocumentItem.version,
+                                    FileSize = DocumentItem.FileSize,
+                                    Document_Name = DocumentItem.Document_Name,
+                                    AttachmentOfflineID = InsertedId
 
-                            });
+                                });
+                            }
                         }
                     }
 

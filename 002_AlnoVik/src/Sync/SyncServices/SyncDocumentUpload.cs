@@ -75,12 +75,12 @@ namespace AlnoVik.Sync.SyncServices
                         // A missing placeholder skips the item silently, with no error log and no
                         // count.
                         bool uploadSucceeded = false;
+                        // The version is raised by the number of uploads queued before this one for
+                        // the same placeholder, e.g. stored version 3 after two of them is sent as
+                        // 5; other documents do not count.
+                        item.version = item.version + data.TakeWhile(d => d != item).Count(d => d.DocumentPlaceholderModel_Id == item.DocumentPlaceholderModel_Id);
                         if (item.is_link)
                         {
-                            // The version is raised by the number of uploads queued before this one
-                            // for the same placeholder, e.g. stored version 3 after two of them is
-                            // sent as 5; other documents do not count.
-                            item.version = item.version + data.TakeWhile(d => d != item).Count(d => d.DocumentPlaceholderModel_Id == item.DocumentPlaceholderModel_Id);
                             var response = await DocumentServiceManager.UploadDocument(new DocumentUploadLinkModelOnline(item.sr_doc_id, item.sr_doc_def_id, CurrentUser.UserId, item.version, item.edition, item.description, item.wo_id, "153", true, "", "", item.document_link,item.Scope));
                             // The server no longer assigns this work order, so its offline copy is
                             // removed and the item is treated as uploaded.
@@ -104,7 +104,6 @@ namespace AlnoVik.Sync.SyncServices
                         }
                         else
                         {
-                            item.version = item.version + data.TakeWhile(d => d != item).Count(d => d.DocumentPlaceholderModel_Id == item.DocumentPlaceholderModel_Id);
                             var docBytes = item.FileBytes;
                             var response = await DocumentServiceManager.UploadDocument(new UploadDocumentModel { sr_doc_id = item.sr_doc_id, sr_doc_def_id = item.sr_doc_def_id, sr_uploader_id = CurrentUser.UserId, version = item.version, edition = item.edition, description = item.description, wo_id = item.wo_id, group_id = "153", is_link = false, document_name = item.document_name, document_stream = docBytes, document_link = "", document_placeHolderType = item.Scope });
                             if (response.ToLower().Contains("not assigned"))
