@@ -2,8 +2,9 @@
 // and shows the app as text screens driven by commands on standard input, one a line:
 //   type N TEXT | tap N | pick N I | refresh N | back | menu | answer TEXT | network off|on | push TEXT | quit
 // After each command (and at start) it waits until the app settles (main queue idle, no HTTP request in
-// flight, no intent service running), then prints the screen and a separator line; a screen printed for
-// a command starts with "> COMMAND". A screen that changes later on its own is printed again.
+// flight, no intent service running, no background work queued), then prints the screen and a separator
+// line; a screen printed for a command starts with "> COMMAND". A screen that changes later on its own is
+// printed again.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -94,7 +95,7 @@ static class Program
                 quiet.Restart();
                 continue;
             }
-            if (HttpWatch.InFlight > 0 || ActivityThread.RunningServices > 0)
+            if (HttpWatch.InFlight > 0 || ActivityThread.RunningServices > 0 || ThreadPool.PendingWorkItemCount > 0)
                 quiet.Restart();
             if (quiet.ElapsedMilliseconds < 150)
                 continue;

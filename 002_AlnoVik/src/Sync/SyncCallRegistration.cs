@@ -171,7 +171,7 @@ namespace AlnoVik.Sync
             var readerWOProcedure = SyncLogDetailsBase.ReadExistsLog(PWO_ID);
             if (readerWOProcedure == null)
             {
-                SyncLogBase.DeleteLog(PWO_ID);
+                await SyncLogBase.DeleteLog(PWO_ID);
             }
 
         }

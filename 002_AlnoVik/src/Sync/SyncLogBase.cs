@@ -43,7 +43,7 @@ namespace AlnoVik.Sync
 			}
 		}
 
-		public static async void DeleteLog(int PWO_ID)
+		public static async Task DeleteLog(int PWO_ID)
 		{
 			var WOSyncLog = syncLogRepo.searchFor(sl => sl.PWO_Id == PWO_ID).FirstOrDefault();
 

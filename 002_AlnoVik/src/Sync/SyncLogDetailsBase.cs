@@ -2,6 +2,7 @@ using System;
 using AlnoVik.DL.SQLite.Tables;
 using AlnoVik.ServiceManager;
 using System.Linq;
+using System.Threading.Tasks;
 using AlnoVik.Enums;
 
 namespace AlnoVik.Sync
@@ -26,7 +27,7 @@ public class SyncLogDetailsBase
 		}
 	}
 
-	public static async void DeleteLog(int PWO_ID,ePWOActions CurrentAction)
+	public static async Task DeleteLog(int PWO_ID,ePWOActions CurrentAction)
 	{
 		var exists = ReadExistsLog (PWO_ID, CurrentAction);
 

@@ -142,7 +142,7 @@ namespace AlnoVik.Sync.SyncServices
 
             // The error log is cleared before the queue so no stale failure remains for this
             // action.
-            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.AddContingency);
+            await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.AddContingency);
 
             string pwoStr = CurrentWorkOrder.PWO_Id.ToString();
             List<AddContingencySyncTable> lstSyncData = _AddContingencyRepository.searchFor(cn => cn.PWO_ID == pwoStr);

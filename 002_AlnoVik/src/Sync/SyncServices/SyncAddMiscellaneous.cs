@@ -158,7 +158,7 @@ namespace AlnoVik.Sync.SyncServices
             }
 
             // The sync log for this step is cleared before its pending rows are deleted.
-            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentAddMiscellaneous);
+            await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentAddMiscellaneous);
 
             //get the miscellaneous data of that workorder and delete it
             string strWoId = CurrentWorkOrder.PWO_Id.ToString();

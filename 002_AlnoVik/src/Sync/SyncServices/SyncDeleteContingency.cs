@@ -143,7 +143,7 @@ namespace AlnoVik.Sync.SyncServices
 
                     // The log entries and queued rows are cleared even for work orders not kept
                     // offline.
-                    SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DeleteContingency);
+                    await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DeleteContingency);
                     var data = _DeleteContingencyRepository.searchFor(x => x.PWO_Id == CurrentWorkOrder.PWO_Id);
                     if (data.Count > 0)
                     {

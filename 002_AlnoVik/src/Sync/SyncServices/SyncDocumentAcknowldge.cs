@@ -136,7 +136,7 @@ namespace AlnoVik.Sync.SyncServices
 
                     }
 
-                    SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentAcknowldge);
+                    await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentAcknowldge);
                     var data = _DocumentAcknowldgeRepository.searchFor(x => x.Pwo_id == CurrentWorkOrder.PWO_Id);
                     if (data.Count>0)
                     {

@@ -129,7 +129,7 @@ namespace AlnoVik.Sync.SyncServices
                 await new OfflineDBDataManager().SaveWODocumentsInDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, null, Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.WO_Ref);
                 await new OfflineDBDataManager().getWoDocuments(CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), Convert.ToInt32(CurrentUser.CompanyId), CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref);
             }
-            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentSubmit);
+            await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.DocumentSubmit);
             var data = _DocumentSubmitRepository.searchFor(ms => ms.PWO_ID == CurrentWorkOrder.PWO_Id);
             if (data.Count > 0)
                 await _DocumentSubmitRepository.deleteAllDataAsync(data);

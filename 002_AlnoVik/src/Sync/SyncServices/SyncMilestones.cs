@@ -131,7 +131,7 @@ namespace AlnoVik.Sync.SyncServices
                 await OfflineDBDataManager.SaveWorkOrderMilestones(CurrentWorkOrder.PWO_Id, dataToSave);
             }
 
-            SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.Milestones);
+            await SyncLogDetailsBase.DeleteLog(CurrentWorkOrder.PWO_Id, ePWOActions.Milestones);
             List<MilestonesOfflineTable> milestones = milestonesOfflineRepo.searchFor(ms => ms.PWO_Id == CurrentWorkOrder.PWO_Id);
             if (milestones.Count > 0)
                 await milestonesOfflineRepo.deleteAllDataAsync(milestones);
