@@ -88,7 +88,7 @@ namespace AlnoVik.Sync
 		/// <summary>
 		/// The refresh message is sent even when no log exists for the work order.
 		/// </summary>
-		public static async void ChangeWOSyncAction(int PWO_Id,ePWOActions action)
+		public static async Task ChangeWOSyncAction(int PWO_Id,ePWOActions action)
 		{
 			var WOSyncLog = syncLogRepo.searchFor (sl => sl.PWO_Id == PWO_Id).FirstOrDefault ();
 
@@ -100,7 +100,7 @@ namespace AlnoVik.Sync
 
 			SyncLogBase.NotifySyncRefresh();
 		}
-		public static async void UpdateLogWithError(int PWO_ID, bool HasError)
+		public static async Task UpdateLogWithError(int PWO_ID, bool HasError)
 		{
 			var log = syncLogRepo.searchFor(sl => sl.PWO_Id == PWO_ID);
 			if (log != null && log.Count > 0)

@@ -17,7 +17,7 @@ public class SyncLogDetailsBase
 	/// <summary>
 	/// A second save for the same work order and action is ignored rather than updated.
 	/// </summary>
-	public static async void SaveLog(WOSyncLogDetails SyncLogDetails)
+	public static async Task SaveLog(WOSyncLogDetails SyncLogDetails)
 	{
 		var exists = ReadExistsLog (SyncLogDetails.PWO_Id, SyncLogDetails.Action);
 

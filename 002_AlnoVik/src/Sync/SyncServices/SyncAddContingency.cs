@@ -39,7 +39,7 @@ namespace AlnoVik.Sync.SyncServices
             // sync popup gets a result for this action.
             if (data.Count > 0)
             {
-                SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.AddContingency);
+                await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.AddContingency);
                 SyncLogBase.Notify(ePWOActions.AddContingency, PWO_Ref, 0);
                 // Awaited before the refresh so the refresh reflects the rows already deleted.
                 await SyncNow(data);
@@ -84,8 +84,8 @@ namespace AlnoVik.Sync.SyncServices
                     }
                     else
                     {
-                        SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        SyncLogDetailsBase.SaveLog(new WOSyncLogDetails(){ Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
+                        await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails(){ Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
                     }
 
                     // Runs after the delete-or-log branch, so a "not assigned" reply has already
@@ -101,8 +101,8 @@ namespace AlnoVik.Sync.SyncServices
             }
             catch (Exception)
             {
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
             }
 
         }

@@ -34,7 +34,7 @@ namespace AlnoVik.Sync.SyncServices
          
             if (data.Count > 0)
             {
-                SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentAddMiscellaneous);
+                await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentAddMiscellaneous);
                 SyncLogBase.Notify(ePWOActions.DocumentAddMiscellaneous, PWO_Ref, 0);
                 await SyncNow(data);
                 SyncLogBase.NotifySyncRefresh();
@@ -109,8 +109,8 @@ namespace AlnoVik.Sync.SyncServices
                             var file = placeholder == null ? null : db.searchFor(fileRow => fileRow.DocumentPlaceholderModel_Id == placeholder.Id).FirstOrDefault();
                             if (file != null)
                                 await db.deleteDataAsync(file);
-                            SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                            SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentAddMiscellaneous, PWO_Id = PWO_ID, SyncResult = AppResources.NotSaved });
+                            await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                            await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentAddMiscellaneous, PWO_Id = PWO_ID, SyncResult = AppResources.NotSaved });
                         }
                     
                 }
@@ -120,8 +120,8 @@ namespace AlnoVik.Sync.SyncServices
             {
                 // Errors are logged rather than rethrown, so callers of SyncNow never see the
                 // exception.
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentAddMiscellaneous, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentAddMiscellaneous, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
                 
             }
         }

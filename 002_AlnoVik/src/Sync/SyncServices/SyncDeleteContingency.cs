@@ -35,7 +35,7 @@ namespace AlnoVik.Sync.SyncServices
                 {
                     // The log and progress notice are only touched when there is something to
                     // send; with no rows a zero count is still reported.
-                    SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DeleteContingency);
+                    await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DeleteContingency);
                     SyncLogBase.Notify(ePWOActions.DeleteContingency, PWO_Ref, 0);
                     await SyncNow(data);
                     SyncLogBase.NotifySyncRefresh();
@@ -71,8 +71,8 @@ namespace AlnoVik.Sync.SyncServices
                     }
                     else
                     {
-                        SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
+                        await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
                     }
 
                     // This runs whatever branch was taken above, and removes the whole work order
@@ -90,8 +90,8 @@ namespace AlnoVik.Sync.SyncServices
             catch (Exception ex)
             {
                 // Rows already deleted before the exception stay deleted; the rest remain queued.
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
             }
         }
 

@@ -34,7 +34,7 @@ namespace AlnoVik.Sync.SyncServices
                 // alone.
                 if (data.Count > 0)
                 {
-                    SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentAcknowldge);
+                    await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentAcknowldge);
                     SyncLogBase.Notify(ePWOActions.DocumentAcknowldge, PWO_Ref, 0);
                     await SyncNow(data);
                     SyncLogBase.NotifySyncRefresh();
@@ -70,8 +70,8 @@ namespace AlnoVik.Sync.SyncServices
                     }
                     else
                     {
-                        SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DocumentAcknowldge, PWO_Id = PWO_ID, SyncResult = result });
+                        await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DocumentAcknowldge, PWO_Id = PWO_ID, SyncResult = result });
                     }
                     // This runs after either branch, and drops the whole work order from offline
                     // storage once the server reports it is not assigned.
@@ -90,8 +90,8 @@ namespace AlnoVik.Sync.SyncServices
             {
                 // Acknowledgements already removed before the exception stay removed; the rest
                 // remain queued.
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DocumentAcknowldge, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DocumentAcknowldge, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
             }
         }
 

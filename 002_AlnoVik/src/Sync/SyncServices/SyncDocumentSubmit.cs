@@ -30,7 +30,7 @@ namespace AlnoVik.Sync.SyncServices
             // With an empty queue, no sync action is set and no notification is sent.
             if (data.Count > 0)
             {
-                SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentSubmit);
+                await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentSubmit);
                 // Sends a zero count first to signal the start, and SyncFinished later sends the
                 // final count.
                 SyncLogBase.Notify(ePWOActions.DocumentSubmit, PWO_Ref, 0);
@@ -85,8 +85,8 @@ namespace AlnoVik.Sync.SyncServices
                     {
                         // A failed item stays queued, and the server reply is kept in the log
                         // details.
-                        SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = flag });
+                        await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = flag });
                     }
                 }
                 // Reports only the successful submissions. Failed items are not counted.
@@ -95,8 +95,8 @@ namespace AlnoVik.Sync.SyncServices
             }
             catch (Exception)
             {
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
             }
         }
 

@@ -36,7 +36,7 @@ namespace AlnoVik.Sync.SyncServices
             var data = _DocumentUploadRepository.searchFor(wo => wo.wo_id == PWO_ID);
             if (data.Count > 0)
             {
-                SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentUpload);
+                await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.DocumentUpload);
                 SyncLogBase.Notify(ePWOActions.DocumentUpload,PWO_Ref, 0);
 
                 await SyncNow(data); // sync for documents
@@ -137,8 +137,8 @@ namespace AlnoVik.Sync.SyncServices
                         {
                             // The work order is flagged as failed, but the loop goes on with the
                             // next document.
-                            SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                            SyncLogDetailsBase.SaveLog(new WOSyncLogDetails
+                            await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                            await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails
                             {
                                 Action = ePWOActions.DocumentUpload,
                                 PWO_Id = PWO_ID,
@@ -155,8 +155,8 @@ namespace AlnoVik.Sync.SyncServices
 
                 // Items handled before the exception stay deleted; the rest stay queued for the
                 // next sync.
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails
                 {
                     Action = ePWOActions.DocumentUpload,
                     PWO_Id = PWO_ID,

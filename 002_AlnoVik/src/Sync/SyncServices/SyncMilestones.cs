@@ -38,7 +38,7 @@ namespace AlnoVik.Sync.SyncServices
             List<MilestonesOfflineTable> milestones = milestonesOfflineRepo.searchFor(ms => ms.PWO_Id == PWO_ID);
             if (milestones.Count > 0)
             {
-                SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.Milestones);
+                await SyncLogBase.ChangeWOSyncAction(PWO_ID, ePWOActions.Milestones);
                 SyncLogBase.Notify(ePWOActions.Milestones, PWO_Ref, 0);
                 // PWO_ID and PWO_Ref must be set before this call, because the list overload reads
                 // them for its calls and logs.
@@ -95,8 +95,8 @@ namespace AlnoVik.Sync.SyncServices
                     {
                         // A failed row stays in the local table and is retried on the next sync;
                         // the error goes to the work order's sync log.
-                        SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.Milestones, PWO_Id = PWO_ID, SyncResult = result });
+                        await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.Milestones, PWO_Id = PWO_ID, SyncResult = result });
                     }
                     // Once the work order is no longer assigned, its offline copy is removed, but
                     // the loop still goes on over the rest of the list.
@@ -109,8 +109,8 @@ namespace AlnoVik.Sync.SyncServices
             }
             catch (Exception ex)
             {
-                SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.Milestones, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
+                await SyncLogBase.UpdateLogWithError(PWO_ID, true);
+                await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.Milestones, PWO_Id = PWO_ID, SyncResult = AppResources.ATLASException });
             }
         }
 
