@@ -14,18 +14,18 @@ namespace AlnoVik.ServiceManager
         private async Task<int> insertMiscellaneoulist_Offline(int PwoId, List<MiscellaneousGet> MiscellaneousList)
         {
             MiscellaneousOfflineRepository MiscellaneousOfflineRep = new MiscellaneousOfflineRepository();
-            foreach (var task in MiscellaneousList)
+            foreach (var miscellaneous in MiscellaneousList)
             {
                 // Converted to string because the offline table stores the category id as text;
                 // the duplicate check must compare the same form.
-                var cid = task.SR_Doc_Category_Id.ToString();
+                var cid = miscellaneous.SR_Doc_Category_Id.ToString();
 
                 // A category already saved for this order is skipped, so rerunning the sync adds
                 // no duplicate rows.
                 if (MiscellaneousOfflineRep.searchFor(db => db.PWO_Id == PwoId && db.SR_Doc_Category_Id == cid).Any())
                     continue;
 
-                await MiscellaneousOfflineRep.insertDataAsync(new MiscellaneousOfflineTable { PWO_Id = PwoId, SR_Doc_Category_Name = task.SR_Doc_Category_Name.ToString(), SR_Doc_Category_Id = task.SR_Doc_Category_Id.ToString(), SR_Doc_Type_Name = task.SR_Doc_Type_Name.ToString(), SR_Doc_Type_Id = task.SR_Doc_Type_Id.ToString() });
+                await MiscellaneousOfflineRep.insertDataAsync(new MiscellaneousOfflineTable { PWO_Id = PwoId, SR_Doc_Category_Name = miscellaneous.SR_Doc_Category_Name.ToString(), SR_Doc_Category_Id = miscellaneous.SR_Doc_Category_Id.ToString(), SR_Doc_Type_Name = miscellaneous.SR_Doc_Type_Name.ToString(), SR_Doc_Type_Id = miscellaneous.SR_Doc_Type_Id.ToString() });
 
             }
             return 1;
@@ -57,17 +57,17 @@ namespace AlnoVik.ServiceManager
         private async Task<int> insertWOItem(int PWO_Id, List<WOItemModel> WOItems)
         {
             WorkOrderItemsRepository WorkOrderItemsRepo = new WorkOrderItemsRepository();
-            foreach (var task in WOItems)
+            foreach (var item in WOItems)
             {
 
                 // An item already stored for this order under the same part number is skipped, so
                 // rerunning the sync adds no duplicate rows.
-                if (WorkOrderItemsRepo.searchFor(db => db.PWO_Id == PWO_Id && db.Sup_PN == task.Sup_PN).Any())
+                if (WorkOrderItemsRepo.searchFor(db => db.PWO_Id == PWO_Id && db.Sup_PN == item.Sup_PN).Any())
                     continue;
 
-                task.PWO_Id = PWO_Id;
+                item.PWO_Id = PWO_Id;
 
-                await WorkOrderItemsRepo.insertDataAsync(task);
+                await WorkOrderItemsRepo.insertDataAsync(item);
             }
             return 1;
         }
@@ -75,7 +75,7 @@ namespace AlnoVik.ServiceManager
         private async Task<int> insertWorkOerderSite(WorkOrderModel currentWorkOrder)
         {
 
-            SiteInfoRepository SiteInfoMilestoneRepo = new SiteInfoRepository();
+            SiteInfoRepository SiteInfoRepo = new SiteInfoRepository();
             if (currentWorkOrder.Site_A_ID != null)
             {
                 // int.Parse throws on a non-numeric site id; only null is guarded.
@@ -84,18 +84,18 @@ namespace AlnoVik.ServiceManager
                 // the site is already stored.
                 var SiteAinfo = await SiteInfoServiceManager.GetWorkOrderSiteInfo(Site_A_ID);
                 SiteAinfo.Site_ID = Site_A_ID;
-                if (SiteInfoMilestoneRepo.searchFor(st => st.Site_ID == Site_A_ID).Any()) { }
+                if (SiteInfoRepo.searchFor(st => st.Site_ID == Site_A_ID).Any()) { }
                 else
-                { await SiteInfoMilestoneRepo.insertDataAsync(SiteAinfo); }
+                { await SiteInfoRepo.insertDataAsync(SiteAinfo); }
             }
             if (currentWorkOrder.Site_B_ID != null)
             {
                 int Site_B_ID = int.Parse(currentWorkOrder.Site_B_ID);
                 var SiteB_info = await SiteInfoServiceManager.GetWorkOrderSiteInfo(Site_B_ID);
                 SiteB_info.Site_ID = Site_B_ID;
-                if (SiteInfoMilestoneRepo.searchFor(st => st.Site_ID == Site_B_ID).Any()) { }
+                if (SiteInfoRepo.searchFor(st => st.Site_ID == Site_B_ID).Any()) { }
                 else
-                { await SiteInfoMilestoneRepo.insertDataAsync(SiteB_info); }
+                { await SiteInfoRepo.insertDataAsync(SiteB_info); }
 
 
             }
@@ -135,14 +135,14 @@ namespace AlnoVik.ServiceManager
         public async System.Threading.Tasks.Task<int> Before_FillFailureTypeModel(string CountryID)
         {
             FailerTypeViewRepository FailureTypeVieRepo = new FailerTypeViewRepository();
-            var SRFailureTYPESNAME_obj = await ContingencyServiceManager.ReadFailure_TYPES(Convert.ToInt32(CountryID));
-            foreach (var SRFailureTYPESNAME in SRFailureTYPESNAME_obj)
+            var failureTypes = await ContingencyServiceManager.ReadFailure_TYPES(Convert.ToInt32(CountryID));
+            foreach (var SRFailureTYPESNAME in failureTypes)
             {
-                var CID = SRFailureTYPESNAME.SR_Failure_TYPES_ID;
+                var failureTypeId = SRFailureTYPESNAME.SR_Failure_TYPES_ID;
 
                 // Failure types are keyed by their id only, so types already stored from an
                 // earlier country load are not inserted again.
-                if (FailureTypeVieRepo.searchFor(db => db.SR_Failure_TYPES_ID == CID).Any())
+                if (FailureTypeVieRepo.searchFor(db => db.SR_Failure_TYPES_ID == failureTypeId).Any())
                     continue;
 
                 await FailureTypeVieRepo.insertDataAsync(SRFailureTYPESNAME);

@@ -41,11 +41,11 @@ namespace AlnoVik.ServiceManager
 
         public async Task<int> deleteFASLocalData(int PWO_ID)
         {
-            FailerProjectServiceViewRepository repo2 = new FailerProjectServiceViewRepository();
+            FailerProjectServiceViewRepository repo = new FailerProjectServiceViewRepository();
 
-            foreach (var model in repo2.searchFor(ms => ms.PWO_ID == PWO_ID))
+            foreach (var model in repo.searchFor(ms => ms.PWO_ID == PWO_ID))
             {
-                await repo2.deleteDataAsync(model);
+                await repo.deleteDataAsync(model);
             }
             return 1;
         }
@@ -64,11 +64,11 @@ namespace AlnoVik.ServiceManager
             }
 
 
-            SQLiteTableOperation<ActivityModel> repo1 = new SQLiteTableOperation<ActivityModel>();
+            SQLiteTableOperation<ActivityModel> activityRepo = new SQLiteTableOperation<ActivityModel>();
 
-            foreach (var model in repo1.searchFor(ms => ms.PWO_Id == PWO_Id))
+            foreach (var model in activityRepo.searchFor(ms => ms.PWO_Id == PWO_Id))
             {
-                await repo1.deleteDataAsync(model);
+                await activityRepo.deleteDataAsync(model);
             }
 
             return 1;
@@ -119,11 +119,11 @@ namespace AlnoVik.ServiceManager
                 // and some item rows may remain.
                 try
                 {
-                    WorkOrderItemsRepository silteInfoRepo = new WorkOrderItemsRepository();
+                    WorkOrderItemsRepository itemsRepo = new WorkOrderItemsRepository();
 
-                    foreach (var model in silteInfoRepo.searchFor(ms => ms.PWO_Id == PWO_Id))
+                    foreach (var model in itemsRepo.searchFor(ms => ms.PWO_Id == PWO_Id))
                     {
-                        await silteInfoRepo.deleteDataAsync(model);
+                        await itemsRepo.deleteDataAsync(model);
                     }
                 }
                 catch

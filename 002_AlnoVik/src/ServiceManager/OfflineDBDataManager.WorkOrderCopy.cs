@@ -20,32 +20,31 @@ namespace AlnoVik.ServiceManager
 
                 // Reads every section of the order in one call; all saves below use this single
                 // snapshot.
-                WOAllData ItemSource = await WorkOrderServiceManager.ReadAllWorkOrderInfo(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), 48, 1);
+                WOAllData woAllData = await WorkOrderServiceManager.ReadAllWorkOrderInfo(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentWorkOrder.Site_A_ID), 48, 1);
                 //Contingency
-                await new OfflineDBDataManager().insertWithSRContMilestone(ItemSource.woContingencies.Contingencies, CurrentWorkOrder.PWO_Id);
+                await new OfflineDBDataManager().insertWithSRContMilestone(woAllData.woContingencies.Contingencies, CurrentWorkOrder.PWO_Id);
                 //Milestones
-                await new OfflineDBDataManager().saveMilstoneToDB(ItemSource.woMilestones.Milestones, CurrentWorkOrder.PWO_Id);
+                await new OfflineDBDataManager().saveMilstoneToDB(woAllData.woMilestones.Milestones, CurrentWorkOrder.PWO_Id);
                 //WO Items
-                await OfflineDBDataManager.SaveWorkOrderItems(CurrentWorkOrder.PWO_Id, ItemSource.woItems);
+                await OfflineDBDataManager.SaveWorkOrderItems(CurrentWorkOrder.PWO_Id, woAllData.woItems);
                 //WO Site
                 await new OfflineDBDataManager().insertWorkOerderSite(CurrentWorkOrder);
                 //Project Services and WO Activities
-                await OfflineDBDataManager.SaveWorkOrderServicesActivities(CurrentWorkOrder.PWO_Id, ItemSource.woProjectServices, ItemSource.woActivities);
+                await OfflineDBDataManager.SaveWorkOrderServicesActivities(CurrentWorkOrder.PWO_Id, woAllData.woProjectServices, woAllData.woActivities);
                 //Failure Type
-                await OfflineDBDataManager.SaveFailureTypeView(Convert.ToInt32(CurrentUser.CountryId), ItemSource.woFailureTypes);
+                await OfflineDBDataManager.SaveFailureTypeView(Convert.ToInt32(CurrentUser.CountryId), woAllData.woFailureTypes);
 
                 //Project service failer
-                ItemSource.woFailureProjectService = null;
                 // Rebuilt from woProjectServices so the failure screen has one entry per project
                 // service of this order, whatever the server sent.
-                ItemSource.woFailureProjectService = new List<FailerProjectServices>();
-                foreach (var item in ItemSource.woProjectServices)
+                woAllData.woFailureProjectService = new List<FailerProjectServices>();
+                foreach (var item in woAllData.woProjectServices)
                 {
-                    ItemSource.woFailureProjectService.Add(new FailerProjectServices() { Project_Services_ID = item.PROJECT_SERVICES_ID, PROJECT_SERVICES_REF = item.PROJECT_SERVICES_REF, PWO_ID = item.PWO_Id, Service_Name = item.SERVICE_NAME });
+                    woAllData.woFailureProjectService.Add(new FailerProjectServices() { Project_Services_ID = item.PROJECT_SERVICES_ID, PROJECT_SERVICES_REF = item.PROJECT_SERVICES_REF, PWO_ID = item.PWO_Id, Service_Name = item.SERVICE_NAME });
                 }
-                await OfflineDBDataManager.SaveFailerProjectServiceView(CurrentWorkOrder.PWO_Id, ItemSource.woFailureProjectService);
+                await OfflineDBDataManager.SaveFailerProjectServiceView(CurrentWorkOrder.PWO_Id, woAllData.woFailureProjectService);
                 //Service
-                await OfflineDBDataManager.SaveAllService(Convert.ToInt32(CurrentUser.CountryId), ItemSource.woServices);
+                await OfflineDBDataManager.SaveAllService(Convert.ToInt32(CurrentUser.CountryId), woAllData.woServices);
                 // Doucument Scope
                 await new OfflineDBDataManager().insertDataInDocumentScopeOffline(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentUser.CompanyId), null, Convert.ToInt32(CurrentWorkOrder.Site_A_ID));
                 //PWODocuments
@@ -55,9 +54,9 @@ namespace AlnoVik.ServiceManager
                 //Projects Documents
                 await new OfflineDBDataManager().saveDocumetDataIntoDB(CurrentWorkOrder.PWO_Id, CurrentWorkOrder.WO_Ref, CurrentWorkOrder.Master_Missions_ID, Convert.ToInt32(CurrentUser.CompanyId));
                 //Miscellaneous Data
-                await new OfflineDBDataManager().insertMiscellaneoulist_Offline(CurrentWorkOrder.PWO_Id, ItemSource.woMiscellaneous);
+                await new OfflineDBDataManager().insertMiscellaneoulist_Offline(CurrentWorkOrder.PWO_Id, woAllData.woMiscellaneous);
                 //Documents Name
-                await new OfflineDBDataManager().insertDataInDocumentInfoOffline(ItemSource.woDocumentInfo);
+                await new OfflineDBDataManager().insertDataInDocumentInfoOffline(woAllData.woDocumentInfo);
 
 
                 // The order must already be in the local repository; FirstOrDefault returns null
@@ -95,7 +94,7 @@ namespace AlnoVik.ServiceManager
                     }
                     // Runs on every platform, but only Android gets notifications for it. Nothing
                     // waits for the download, so returning 1 does not mean the files are on disk.
-                    DependencyService.Get<IDownload>().DownloadWO_Files((int)CurrentWorkOrder.PWO_Id);
+                    DependencyService.Get<IDownload>().DownloadWO_Files(CurrentWorkOrder.PWO_Id);
 
                 }
 
