@@ -16,7 +16,7 @@ namespace AlnoVik.SAL
         {
             // Property names of this anonymous object become the JSON field names the endpoint
             // reads.
-            var obj = new
+            var body = new
             {
                 OldPassword,
                 NewPassword,
@@ -27,7 +27,7 @@ namespace AlnoVik.SAL
 
             PostDataObject item = new PostDataObject
             {
-                @object = obj,
+                @object = body,
                 callBackMethod = "Login/ChangePassword",
                 methodType = "POST",
                 @params = ""

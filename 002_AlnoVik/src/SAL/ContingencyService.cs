@@ -171,7 +171,7 @@ namespace AlnoVik.SAL
             RestClient<string> service = new RestClient<string>();
             service.URL = Helpers.RestClient.RestClientHelper.API_URL;
             // This callBackMethod has no leading slash, unlike the other methods in this class.
-            PostDataObject sessionBody = new PostDataObject()
+            PostDataObject postBody = new PostDataObject()
             {
                 @object = contingencyService,
                 callBackMethod = "Contingencies/AddContingencyService/",
@@ -181,7 +181,7 @@ namespace AlnoVik.SAL
 
             // The payload travels as @object with empty params, so it is serialised as JSON rather
             // than as a query string.
-            return await service.ReadDataPostAsync(sessionBody, ServiceManager.CurrentUser.GetToken());
+            return await service.ReadDataPostAsync(postBody, ServiceManager.CurrentUser.GetToken());
         }
     }
 }

@@ -55,12 +55,12 @@ namespace AlnoVik.Sync
 
                 // The log is read again after the deletions so the loop works only on the entries
                 // that remain.
-                var WOSyncLogList1 = woSyncLogRepo.GetAll();
-                if (WOSyncLogList1 != null && WOSyncLogList1.Count > 0)
+                var RemainingWOSyncLogList = woSyncLogRepo.GetAll();
+                if (RemainingWOSyncLogList != null && RemainingWOSyncLogList.Count > 0)
                 {
                     // A separate repository instance is used for lookups inside the loop.
                     var workOrderRepository = new WorkOrderRepository();
-                    foreach (var workOrder in WOSyncLogList1)
+                    foreach (var workOrder in RemainingWOSyncLogList)
                     {
                         var PWO = workOrderRepository.searchFor(wo => wo.PWO_Id == workOrder.PWO_Id).FirstOrDefault();
                         // Work orders not in online mode are skipped. An entry with no matching
@@ -168,8 +168,8 @@ namespace AlnoVik.Sync
             }
 
             // The work order's log entry is deleted only once no detail log remains for it.
-            var readerWOProcedure = SyncLogDetailsBase.ReadExistsLog(PWO_ID);
-            if (readerWOProcedure == null)
+            var remainingDetailLog = SyncLogDetailsBase.ReadExistsLog(PWO_ID);
+            if (remainingDetailLog == null)
             {
                 await SyncLogBase.DeleteLog(PWO_ID);
             }

@@ -44,16 +44,16 @@ public class SyncLogDetailsBase
 		/// </summary>
 		public static WOSyncLogDetails ReadExistsLog(int PWO_ID)
 		{
-			var resultTask = syncLogDetailsRepo.searchFor (wo => wo.PWO_Id == PWO_ID).FirstOrDefault ();
+			var detailLog = syncLogDetailsRepo.searchFor (wo => wo.PWO_Id == PWO_ID).FirstOrDefault ();
 
-			return resultTask;
+			return detailLog;
 		}
 
 	private static WOSyncLogDetails ReadExistsLog(int PWO_ID,ePWOActions CurrentAction)
 	{
-		var resultTask = syncLogDetailsRepo.searchFor(wo => (wo.PWO_Id == PWO_ID) && (wo.Action == CurrentAction)).FirstOrDefault();
+		var detailLog = syncLogDetailsRepo.searchFor(wo => (wo.PWO_Id == PWO_ID) && (wo.Action == CurrentAction)).FirstOrDefault();
 
-		return resultTask;
+		return detailLog;
 	}
 
 

@@ -62,7 +62,7 @@ namespace AlnoVik.Sync.SyncServices
 
                 foreach (AddContingencySyncTable tbl in data)
                 {
-                    string rowsAffected = await ContingencyServiceManager.AddWOContingency(
+                    string result = await ContingencyServiceManager.AddWOContingency(
                                                                     tbl.CREATOR_EMAIL,
                                                                     tbl.Project_Service_ID,
                                                                     tbl.Project_Service_Slip_ID,
@@ -77,7 +77,7 @@ namespace AlnoVik.Sync.SyncServices
                     // update failed, and also when the server says the work order is not assigned,
                     // since resending cannot succeed; any other reply keeps it queued for the next
                     // sync.
-                    if (rowsAffected == "SuccessInsert_FailureUpdate" || rowsAffected == "SuccessInsert_SuccessUpdate" || rowsAffected.ToLower().Contains("not assigned"))
+                    if (result == "SuccessInsert_FailureUpdate" || result == "SuccessInsert_SuccessUpdate" || result.ToLower().Contains("not assigned"))
                     {
                         await _AddContingencyRepository.deleteDataAsync(tbl);
                         syncedCount++;
@@ -85,13 +85,13 @@ namespace AlnoVik.Sync.SyncServices
                     else
                     {
                         await SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails(){ Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails(){ Action = ePWOActions.AddContingency, PWO_Id = PWO_ID, SyncResult = result });
                     }
 
                     // Runs after the delete-or-log branch, so a "not assigned" reply has already
                     // removed this queued request before the whole work order is dropped from
                     // offline storage; later rows for the same order are still sent.
-                    if (rowsAffected.ToLower().Contains("not assigned"))
+                    if (result.ToLower().Contains("not assigned"))
                         await OfflineDBDataManager.DeleteWorkOrderFromOffline(PWO_ID, 1);
                 }
 

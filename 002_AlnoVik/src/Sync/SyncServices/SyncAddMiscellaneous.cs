@@ -70,7 +70,7 @@ namespace AlnoVik.Sync.SyncServices
                           // A "not assigned" reply, matched case-insensitively, removes the row
                           // and the offline copy of the work order; Document_Id stays 0, so the
                           // row is also logged as not saved.
-                          await _AddMiscellaneousRepository.deleteDataAsync(item as AddMiscellaneousSyncTable);
+                          await _AddMiscellaneousRepository.deleteDataAsync(item);
                           await OfflineDBDataManager.DeleteWorkOrderFromOffline(PWO_ID, 1);
                         }
                         else
@@ -84,8 +84,8 @@ namespace AlnoVik.Sync.SyncServices
                         // A returned id of zero or below counts as a failed upload.
                         if (Document_Id > 0)
                         {
-                        DocumentPlaceholderRepository doc = new DocumentPlaceholderRepository();
-                            var placeholder = doc.searchFor(db => db.AddMiscellaneousRepository_ID == item.ID).FirstOrDefault();
+                        DocumentPlaceholderRepository placeholderRepo = new DocumentPlaceholderRepository();
+                            var placeholder = placeholderRepo.searchFor(db => db.AddMiscellaneousRepository_ID == item.ID).FirstOrDefault();
                             if (placeholder != null)
                             {
                                 // Linking the server id and clearing SavedOffline turns the
@@ -93,11 +93,11 @@ namespace AlnoVik.Sync.SyncServices
                                 // removed.
                                 placeholder.SR_Document_Id = Document_Id;
                                 placeholder.SavedOffline = false;
-                                await doc.editDataAsync(placeholder);
+                                await placeholderRepo.editDataAsync(placeholder);
                             }
                             // Only rows that got an id add to count, so the reported number
                             // excludes failures.
-                            await _AddMiscellaneousRepository.deleteDataAsync(item as AddMiscellaneousSyncTable);
+                            await _AddMiscellaneousRepository.deleteDataAsync(item);
                             count++;
                         }
                         else

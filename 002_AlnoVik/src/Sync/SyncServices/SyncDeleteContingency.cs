@@ -60,9 +60,9 @@ namespace AlnoVik.Sync.SyncServices
                 {//deleteContingency
                     // The reply is a status string, and the checks below compare its text, so a
                     // change in server wording changes the outcome.
-                    string rowsAffected =await ServiceManager.ContingencyServiceManager.DeleteContingency(singleData.SR_WO_Contingency_ID,singleData.PWO_Id);
+                    string result =await ServiceManager.ContingencyServiceManager.DeleteContingency(singleData.SR_WO_Contingency_ID,singleData.PWO_Id);
                     // Operation goes through if no errors occured.
-                    if (rowsAffected == "success" || rowsAffected.ToLower().Contains("not assigned"))
+                    if (result == "success" || result.ToLower().Contains("not assigned"))
                     {
                         // The queued row is removed only after the server accepts it; on failure
                         // it stays and is sent again next sync.
@@ -72,12 +72,12 @@ namespace AlnoVik.Sync.SyncServices
                     else
                     {
                         await SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = rowsAffected });
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails { Action = ePWOActions.DeleteContingency, PWO_Id = PWO_ID, SyncResult = result });
                     }
 
                     // This runs whatever branch was taken above, and removes the whole work order
                     // from offline storage once the server reports it is not assigned.
-                    if (rowsAffected.ToLower().Contains("not assigned"))
+                    if (result.ToLower().Contains("not assigned"))
                     {
                         await ServiceManager.OfflineDBDataManager.DeleteWorkOrderFromOffline(PWO_ID, 1);
                     }

@@ -56,19 +56,19 @@ namespace AlnoVik.Sync.SyncServices
                         item.SR_Document_Version_ID = doc.SR_Document_Version_ID;
 
 
-                    var flag = await DocumentServiceManager.SubmitDocument(item.SR_Document_Version_ID, item.PWO_ID);
+                    var response = await DocumentServiceManager.SubmitDocument(item.SR_Document_Version_ID, item.PWO_ID);
                     // A reply containing "not assigned" drops the work order's offline copy and is
                     // then counted as a success, so its queue entry is still removed.
-                    if (flag.ToLower().Contains("not assigned"))
+                    if (response.ToLower().Contains("not assigned"))
                     {
                         //need to delete it from offline
                         await OfflineDBDataManager.DeleteWorkOrderFromOffline(PWO_ID, 1);
 
-                        flag = "1";
+                        response = "1";
                     }
                     // The server reply must parse as an integer. A non-numeric reply throws, and
                     // the catch below logs one general error and skips the remaining items.
-                    if (int.Parse(flag.ToString()) > 0)
+                    if (int.Parse(response) > 0)
                     {
                         if (doc != null)
                         {
@@ -86,7 +86,7 @@ namespace AlnoVik.Sync.SyncServices
                         // A failed item stays queued, and the server reply is kept in the log
                         // details.
                         await SyncLogBase.UpdateLogWithError(PWO_ID, true);
-                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = flag });
+                        await SyncLogDetailsBase.SaveLog(new WOSyncLogDetails() { Action = ePWOActions.DocumentSubmit, PWO_Id = PWO_ID, SyncResult = response });
                     }
                 }
                 // Reports only the successful submissions. Failed items are not counted.

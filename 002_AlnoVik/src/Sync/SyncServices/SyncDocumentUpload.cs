@@ -62,8 +62,7 @@ namespace AlnoVik.Sync.SyncServices
                 DocumentPlaceholderRepository _DocumentPlaceholderRepository = new DocumentPlaceholderRepository();
                 foreach (var item in data)
                 {
-                    var documentPlaceholderModel = new DocumentPlaceholderModel ();
-                    documentPlaceholderModel  = _DocumentPlaceholderRepository.searchFor(db=>db.Id == item.DocumentPlaceholderModel_Id).FirstOrDefault(); 
+                    var documentPlaceholderModel = _DocumentPlaceholderRepository.searchFor(db=>db.Id == item.DocumentPlaceholderModel_Id).FirstOrDefault(); 
                     if (documentPlaceholderModel != null)
                     {
                         // A negative id marks a document created offline, so the server id is
