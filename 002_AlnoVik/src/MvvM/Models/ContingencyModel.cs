@@ -116,7 +116,7 @@ namespace AlnoVik.MvvM.Models
             } 
             // The setter stores into a field the getter never reads, so assignment has no visible
             // effect.
-            set { _WO_Contingency_Services_ID = (_SR_WO_Contingency_Services_ID.ToString() + "," + Convert.ToString(ContingencyID) + "," + Status);
+            set {
             _WO_Contingency_Services_ID = value; 
             } 
         }

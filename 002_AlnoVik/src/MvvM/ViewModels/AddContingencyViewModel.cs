@@ -232,8 +232,8 @@ namespace AlnoVik.MvvM.ViewModels
 				if (string.IsNullOrEmpty(_DateFailer))
 					return null;
 
-				var dev = DeviceInfo.ConvertToShortDateTime(_DateFailer);
-				return dev;
+				var date = DeviceInfo.ConvertToShortDateTime(_DateFailer);
+				return date;
 			}
 			set
 			{
@@ -358,26 +358,26 @@ namespace AlnoVik.MvvM.ViewModels
                         if (int.TryParse(QuantintyValue, out quantity) && quantity > 0)
                         {
 
-                            var n = "";
+                            var comment = "";
                             if (NokiaComment != null)
                             {
-                                n = NokiaComment;
+                                comment = NokiaComment;
                             }
 
                             if (Is_Online_Mode)
                             {
-                                var AdditionalField = "SuccessInsert_FailureUpdate";
-								var AdditionalField1 = "SuccessInsert_SuccessUpdate";
+                                var successInsertFailureUpdate = "SuccessInsert_FailureUpdate";
+								var successInsertSuccessUpdate = "SuccessInsert_SuccessUpdate";
                                 // In online mode with no connection, the entry is queued the same
                                 // way as in offline mode.
                                 if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
                                 {
 
-                                    var Message = 	await AsyncAddContingency(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), QuantintyValue, n, SelectedFailerType.SR_Failure_TYPES_ID ,this.Current_PWO_ID.ToString());
+                                    var Message = 	await AsyncAddContingency(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), QuantintyValue, comment, SelectedFailerType.SR_Failure_TYPES_ID ,this.Current_PWO_ID.ToString());
 									// Both server replies count as success. Any other reply,
 									// including the "" returned when the action is refused, falls
 									// into the branches below.
-									if (Message == AdditionalField || Message == AdditionalField1)
+									if (Message == successInsertFailureUpdate || Message == successInsertSuccessUpdate)
 									{
 										App.HideLoading();
 										await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.Contingencysuccessfully , AppResources.OK);
@@ -396,7 +396,7 @@ namespace AlnoVik.MvvM.ViewModels
                                 }
                                 else
                                 {
-                                    AddContingencyOffline(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), Convert.ToInt32(QuantintyValue), n, SelectedFailerType.SR_Failure_TYPES_ID, this.Current_PWO_ID.ToString());
+                                    AddContingencyOffline(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), Convert.ToInt32(QuantintyValue), comment, SelectedFailerType.SR_Failure_TYPES_ID, this.Current_PWO_ID.ToString());
 									App.HideLoading();
 									await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencysuccessfullyOffline , AppResources.OK);
                                 }
@@ -405,7 +405,7 @@ namespace AlnoVik.MvvM.ViewModels
                             }
                             else
                             {
-                                AddContingencyOffline(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), Convert.ToInt32(QuantintyValue), n, SelectedFailerType.SR_Failure_TYPES_ID, this.Current_PWO_ID.ToString());
+                                AddContingencyOffline(CurrentUser.Email, SelectPickerDataContangencyFailerProjectServices.Project_Services_ID.ToString(), SelectPickerDataGetFailingActivityService.Project_Services_Slip_ID.ToString(), DateFailureNew, SelectPickerDataGetAllServices.Service_ID.ToString(), Convert.ToInt32(QuantintyValue), comment, SelectedFailerType.SR_Failure_TYPES_ID, this.Current_PWO_ID.ToString());
 								App.HideLoading();
 								await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencysuccessfullyOffline, AppResources.OK);
                             }
@@ -526,9 +526,9 @@ namespace AlnoVik.MvvM.ViewModels
 			{
 				// Find returns null when no project service has this ref, leaving the selection
 				// empty.
-				var q = PickerDataContangencyFailerProjectServices.Find(ft => ft.PROJECT_SERVICES_REF == Project_Service_Ref);
+				var projectService = PickerDataContangencyFailerProjectServices.Find(ft => ft.PROJECT_SERVICES_REF == Project_Service_Ref);
 				CheckIsVisible = false;
-				SelectPickerDataContangencyFailerProjectServices = q;
+				SelectPickerDataContangencyFailerProjectServices = projectService;
 				// On the connected online path activities are not loaded here. They load when the
 				// picker raises PickerSelectedIndexChanged.
 				if (!Is_Online_Mode || !Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
@@ -604,8 +604,8 @@ namespace AlnoVik.MvvM.ViewModels
 			// else show the checkbox.
 			if (Project_Service_Slip_Name != null && Project_Service_Slip_Name != "" && SelectPickerDataGetFailingActivityService == null)
 			{
-				var a = PickerDataGetFailingActivityService.Find(ft => ft.Activity == Project_Service_Slip_Name); ;
-				SelectPickerDataGetFailingActivityService = a;
+				var activity = PickerDataGetFailingActivityService.Find(ft => ft.Activity == Project_Service_Slip_Name);
+				SelectPickerDataGetFailingActivityService = activity;
 				CheckIsVisible = false;
 				CheckIsVisibleProjectService = false;
 			}

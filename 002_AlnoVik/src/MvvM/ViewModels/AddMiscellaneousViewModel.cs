@@ -430,12 +430,12 @@ namespace AlnoVik.MvvM.ViewModels
                     // The "Wo" scope row keeps the document count shown for the work order. The
                     // count is stored as a string, so it is parsed, incremented and written back,
                     // for example "3" becomes "4". If no such row exists, nothing is counted.
-                    var result4 = scopeRepo.searchFor(s => s.PWO_ID == PWOID && s.Scope == "Wo").FirstOrDefault();
+                    var woScope = scopeRepo.searchFor(s => s.PWO_ID == PWOID && s.Scope == "Wo").FirstOrDefault();
 
-                    if (result4 != null)
+                    if (woScope != null)
                     {
-                        result4.Count = (int.Parse(result4.Count) + 1).ToString();
-                        await scopeRepo.editDataAsync(result4);
+                        woScope.Count = (int.Parse(woScope.Count) + 1).ToString();
+                        await scopeRepo.editDataAsync(woScope);
                     }
 
                     App.HideLoading();

@@ -75,8 +75,8 @@ namespace AlnoVik.MvvM.ViewModels
                 {
                     if (CrossConnectivity.Current.IsConnected)
                     {
-                        var r1 = await ContingencyServiceManager.ReadAllWOContingency(PWO_ID);
-                        Contingency = r1.Contingencies;
+                        var result = await ContingencyServiceManager.ReadAllWOContingency(PWO_ID);
+                        Contingency = result.Contingencies;
                     }
                     else
                     {
@@ -217,8 +217,8 @@ namespace AlnoVik.MvvM.ViewModels
                 PWO_Ref = PWO_REF
             });
             // LoginId records the current user on the queued delete.
-            DeleteContingencyRepository delpipesserviceRepository = new DeleteContingencyRepository();
-            await delpipesserviceRepository.insertDataAsync(new DL.SQLite.Tables.DeleteContingencySyncTable()
+            DeleteContingencyRepository deleteContingencyRepository = new DeleteContingencyRepository();
+            await deleteContingencyRepository.insertDataAsync(new DL.SQLite.Tables.DeleteContingencySyncTable()
             {
                 SR_WO_Contingency_ID = SR_Contingency_Service_ID,
                 PWO_Id = PWO_ID,

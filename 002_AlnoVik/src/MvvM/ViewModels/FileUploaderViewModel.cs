@@ -64,10 +64,10 @@ namespace AlnoVik.MvvM.ViewModels
 
         private async void loadData()
         {
-            await Task.Run(() => bll());
+            await Task.Run(() => WaitForUploads());
         }
 
-        private void bll()
+        private void WaitForUploads()
         {
             // Busy-polls the repository with no delay or timeout, so this loop spins as long as
             // any upload stays InProgress.

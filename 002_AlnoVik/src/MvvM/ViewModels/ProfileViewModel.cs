@@ -165,7 +165,7 @@ namespace AlnoVik.MvvM.ViewModels
 
             // Cast to short to match the short cast HasChanges compares against, so a freshly
             // loaded screen reports no changes.
-            DataStorageIndex = (short)(int)AppSetting.DataStorage;
+            DataStorageIndex = (short)AppSetting.DataStorage;
             OfflineWoSize = AppSetting.MaxOfflineWoSize.ToString();
             UploadSize = AppSetting.MaxUploadDocumentSize.ToString();
 

@@ -469,19 +469,17 @@ namespace AlnoVik.MvvM.ViewModels
                     if (_CurrentWorkOrder.Is_Online_Mode == true)
                     {
                         this.ReleaseTapLock();
-                        await Navigation.PushAsync(new ContingencyPage(Convert.ToInt32(_CurrentWorkOrder.PWO_Id), _CurrentWorkOrder.WO_Ref, _CurrentWorkOrder.Is_Online_Mode, _CurrentWorkOrder.Internal_Status));
+                        await Navigation.PushAsync(new ContingencyPage(_CurrentWorkOrder.PWO_Id, _CurrentWorkOrder.WO_Ref, _CurrentWorkOrder.Is_Online_Mode, _CurrentWorkOrder.Internal_Status));
                     }
                     else
                     {
                         FailerProjectServiceViewRepository failerProjectServiceViewRepository = new FailerProjectServiceViewRepository();
-                        // Despite its name, this holds the work order id, which is used to filter
-                        // contingency rows.
-                        var CountryID = Convert.ToInt32(_CurrentWorkOrder.PWO_Id);
-                        var availableOfflineData = failerProjectServiceViewRepository.searchFor(ms => ms.PWO_ID == CountryID).Any();
+                        var pwoId = _CurrentWorkOrder.PWO_Id;
+                        var availableOfflineData = failerProjectServiceViewRepository.searchFor(ms => ms.PWO_ID == pwoId).Any();
                         if (availableOfflineData == true)
                         {
                             this.ReleaseTapLock();
-                            await Navigation.PushAsync(new ContingencyPage(Convert.ToInt32(_CurrentWorkOrder.PWO_Id), _CurrentWorkOrder.WO_Ref, _CurrentWorkOrder.Is_Online_Mode, _CurrentWorkOrder.Internal_Status));
+                            await Navigation.PushAsync(new ContingencyPage(_CurrentWorkOrder.PWO_Id, _CurrentWorkOrder.WO_Ref, _CurrentWorkOrder.Is_Online_Mode, _CurrentWorkOrder.Internal_Status));
 
                         }
                         else
