@@ -72,10 +72,10 @@ namespace AlnoVik.MvvM.Views
             // The tapped image's first gesture recognizer carries a comma-separated parameter of
             // service ID, Id and status, in that order. For example "12,5,New" gives service ID
             // 12, Id 5, status "New". Fewer than three parts throws.
-            var g = ((Sender as Image).GestureRecognizers[0] as TapGestureRecognizer);
-            var SR_WO_Contingency_Service_ID = (g.CommandParameter.ToString()).Split(Convert.ToChar(','))[0];
-            var Id = (g.CommandParameter.ToString()).Split(Convert.ToChar(','))[1];
-            var status = (g.CommandParameter.ToString()).Split(Convert.ToChar(','))[2];
+            var tapGesture = ((Sender as Image).GestureRecognizers[0] as TapGestureRecognizer);
+            var SR_WO_Contingency_Service_ID = (tapGesture.CommandParameter.ToString()).Split(Convert.ToChar(','))[0];
+            var Id = (tapGesture.CommandParameter.ToString()).Split(Convert.ToChar(','))[1];
+            var status = (tapGesture.CommandParameter.ToString()).Split(Convert.ToChar(','))[2];
             var action = await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ConfimDeleteContingency, AppResources.Yes, AppResources.No);
             if (action.ToString().ToLower() == "true")
             {
@@ -93,7 +93,7 @@ namespace AlnoVik.MvvM.Views
                         {
                             var result = await ContingencyDelete.DeleteWOContingencySerivces(
 								int.Parse(SR_WO_Contingency_Service_ID), PWO_ID, Is_Online_Mode, Convert.ToInt32(Id), status, PWO_REF);
-                            if (result.ToString() == "success")
+                            if (result == "success")
                             {
                                 App.HideLoading();
                                 await this.DisplayAlert(AppResources.ATLASMessage, AppResources.ContingencyDelete, AppResources.OK);

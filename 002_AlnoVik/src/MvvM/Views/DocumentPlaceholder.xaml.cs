@@ -388,7 +388,7 @@ namespace AlnoVik.MvvM.Views
                 App.HideLoading();
                 await Application.Current.MainPage.DisplayAlert(AppResources.ATLASMessage, AppResources.TechNotAssigned, AppResources.OK);
             }
-            else if (Int32.Parse(isSubmitted.ToString()) > 0)
+            else if (Int32.Parse(isSubmitted) > 0)
             {
                 if (_companyContactId == 0)
                     BindingContext = new DocumentPlaceholderViewModel(Pwo, _masterMissionId, _siteId, _companyId, null, _Is_Online_Mode, _Type);
@@ -552,7 +552,7 @@ namespace AlnoVik.MvvM.Views
                 else
                 {
                     var _DocumentDwonloadTableRepository = new DocumentDwonloadTableRepository();
-                    DocumentDwonloadTable _DocumentDwonloadOBJ = new DocumentDwonloadTable();
+                    DocumentDwonloadTable _DocumentDwonloadOBJ;
                     // A cached file is reused only when version, document id, version id and name
                     // all match. A new version therefore prompts a fresh download.
                     _DocumentDwonloadOBJ = _DocumentDwonloadTableRepository.searchFor(st => st.version == version && st.SR_Document_Id == SR_Document_Id && st.SR_Document_Version_ID == SR_Document_Version_ID && st.Document_Name == Document_Name).FirstOrDefault();

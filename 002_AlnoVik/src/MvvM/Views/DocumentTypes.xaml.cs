@@ -106,11 +106,11 @@ namespace AlnoVik.MvvM.Views
                     // Offline, the project page opens only if at least one locally stored
                     // placeholder matches both this work order and the "Project" scope; otherwise
                     // the technician gets the no-data alert.
-                    var menus = repository.searchFor(ms => ms.PWO_ID == this._pwoId
+                    var placeholders = repository.searchFor(ms => ms.PWO_ID == this._pwoId
                                         & ms.Scope_Name == "Project");
 
 
-                    if (menus.Any())
+                    if (placeholders.Any())
                     {
                         await Navigation.PushAsync(new DocumentPlaceholder(_pwoId, null,
                                                                           _masterMissionId,
@@ -163,11 +163,11 @@ namespace AlnoVik.MvvM.Views
 
                     // Offline, the site page opens only if a locally stored placeholder exists for
                     // this work order with the "Site" scope.
-                    var menus = repository.searchFor(ms => ms.PWO_ID == this._pwoId
+                    var placeholders = repository.searchFor(ms => ms.PWO_ID == this._pwoId
                                         & ms.Scope_Name == "Site");
 
 
-                    if (menus.Any())
+                    if (placeholders.Any())
                     {
                         await Navigation.PushAsync(new DocumentPlaceholder(_pwoId, null,
                                                                           _masterMissionId,

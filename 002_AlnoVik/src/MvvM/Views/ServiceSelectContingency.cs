@@ -56,10 +56,10 @@ namespace AlnoVik.MvvM.Views
 				{
 					return;
 				}
-				var woObject = e.SelectedItem as GetAllService;
+				var service = e.SelectedItem as GetAllService;
 
 				// A null or non-GetAllService selection throws here.
-				var msg = String.Format(AppResources.SureSelectService, woObject.Service_Code);
+				var msg = String.Format(AppResources.SureSelectService, service.Service_Code);
 
 				var confirm = await DisplayAlert(AppResources.ATLASMessage, msg, AppResources.Yes, AppResources.No);
 				if (!confirm)
@@ -70,10 +70,10 @@ namespace AlnoVik.MvvM.Views
 				}
                 SelectService SelectService = new SelectService()
                 {
-                    Service_ID = woObject.Service_ID,
-                    Service_Name = woObject.Service_Name,
-                    Service_Code = woObject.Service_Code,
-                    Country_Id = woObject.Country_Id
+                    Service_ID = service.Service_ID,
+                    Service_Name = service.Service_Name,
+                    Service_Code = service.Service_Code,
+                    Country_Id = service.Country_Id
 				};
                 // The chosen service is handed back through the shared AddContingencyVM before
                 // popping, so the previous page sees it when it reappears.
@@ -94,14 +94,14 @@ namespace AlnoVik.MvvM.Views
 				// An empty list leaves ItemsSource as it was.
 				if (vm.ListAllServices.Count > 0)
 				{
-					List<GetAllService> FSAttributeFound = vm.ListAllServices.Where(p => ((p.Service_Code.ToLower().Contains(searchQuery)))).ToList();
+					List<GetAllService> servicesFound = vm.ListAllServices.Where(p => ((p.Service_Code.ToLower().Contains(searchQuery)))).ToList();
 
-					if (FSAttributeFound.Count == 0)
+					if (servicesFound.Count == 0)
 					{
-						FSAttributeFound = vm.ListAllServices.Where(p => ((p.Service_Name.ToLower().Contains(searchQuery)))).ToList();
+						servicesFound = vm.ListAllServices.Where(p => ((p.Service_Name.ToLower().Contains(searchQuery)))).ToList();
 					}
 
-					ServicesListView.ItemsSource = FSAttributeFound;
+					ServicesListView.ItemsSource = servicesFound;
 				}
 			}
 			else

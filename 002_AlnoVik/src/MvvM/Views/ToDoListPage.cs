@@ -38,11 +38,11 @@ namespace AlnoVik.MvvM.Views
             // in progress.
             if (this.AcquireTapLock())
             {
-                var todo = sender as ListView;
+                var listView = sender as ListView;
 
                 // Setting SelectedItem to null below raises this event again while the lock is held.
                 // A selection cleared elsewhere gets here with no item and frees the lock.
-                if (todo.SelectedItem == null)
+                if (listView.SelectedItem == null)
                 {
                     this.ReleaseTapLock();
                     return;
@@ -60,7 +60,7 @@ namespace AlnoVik.MvvM.Views
                 await this.Navigation.PushAsync(new WorkOrderListPage(selectedToDo.query));
                 
                 //Deselect Item
-                todo.SelectedItem = null;
+                listView.SelectedItem = null;
                 this.ReleaseTapLock();
             }
         }

@@ -148,9 +148,9 @@ namespace AlnoVik.MvvM.Views
             CurrentDocumentFile = new DocumentFile();
 
             CurrentDocumentFile.FullFilePath = file.Path;
-            string filePath = Path.GetFileName(file.Path);
-            CurrentDocumentFile.FileName = filePath;
-            FileNameTxt.Text = filePath;
+            string fileName = Path.GetFileName(file.Path);
+            CurrentDocumentFile.FileName = fileName;
+            FileNameTxt.Text = fileName;
         }
 
         public async void btnChooseFile_Clicked(Object sender, EventArgs e)

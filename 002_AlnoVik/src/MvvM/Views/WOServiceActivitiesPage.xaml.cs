@@ -97,7 +97,7 @@ namespace AlnoVik.MvvM.Views
         {
             if (this.AcquireTapLock())
             {
-                var _TapGestureRecognizer = ((View)((Image)sender)).GestureRecognizers[0] as TapGestureRecognizer;
+                var _TapGestureRecognizer = ((Image)sender).GestureRecognizers[0] as TapGestureRecognizer;
                 var _Activity = _TapGestureRecognizer.CommandParameter as ActivityModel;
 
                 // Any registered AddContingencyViewModel is dropped before the new page is
@@ -126,7 +126,7 @@ namespace AlnoVik.MvvM.Views
                     {
                         App.ShowLoading();
 
-                        var _TapGestureRecognizer = ((View)((Image)sender)).GestureRecognizers[0] as TapGestureRecognizer;
+                        var _TapGestureRecognizer = ((Image)sender).GestureRecognizers[0] as TapGestureRecognizer;
                         var _Activity = _TapGestureRecognizer.CommandParameter as ActivityModel;
 
                         var result = await WOProjectServices_ServiceManager.AckActivity(_Activity.Subco_Project_Services_Slips_ID, this._PWO_Id);

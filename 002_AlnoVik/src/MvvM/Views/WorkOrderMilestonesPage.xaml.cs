@@ -99,7 +99,7 @@ namespace AlnoVik.MvvM.Views
                     // The sender is the tapped image. Its first gesture recognizer carries the
                     // row's MilestoneModel as CommandParameter, so the template must keep that
                     // recognizer first.
-                    var _TapGestureRecognizer = ((View)((Image)sender)).GestureRecognizers[0] as TapGestureRecognizer;
+                    var _TapGestureRecognizer = ((Image)sender).GestureRecognizers[0] as TapGestureRecognizer;
 
                     Boolean isConnected = CrossConnectivity.Current.IsConnected;
                     // Both conditions must hold. The two else branches below name which one
@@ -174,7 +174,7 @@ namespace AlnoVik.MvvM.Views
             {
                 try
                 {
-                    var _TapGestureRecognizer = ((View)((Image)sender)).GestureRecognizers[0] as TapGestureRecognizer;
+                    var _TapGestureRecognizer = ((Image)sender).GestureRecognizers[0] as TapGestureRecognizer;
                     // The hold page is only opened with a connection; otherwise a message is shown
                     // and nothing is pushed.
                     if (CrossConnectivity.Current.IsConnected)
