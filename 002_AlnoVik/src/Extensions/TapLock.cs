@@ -19,17 +19,17 @@ namespace AlnoVik.Extensions
         /// <summary>
         /// Takes the lock; false while it is already taken.
         /// </summary>
-        public static bool AcquireTapLock(this ITapLockMixin obj)
+        public static bool AcquireTapLock(this ITapLockMixin mixin)
         {
-            if (obj.TapLockMixinVars.Locked)
+            if (mixin.TapLockMixinVars.Locked)
                 return false;
-            obj.TapLockMixinVars = new TapLockMixinVars { Locked = true };
+            mixin.TapLockMixinVars = new TapLockMixinVars { Locked = true };
             return true;
         }
 
-        public static void ReleaseTapLock(this ITapLockMixin obj)
+        public static void ReleaseTapLock(this ITapLockMixin mixin)
         {
-            obj.TapLockMixinVars = new TapLockMixinVars { Locked = false };
+            mixin.TapLockMixinVars = new TapLockMixinVars { Locked = false };
         }
     }
 }

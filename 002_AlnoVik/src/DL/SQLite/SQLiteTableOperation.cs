@@ -19,8 +19,8 @@ namespace AlnoVik.DL.SQLite
         {
             // Getting the singleton also creates every table on first use, so a table exists
             // before any query runs.
-            var x = AtlasOfflineDB.getInstance();
-            this.database = x.getDatabase();
+            var offlineDb = AtlasOfflineDB.getInstance();
+            this.database = offlineDb.getDatabase();
         }
         public int insertData(T data)
         {

@@ -63,15 +63,15 @@ namespace AlnoVik.UI.Controls
 			MessagingCenter.Subscribe<string, SyncResult>(this, "SyncLog",
 				(sender, result) =>
 				{
-					var c = "";
+					var statusText = "";
 					if (isConnectedToInternet)
 					{
-						c = AppResources.Connected;
+						statusText = AppResources.Connected;
 							lbl.TextColor = Color.Green;
 					}
 					else
 					{
-						c = AppResources.NotConnected;
+						statusText = AppResources.NotConnected;
 							lbl.TextColor = Color.FromHex("#E69434");
 					}
 
@@ -79,10 +79,10 @@ namespace AlnoVik.UI.Controls
 					// Connected( message ).
 					if(isConnectedToInternet)
 					{
-						c += "( " + result.SyncMessage + " )";
+						statusText += "( " + result.SyncMessage + " )";
 					}
 
-					lbl.Text = c;
+					lbl.Text = statusText;
 
 					// A finished sync restores the plain status text 5 seconds later; the colour
 					// is left as it is.

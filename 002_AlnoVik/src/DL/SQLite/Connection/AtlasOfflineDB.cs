@@ -13,16 +13,16 @@ namespace AlnoVik.DL.SQLite.Connection
     public class AtlasOfflineDB
     {
         private static global::SQLite.SQLiteConnection database;
-        private static AtlasOfflineDB _object;
+        private static AtlasOfflineDB _instance;
         /// <summary>The one lock for every write on the shared connection, whatever the table.</summary>
         public static readonly object Locker = new object();
         public static AtlasOfflineDB getInstance()
         {
-            if (_object == null)
+            if (_instance == null)
             {
-                _object = new AtlasOfflineDB();
+                _instance = new AtlasOfflineDB();
             }
-            return _object;
+            return _instance;
         }
         private AtlasOfflineDB()
         {
