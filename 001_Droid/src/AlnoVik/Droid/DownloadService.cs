@@ -60,22 +60,22 @@ namespace AlnoVik.Droid
                         List<SaveAttachmentOfflineTable> att = attachments.searchFor(db => db.PWO_ID == PWO_ID);
                         foreach (var item in att)
                         {
-                            var tempRes = DocumentServiceManager.DownloadDocument(item.SR_Document_Version_ID).Result;
+                            var document = DocumentServiceManager.DownloadDocument(item.SR_Document_Version_ID).Result;
                             // Only file names with a dot after the first character are saved. For
                             // "report.v2.pdf" with WO_Ref 77, the name becomes "report_77.v2.pdf",
                             // because the split is at the first dot.
-                            if (tempRes.file_name.Length > 0)
+                            if (document.file_name.Length > 0)
                             {
-                                var temp = docs.searchFor(st => st.AttachmentOfflineID == item.AttachmentOfflineID);
-                                if (temp.Count > 0)
+                                var downloadRows = docs.searchFor(st => st.AttachmentOfflineID == item.AttachmentOfflineID);
+                                if (downloadRows.Count > 0)
                                 {
-                                    if (tempRes.file_name.IndexOf(".") > 0)
+                                    if (document.file_name.IndexOf(".") > 0)
                                     {
-                                        var fileName = tempRes.file_name.Substring(0, tempRes.file_name.IndexOf("."));
-                                        var ext = tempRes.file_name.Substring(tempRes.file_name.IndexOf("."));
-                                        temp[0].FilePath = SaveFile(fileName + "_" + item.WO_Ref + ext, tempRes.document_stream);
-                                        if (temp[0].FilePath != "failure")
-                                            docs.editDataAsync(temp[0]).Wait();
+                                        var fileName = document.file_name.Substring(0, document.file_name.IndexOf("."));
+                                        var ext = document.file_name.Substring(document.file_name.IndexOf("."));
+                                        downloadRows[0].FilePath = SaveFile(fileName + "_" + item.WO_Ref + ext, document.document_stream);
+                                        if (downloadRows[0].FilePath != "failure")
+                                            docs.editDataAsync(downloadRows[0]).Wait();
                                         else
                                             Status = false;
                                     }
